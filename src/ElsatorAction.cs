@@ -1,0 +1,108 @@
+using UnityEngine;
+using UnityEngine.EventSystems; 
+using UnityEngine.UI;
+
+public class ElsatorAction : ElsatorBase3d {
+    public float offset_x = 0;
+    public float offset_y = 0;
+    public float offset_x_view = 0;
+    public float offset_y_view = 0;
+    public float offset_x_ratio = 0f;
+    public float offset_y_ratio = 50f;
+    public bool icon_streaming = false;
+    public string icon_thumbnail_path = string.Empty;
+    public string icon_contents_path = string.Empty;
+    public string title = string.Empty;
+    public string method = "phonecall"; //phonecall,webopen
+    public string type = "link";
+    public string phone_number = string.Empty;
+    public string url = string.Empty;
+
+    public ElsatorAction()
+    {
+        this.icon_default_branding_level_id = 125;
+    }
+
+    public override string get_class_name ()
+    {
+        return "action";
+    }
+
+    public override void create (GameObject parent = null)
+    {
+        if (this.link_object != null) {
+            return;
+        }
+
+        base.create (parent);        
+    }
+            
+    /// <summary>
+    /// Builds the focus button. The radius delegates keep the collider at half the hotspot size,
+    /// and each stores the focus data so on_press can reset the fill.
+    /// </summary>
+    public override GameObject create_link (Vector3 position, GameObject parent)
+    {
+        GameObject button = FocusButtonUtil.create_focus_button(
+            position, delegate(GameObject target) {
+                this.on_press();
+            },
+            ElsatorBranding.get_float(105, 2.0f),
+            size,
+            "Prefabs/FocusButtonElsatorLink",
+            false,
+            delegate(GameObject target, FocusData focus) {
+                target.GetComponent<SphereCollider>().radius = size / 2;
+                this.local_focus = focus;
+            },
+            delegate(GameObject target, FocusData focus) {
+                target.GetComponent<SphereCollider>().radius = size / 2;
+                this.local_focus = focus;
+            },
+            delegate(GameObject target, FocusData focus) {
+                this.on_focus(target, focus);
+            },
+            delegate(GameObject target, FocusData focus) {
+                this.on_focus_off(target, focus);
+            },
+            true,
+            false
+        );
+
+        label_update (button);
+        icon_update (button);
+
+        apply_parent (parent, button, position);
+
+        Button button_pressed = button.GetComponentInChildren<Button>();
+        button_pressed.gameObject.SetInstance (this);
+
+        return button;
+    }
+
+       
+
+    void apply_focus(GameObject button) {
+        if(Core.get_instance().focus_behaviour != null) {            
+            FocusButtonDependOnOtherBehaviour behaviour = button.GetComponent<FocusButtonDependOnOtherBehaviour>();
+            behaviour.focus_behaviour = Core.get_instance().focus_behaviour;
+        }
+    }
+        
+    protected override void on_press ()
+    {
+        if (local_focus != null) {
+            local_focus.reset_filling ();
+        }
+
+        // method must be exactly "phonecall" or "webopen"; any other value opens nothing but still
+        // runs the base press flow.
+        if (this.method == "phonecall") {
+            Application.OpenURL("tel://" + phone_number);
+        } else if (this.method == "webopen") {
+            Application.OpenURL(url);
+        }
+
+        base.on_press ();
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Folder with base fields only.
+/// </summary>
+public class ElsatorFolderReader : ElsatorBaseReader {
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Empty marker type; it holds no fields or behaviour.
+/// </summary>
+public class ElsatorProject {
+}

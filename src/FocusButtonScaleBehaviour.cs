@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class FocusButtonScaleBehaviour : MonoBehaviour {
+	
+	public void OnFocus(FocusData focus) {
+		this.gameObject.transform.LookAt (Camera.main.transform.position);
+		float ratio = 0f;
+		if (focus.current_filling () > 0f) {
+			// Scale shrinks as filling grows: 5 at filling 1, 10 at 0.5; zero filling gives zero
+			// scale.
+			ratio = 5f / focus.current_filling ();
+		}
+		gameObject.transform.localScale = new Vector3 (ratio, ratio, ratio);
+	}
+
+	void Start() {
+		this.gameObject.transform.LookAt (Camera.main.transform.position);
+	}
+
+	public void OnPressed() {
+		Destroy (this.gameObject);
+	}
+}

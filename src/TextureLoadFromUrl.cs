@@ -1,0 +1,41 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AudioClipLoadFromUrl : MonoBehaviour {
+	public string url = string.Empty;
+	public System.Action action = null;
+	public System.Action<AudioSource, AudioClip> action_audiosource = null;
+
+
+	IEnumerator Start () {
+		// Start a download of the given URL
+		WWW www = new WWW (url);
+		yield return www;
+
+		AudioSource audio_source = gameObject.GetComponent<AudioSource> ();
+
+		if (action != null) {
+			action.Invoke ();
+		}
+
+		if (action_audiosource != null) {
+			action_audiosource (audio_source, www.GetAudioClip ());
+		}
+
+		// Removes only this component, so the AudioSource stays.
+		Destroy (this);
+	}
+
+}
+
+public static class AudioSourceExtension{
+
+	public static void load_from_url(this AudioSource audio_source, string url, System.Action action = null) {
+		var c = audio_source.gameObject.AddComponent<AudioClipLoadFromUrl> ();
+		c.url = url;
+		c.action = action;
+	}
+
+}
