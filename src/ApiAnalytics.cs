@@ -34,7 +34,7 @@ public class ApiAnalytics {
 
 		var json_string = JsonFill.instance_to_json_string (analytics);
 
-		var task = HttpTask.post_json_async (end_point, json_string);
+		var task = HttpTask.post_json_async (Core.get_instance ().is_local_mode () ? Core.get_instance ().api_url + "api/analytics/activity" : end_point, json_string);
 		task.ContinueWith(
 			t =>
 			{

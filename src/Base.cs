@@ -920,7 +920,7 @@ public class ElsatorFile
 
     /// <summary>
     /// Packaged files that are missing are switched to streaming so that later loads fetch them
-    /// remotely. Videos are checked in streaming assets by safe name, and other files through
+    /// remotely. Videos are checked in streaming assets by short name, and other files through
     /// Resources.
     /// </summary>
     public void ensure_existence ()
@@ -930,7 +930,7 @@ public class ElsatorFile
         {
             if (this.element == "video")
             {
-                string streaming_path = Path.Combine(Core.get_instance().streaming_assets_path, get_safe_name());
+                string streaming_path = get_streaming_path();
                 if (!File.Exists(streaming_path))
                 {
                     // This changes the file's mode for the rest of the session.

@@ -9,7 +9,7 @@ public class AVProVideoTest : MonoBehaviour {
 		// GameObject.Find only matches an active object named "sphere"; otherwise go is null.
 		GameObject go = GameObject.Find("sphere");
 
-		EasyMovieTextureManager.get_instance().load_and_play(path, true, true, go);
+		AVProVideoManager.get_instance().load_and_play(path, true, true, go);
 
 	}
 	

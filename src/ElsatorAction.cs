@@ -7,8 +7,6 @@ public class ElsatorAction : ElsatorBase3d {
     public float offset_y = 0;
     public float offset_x_view = 0;
     public float offset_y_view = 0;
-    public float offset_x_ratio = 0f;
-    public float offset_y_ratio = 50f;
     public bool icon_streaming = false;
     public string icon_thumbnail_path = string.Empty;
     public string icon_contents_path = string.Empty;
@@ -21,6 +19,7 @@ public class ElsatorAction : ElsatorBase3d {
     public ElsatorAction()
     {
         this.icon_default_branding_level_id = 125;
+        this.offset_y_ratio = 50f;
     }
 
     public override string get_class_name ()

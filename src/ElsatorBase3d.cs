@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using NUImage;
 
 public class ElsatorBase3d : ElsatorBase {
@@ -146,6 +147,43 @@ public class ElsatorBase3d : ElsatorBase {
     public virtual GameObject create_link(Vector3 position, GameObject parent) {
         return null;
     }        
+
+    /// <summary>
+    /// The focus button of a link, hotspot or input, built as ElsatorAction.create_link builds it.
+    /// Without use_label the label texts stay empty.
+    /// </summary>
+    protected GameObject create_focus_link(Vector3 position, GameObject parent, bool use_label) {
+        GameObject button = FocusButtonUtil.create_focus_button(
+            position, delegate(GameObject target) {
+                this.on_press();
+            },
+            ElsatorBranding.get_float(105, 2.0f), size, "Prefabs/FocusButtonElsatorLink", false,
+            delegate(GameObject target, FocusData focus) {
+                target.GetComponent<SphereCollider>().radius = size / 2;
+                this.local_focus = focus;
+            },
+            delegate(GameObject target, FocusData focus) {
+                target.GetComponent<SphereCollider>().radius = size / 2;
+                this.local_focus = focus;
+            },
+            delegate(GameObject target, FocusData focus) {
+                this.on_focus(target, focus);
+            },
+            delegate(GameObject target, FocusData focus) {
+                this.on_focus_off(target, focus);
+            },
+            true, false);
+
+        label_update(button);
+        if (!use_label) {
+            HotspotHolder holder = button.GetComponent<HotspotHolder>();
+            holder.label.text = holder.label_shadow.text = holder.right_label.text = holder.right_label_shadow.text = string.Empty;
+        }
+        icon_update(button);
+        apply_parent(parent, button, position);
+        button.GetComponentInChildren<Button>().gameObject.SetInstance(this);
+        return button;
+    }
 
     public virtual void on_focus_button_pressed (GameObject go)
     {

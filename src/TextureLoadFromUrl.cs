@@ -3,6 +3,36 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+public class TextureLoadFromUrl : MonoBehaviour {
+	public string url = string.Empty;
+	public System.Action action = null;
+	public System.Action<GameObject> action_gameobject = null;
+
+
+	IEnumerator Start () {
+		WWW www = new WWW (url);
+		yield return www;
+
+		// A failed load keeps the texture the material had.
+		if (www.error != null) {
+			Debug.Log (www.error);
+		} else {
+			gameObject.GetComponent<Renderer> ().material.mainTexture = www.texture;
+		}
+
+		if (action != null) {
+			action.Invoke ();
+		}
+
+		if (action_gameobject != null) {
+			action_gameobject (gameObject);
+		}
+
+		Destroy (this);
+	}
+
+}
+
 public class AudioClipLoadFromUrl : MonoBehaviour {
 	public string url = string.Empty;
 	public System.Action action = null;

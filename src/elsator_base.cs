@@ -133,7 +133,7 @@ public class elsator_base : parse_base {
 	
 	public override void on_application_quit () {
 		base.on_application_quit();
-		EasyMovieTextureManager.get_instance().on_destroy();
+		AVProVideoManager.get_instance().clear();
 		Core.get_instance().on_application_quit();
 	}
 	

@@ -1,0 +1,9 @@
+using Parse;
+
+/// <summary>
+/// Row of Levels/ElsatorDialogLevel; the table ships empty and no field is read.
+/// </summary>
+[ParseClassName("DialogLevel")]
+public class ElsatorDialogLevel {
+	
+}

@@ -1,0 +1,9 @@
+using Parse;
+
+/// <summary>
+/// Row of Levels/ElsatorPlatformLevel; the table ships empty and no field is read.
+/// </summary>
+[ParseClassName("PlatformLevel")]
+public class ElsatorPlatformLevel {
+	
+}

@@ -1,0 +1,317 @@
+// Stand-in for the Unity engine (UnityEngine): vector, quaternion, matrix, colour maths as Unity defines them.
+using System;
+using System.Globalization;
+
+namespace UnityEngine {
+
+public struct Vector2 {
+    public float x, y;
+    public Vector2(float x, float y) { this.x = x; this.y = y; }
+    public static Vector2 zero => new Vector2(0, 0);
+    public static Vector2 one => new Vector2(1, 1);
+    public float magnitude => (float)Math.Sqrt(x * x + y * y);
+    public float sqrMagnitude => x * x + y * y;
+    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+    public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
+    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
+    public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
+    public override int GetHashCode() => HashCode.Combine(x, y);
+    public override string ToString() => "(" + Mathf.f1(x) + ", " + Mathf.f1(y) + ")";
+}
+
+public struct Vector3 {
+    public float x, y, z;
+    public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+    public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
+    public static Vector3 zero => new Vector3(0, 0, 0);
+    public static Vector3 one => new Vector3(1, 1, 1);
+    public static Vector3 forward => new Vector3(0, 0, 1);
+    public static Vector3 back => new Vector3(0, 0, -1);
+    public static Vector3 up => new Vector3(0, 1, 0);
+    public static Vector3 down => new Vector3(0, -1, 0);
+    public static Vector3 right => new Vector3(1, 0, 0);
+    public static Vector3 left => new Vector3(-1, 0, 0);
+    public float this[int i] {
+        get => i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException("Invalid Vector3 index!");
+        set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException("Invalid Vector3 index!"); }
+    }
+    public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+    public float sqrMagnitude => x * x + y * y + z * z;
+    public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+    public void Normalize() { this = normalized; }
+    public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+    public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+    public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+    public static float Angle(Vector3 a, Vector3 b) {
+        float d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
+        return d < 1e-15f ? 0 : (float)(Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg);
+    }
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+    public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+    public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
+    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+    public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
+    public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
+    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+    public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
+    public override int GetHashCode() => HashCode.Combine(x, y, z);
+    public override string ToString() => "(" + Mathf.f1(x) + ", " + Mathf.f1(y) + ", " + Mathf.f1(z) + ")";
+}
+
+public struct Vector4 {
+    public float x, y, z, w;
+    public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+    public static Vector4 zero => new Vector4(0, 0, 0, 0);
+    public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
+    public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
+    public override string ToString() => "(" + Mathf.f1(x) + ", " + Mathf.f1(y) + ", " + Mathf.f1(z) + ", " + Mathf.f1(w) + ")";
+}
+
+public struct Quaternion {
+    public float x, y, z, w;
+    public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+    public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+
+    static Quaternion axis(float deg, int a) {
+        double h = deg * Mathf.Deg2Rad * 0.5; float s = (float)Math.Sin(h), c = (float)Math.Cos(h);
+        return a == 0 ? new Quaternion(s, 0, 0, c) : a == 1 ? new Quaternion(0, s, 0, c) : new Quaternion(0, 0, s, c);
+    }
+    // Unity order: rotate about Z, then X, then Y.
+    public static Quaternion Euler(float x, float y, float z) => axis(y, 1) * axis(x, 0) * axis(z, 2);
+    public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+    public static Quaternion AngleAxis(float deg, Vector3 ax) {
+        ax = ax.normalized; double h = deg * Mathf.Deg2Rad * 0.5; float s = (float)Math.Sin(h);
+        return new Quaternion(ax.x * s, ax.y * s, ax.z * s, (float)Math.Cos(h));
+    }
+    public Vector3 eulerAngles {
+        get {
+            Vector3 f = this * Vector3.forward, u = this * Vector3.up, r = this * Vector3.right;
+            // matrix R = Ry*Rx*Rz with columns r,u,f: m12 = u.z... use rows
+            float m12 = f.y;            // R[1][2]
+            float ex, ey, ez;
+            if (Math.Abs(m12) < 0.9999f) {
+                ex = (float)Math.Asin(-Mathf.Clamp(m12, -1, 1));
+                ey = (float)Math.Atan2(f.x, f.z);   // R[0][2], R[2][2]
+                ez = (float)Math.Atan2(r.y, u.y);   // R[1][0], R[1][1]
+            } else {
+                ex = m12 < 0 ? (float)Math.PI / 2 : -(float)Math.PI / 2;
+                ey = (float)Math.Atan2(-r.z, r.x);  // R[2][0], R[0][0]
+                ez = 0;
+            }
+            return new Vector3(wrap(ex * Mathf.Rad2Deg), wrap(ey * Mathf.Rad2Deg), wrap(ez * Mathf.Rad2Deg));
+        }
+        set { this = Euler(value); }
+    }
+    static float wrap(float a) { a %= 360f; if (a < 0) a += 360f; if (a >= 360f) a -= 360f; return a; }
+    public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
+    public static Quaternion LookRotation(Vector3 forward, Vector3 up) {
+        if (forward.sqrMagnitude < 1e-12f) { Debug.Log("Look rotation viewing vector is zero"); return identity; }
+        Vector3 f = forward.normalized, r = Vector3.Cross(up, f);
+        if (r.sqrMagnitude < 1e-12f) {
+            // forward parallel to up: take the shortest rotation from +Z
+            return FromToRotation(Vector3.forward, f);
+        }
+        r = r.normalized; Vector3 u = Vector3.Cross(f, r);
+        return from_basis(r, u, f);
+    }
+    internal static Quaternion from_basis(Vector3 r, Vector3 u, Vector3 f) {
+        // columns r,u,f; m[row][col]
+        float m00 = r.x, m01 = u.x, m02 = f.x, m10 = r.y, m11 = u.y, m12 = f.y, m20 = r.z, m21 = u.z, m22 = f.z;
+        float tr = m00 + m11 + m22; Quaternion q;
+        if (tr > 0) { float s = (float)Math.Sqrt(tr + 1) * 2; q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s); }
+        else if (m00 > m11 && m00 > m22) { float s = (float)Math.Sqrt(1 + m00 - m11 - m22) * 2; q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s); }
+        else if (m11 > m22) { float s = (float)Math.Sqrt(1 + m11 - m00 - m22) * 2; q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s); }
+        else { float s = (float)Math.Sqrt(1 + m22 - m00 - m11) * 2; q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s); }
+        return q.normalized;
+    }
+    public static Quaternion FromToRotation(Vector3 from, Vector3 to) {
+        Vector3 a = from.normalized, b = to.normalized; float d = Vector3.Dot(a, b);
+        if (d < -0.999999f) { Vector3 ax = Vector3.Cross(Vector3.right, a); if (ax.sqrMagnitude < 1e-6f) ax = Vector3.Cross(Vector3.up, a); return AngleAxis(180, ax); }
+        Vector3 c = Vector3.Cross(a, b); return new Quaternion(c.x, c.y, c.z, 1 + d).normalized;
+    }
+    public Quaternion normalized { get { float m = (float)Math.Sqrt(x * x + y * y + z * z + w * w); return m < 1e-12f ? identity : new Quaternion(x / m, y / m, z / m, w / m); } }
+    public static Quaternion Inverse(Quaternion q) { float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w; return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
+    public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+    public static float Angle(Quaternion a, Quaternion b) { float d = Math.Min(Math.Abs(Dot(a, b)), 1f); return d > 0.999999f ? 0 : (float)(Math.Acos(d) * 2 * Mathf.Rad2Deg); }
+    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) {
+        t = Mathf.Clamp01(t); float s = Dot(a, b) < 0 ? -1 : 1;
+        return new Quaternion(a.x + (s * b.x - a.x) * t, a.y + (s * b.y - a.y) * t, a.z + (s * b.z - a.z) * t, a.w + (s * b.w - a.w) * t).normalized;
+    }
+    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) {
+        t = Mathf.Clamp01(t); float d = Dot(a, b);
+        if (d < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
+        if (d > 0.9995f) return Lerp(a, b, t);
+        double th = Math.Acos(d), sn = Math.Sin(th); float wa = (float)(Math.Sin((1 - t) * th) / sn), wb = (float)(Math.Sin(t * th) / sn);
+        return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
+    }
+    public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+        a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+        a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+        a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+        a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+    public static Vector3 operator *(Quaternion q, Vector3 v) {
+        float x2 = q.x * 2, y2 = q.y * 2, z2 = q.z * 2, xx = q.x * x2, yy = q.y * y2, zz = q.z * z2, xy = q.x * y2, xz = q.x * z2, yz = q.y * z2, wx = q.w * x2, wy = q.w * y2, wz = q.w * z2;
+        return new Vector3((1 - (yy + zz)) * v.x + (xy - wz) * v.y + (xz + wy) * v.z,
+                           (xy + wz) * v.x + (1 - (xx + zz)) * v.y + (yz - wx) * v.z,
+                           (xz - wy) * v.x + (yz + wx) * v.y + (1 - (xx + yy)) * v.z);
+    }
+    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
+    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
+    public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
+    public override int GetHashCode() => HashCode.Combine(x, y, z, w);
+    public override string ToString() => "(" + Mathf.f1(x) + ", " + Mathf.f1(y) + ", " + Mathf.f1(z) + ", " + Mathf.f1(w) + ")";
+}
+
+public struct Matrix4x4 {
+    public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
+    public float this[int r, int c] { get => this[r + c * 4]; set => this[r + c * 4] = value; }
+    public float this[int i] {
+        get => i switch { 0 => m00, 1 => m10, 2 => m20, 3 => m30, 4 => m01, 5 => m11, 6 => m21, 7 => m31, 8 => m02, 9 => m12, 10 => m22, 11 => m32, 12 => m03, 13 => m13, 14 => m23, 15 => m33, _ => throw new IndexOutOfRangeException("Invalid matrix index!") };
+        set { switch (i) { case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break; case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+                case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break; case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break; default: throw new IndexOutOfRangeException("Invalid matrix index!"); } }
+    }
+    public static Matrix4x4 zero => new Matrix4x4();
+    public static Matrix4x4 identity { get { var m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1; return m; } }
+    public static Matrix4x4 TRS(Vector3 t, Quaternion q, Vector3 s) {
+        Vector3 r = q * Vector3.right * s.x, u = q * Vector3.up * s.y, f = q * Vector3.forward * s.z;
+        var m = new Matrix4x4();
+        m.m00 = r.x; m.m10 = r.y; m.m20 = r.z; m.m01 = u.x; m.m11 = u.y; m.m21 = u.z; m.m02 = f.x; m.m12 = f.y; m.m22 = f.z;
+        m.m03 = t.x; m.m13 = t.y; m.m23 = t.z; m.m33 = 1; return m;
+    }
+    public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {
+        var m = new Matrix4x4();
+        for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) { float s = 0; for (int k = 0; k < 4; k++) s += a[r, k] * b[k, c]; m[r, c] = s; }
+        return m;
+    }
+    public static Vector4 operator *(Matrix4x4 a, Vector4 v) => new Vector4(
+        a.m00 * v.x + a.m01 * v.y + a.m02 * v.z + a.m03 * v.w, a.m10 * v.x + a.m11 * v.y + a.m12 * v.z + a.m13 * v.w,
+        a.m20 * v.x + a.m21 * v.y + a.m22 * v.z + a.m23 * v.w, a.m30 * v.x + a.m31 * v.y + a.m32 * v.z + a.m33 * v.w);
+    public Vector3 MultiplyVector(Vector3 v) => new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
+    public Vector3 MultiplyPoint3x4(Vector3 v) => MultiplyVector(v) + new Vector3(m03, m13, m23);
+    public Vector3 MultiplyPoint(Vector3 v) { Vector3 p = MultiplyPoint3x4(v); float w = m30 * v.x + m31 * v.y + m32 * v.z + m33; return w == 0 ? p : p / w; }
+    public Vector4 GetColumn(int c) => new Vector4(this[0, c], this[1, c], this[2, c], this[3, c]);
+    public Vector4 GetRow(int r) => new Vector4(this[r, 0], this[r, 1], this[r, 2], this[r, 3]);
+    public Matrix4x4 transpose { get { var m = new Matrix4x4(); for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) m[i, j] = this[j, i]; return m; } }
+    public Matrix4x4 inverse {
+        get {
+            // Gauss-Jordan with partial pivoting; a singular matrix gives zero as in Unity.
+            double[,] a = new double[4, 8];
+            for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = this[r, c]; a[r, 4 + r] = 1; }
+            for (int c = 0; c < 4; c++) {
+                int p = c; for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+                if (Math.Abs(a[p, c]) < 1e-12) return zero;
+                for (int k = 0; k < 8; k++) { double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t; }
+                double d = a[c, c]; for (int k = 0; k < 8; k++) a[c, k] /= d;
+                for (int r = 0; r < 4; r++) if (r != c) { double f = a[r, c]; if (f != 0) for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k]; }
+            }
+            var m = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, 4 + c]; return m;
+        }
+    }
+    public override string ToString() { var sb = new System.Text.StringBuilder(); for (int r = 0; r < 4; r++) sb.Append(this[r, 0].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[r, 1].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[r, 2].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[r, 3].ToString("F5", CultureInfo.InvariantCulture) + "\n"); return sb.ToString(); }
+}
+
+public struct Color {
+    public float r, g, b, a;
+    public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+    public Color(float r, float g, float b) : this(r, g, b, 1) { }
+    public static Color black => new Color(0, 0, 0, 1);
+    public static Color white => new Color(1, 1, 1, 1);
+    public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
+    public static Color grey => gray;
+    public static Color yellow => new Color(1, 0.92156863f, 0.015686275f, 1);
+    public static Color red => new Color(1, 0, 0, 1);
+    public static Color green => new Color(0, 1, 0, 1);
+    public static Color blue => new Color(0, 0, 1, 1);
+    public static Color clear => new Color(0, 0, 0, 0);
+    public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
+    public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
+    public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
+    public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
+    public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
+    public static bool operator !=(Color x, Color y) => !(x == y);
+    public override bool Equals(object o) => o is Color c && this == c;
+    public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+    public override string ToString() => "RGBA(" + r.ToString("F3", CultureInfo.InvariantCulture) + ", " + g.ToString("F3", CultureInfo.InvariantCulture) + ", " + b.ToString("F3", CultureInfo.InvariantCulture) + ", " + a.ToString("F3", CultureInfo.InvariantCulture) + ")";
+}
+
+public struct Color32 {
+    public byte r, g, b, a;
+    public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+    static byte q(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+    public static implicit operator Color32(Color c) => new Color32(q(c.r), q(c.g), q(c.b), q(c.a));
+    public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+}
+
+public struct Rect {
+    public float x, y, width, height;
+    public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+    public float xMin => x; public float yMin => y; public float xMax => x + width; public float yMax => y + height;
+    public Vector2 center => new Vector2(x + width / 2, y + height / 2);
+    public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
+    public override string ToString() => "(x:" + Mathf.f2(x) + ", y:" + Mathf.f2(y) + ", width:" + Mathf.f2(width) + ", height:" + Mathf.f2(height) + ")";
+}
+
+public struct Ray {
+    Vector3 o, d;
+    public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
+    public Vector3 origin { get => o; set => o = value; }
+    public Vector3 direction { get => d; set => d = value.normalized; }
+    public Vector3 GetPoint(float t) => o + d * t;
+    public override string ToString() => "Origin: " + o + ", Dir: " + d;
+}
+
+public static class Mathf {
+    public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Infinity = float.PositiveInfinity, NegativeInfinity = float.NegativeInfinity, Epsilon = float.Epsilon;
+    internal static string f1(float v) => v.ToString("F1", CultureInfo.InvariantCulture);
+    internal static string f2(float v) => v.ToString("F2", CultureInfo.InvariantCulture);
+    public static float Floor(float f) => (float)Math.Floor(f);
+    public static int FloorToInt(float f) => (int)Math.Floor(f);
+    public static float Ceil(float f) => (float)Math.Ceiling(f);
+    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+    public static float Round(float f) => (float)Math.Round(f);
+    public static int RoundToInt(float f) => (int)Math.Round(f);
+    public static float Abs(float f) => Math.Abs(f);
+    public static int Abs(int i) => Math.Abs(i);
+    public static float Min(float a, float b) => a < b ? a : b;
+    public static float Max(float a, float b) => a > b ? a : b;
+    public static int Min(int a, int b) => a < b ? a : b;
+    public static int Max(int a, int b) => a > b ? a : b;
+    public static float Clamp(float v, float lo, float hi) => v < lo ? lo : v > hi ? hi : v;
+    public static int Clamp(int v, int lo, int hi) => v < lo ? lo : v > hi ? hi : v;
+    public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
+    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+    public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
+    public static float MoveTowards(float c, float t, float d) => Math.Abs(t - c) <= d ? t : c + Math.Sign(t - c) * d;
+    public static float Repeat(float t, float len) => Clamp(t - Floor(t / len) * len, 0, len);
+    public static float DeltaAngle(float c, float t) { float d = Repeat(t - c, 360); return d > 180 ? d - 360 : d; }
+    public static float Sign(float f) => f >= 0 ? 1 : -1;
+    public static float Sqrt(float f) => (float)Math.Sqrt(f);
+    public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+    public static float Sin(float f) => (float)Math.Sin(f);
+    public static float Cos(float f) => (float)Math.Cos(f);
+    public static float Tan(float f) => (float)Math.Tan(f);
+    public static float Asin(float f) => (float)Math.Asin(f);
+    public static float Acos(float f) => (float)Math.Acos(f);
+    public static float Atan(float f) => (float)Math.Atan(f);
+    public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+    public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
+}
+
+public static class Random {
+    static System.Random rng = new System.Random();
+    public static void InitState(int seed) { rng = new System.Random(seed); }
+    public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
+    public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
+    public static float value => (float)rng.NextDouble();
+}
+}

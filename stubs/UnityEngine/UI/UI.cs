@@ -1,0 +1,80 @@
+// Stand-in for the Unity engine (UnityEngine.UI): graphics, text, images, slider, button and layout
+// measurement. They only hold their values; nothing is drawn. Text size is estimated from the
+// character count and font size.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI {
+
+public class Graphic : UIBehaviour {
+    public Color color { get; set; } = Color.white;
+    // UI objects carry a RectTransform (Unity adds one with the graphic)
+    public RectTransform rectTransform => transform as RectTransform ?? gameObject.AddComponent<RectTransform>() ?? transform as RectTransform;
+}
+
+public class MaskableGraphic : Graphic { }
+
+public class Text : MaskableGraphic {
+    string content = "";
+    public string text { get => content; set => content = value ?? ""; }
+    public Font font { get; set; }
+    public int fontSize { get; set; } = 14;
+    public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
+    public HorizontalWrapMode horizontalOverflow { get; set; } = HorizontalWrapMode.Wrap;
+    public float lineSpacing { get; set; } = 1f;
+
+    // estimate: a glyph is half the font size wide, a line 1.15 font sizes high
+    float glyph => fontSize * 0.5f;
+    public float preferredWidth {
+        get { float w = 0; foreach (var l in content.Split('\n')) w = Math.Max(w, l.Length * glyph); return w; }
+    }
+    public float preferredHeight {
+        get {
+            if (content.Length == 0) return 0;
+            float box = transform is RectTransform rt ? rt.sizeDelta.x : 0;
+            int lines = 0;
+            foreach (var l in content.Split('\n')) {
+                float w = l.Length * glyph;
+                lines += horizontalOverflow == HorizontalWrapMode.Wrap && box > 0 && w > box ? (int)Math.Ceiling(w / box) : 1;
+            }
+            return lines * fontSize * 1.15f * lineSpacing;
+        }
+    }
+
+    public override string describe() => content;
+}
+
+public class RawImage : MaskableGraphic {
+    public Texture texture { get; set; }
+    public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
+    public override string describe() => texture != null ? texture.describe_texture() : null;
+}
+
+public class Image : MaskableGraphic {
+    float fill = 1f;
+    public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
+}
+
+public class Selectable : UIBehaviour {
+    public bool interactable { get; set; } = true;
+}
+
+public class Button : Selectable {
+    public class ButtonClickedEvent : UnityEvent { }
+    public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+}
+
+public class Slider : Selectable {
+    float v;
+    public float minValue { get; set; } = 0f;
+    public float maxValue { get; set; } = 1f;
+    public float value { get => v; set => v = Math.Min(Math.Max(value, Math.Min(minValue, maxValue)), Math.Max(minValue, maxValue)); }
+    public float normalizedValue => maxValue == minValue ? 0 : (v - minValue) / (maxValue - minValue);
+}
+
+public static class LayoutUtility {
+    public static float GetPreferredWidth(RectTransform rect) { var t = rect != null ? rect.GetComponent<Text>() : null; return t != null && t.enabled ? t.preferredWidth : 0; }
+    public static float GetPreferredHeight(RectTransform rect) { var t = rect != null ? rect.GetComponent<Text>() : null; return t != null && t.enabled ? t.preferredHeight : 0; }
+}
+}
