@@ -71,7 +71,8 @@ public static class HttpTask {
 	/// </summary>
 	public static async Task<string> download_async (string url, string local_path) {
 		var cts = begin (url);
-		string part_path = local_path + ".part";
+		// Each download has its own part file: the same file may be fetched twice at once.
+		string part_path = local_path + "." + Guid.NewGuid ().ToString ("N") + ".part";
 		try {
 			string dir = Path.GetDirectoryName (local_path);
 			if (!string.IsNullOrEmpty (dir)) {

@@ -23,7 +23,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
-static class Program {
+public static class Program {
 	static float wait_until;
 
 	static int Main (string[] args) {
@@ -90,7 +90,7 @@ static class Program {
 	}
 
 	// One command; false to quit.
-	static bool run (string line) {
+	public static bool run (string line) {
 		line = line.Trim ();
 		string[] w = line.Split (new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0 || w[0].StartsWith ("#")) return true;

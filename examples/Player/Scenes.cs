@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
-static class Scenes {
+public static class Scenes {
 	// false: no such scene in the build.
 	public static bool build (string name) {
 		switch (name) {
