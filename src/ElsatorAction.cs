@@ -42,41 +42,7 @@ public class ElsatorAction : ElsatorBase3d {
     /// </summary>
     public override GameObject create_link (Vector3 position, GameObject parent)
     {
-        GameObject button = FocusButtonUtil.create_focus_button(
-            position, delegate(GameObject target) {
-                this.on_press();
-            },
-            ElsatorBranding.get_float(105, 2.0f),
-            size,
-            "Prefabs/FocusButtonElsatorLink",
-            false,
-            delegate(GameObject target, FocusData focus) {
-                target.GetComponent<SphereCollider>().radius = size / 2;
-                this.local_focus = focus;
-            },
-            delegate(GameObject target, FocusData focus) {
-                target.GetComponent<SphereCollider>().radius = size / 2;
-                this.local_focus = focus;
-            },
-            delegate(GameObject target, FocusData focus) {
-                this.on_focus(target, focus);
-            },
-            delegate(GameObject target, FocusData focus) {
-                this.on_focus_off(target, focus);
-            },
-            true,
-            false
-        );
-
-        label_update (button);
-        icon_update (button);
-
-        apply_parent (parent, button, position);
-
-        Button button_pressed = button.GetComponentInChildren<Button>();
-        button_pressed.gameObject.SetInstance (this);
-
-        return button;
+        return create_focus_link (position, parent, true);
     }
 
        

@@ -149,8 +149,9 @@ public class ElsatorBase3d : ElsatorBase {
     }        
 
     /// <summary>
-    /// The focus button of a link, hotspot or input, built as ElsatorAction.create_link builds it.
-    /// Without use_label the label texts stay empty.
+    /// The focus button of an action, link, hotspot or input. The radius delegates keep the
+    /// collider at half the marker size, and each stores the focus data so on_press can reset the
+    /// fill. Without use_label the label texts stay empty.
     /// </summary>
     protected GameObject create_focus_link(Vector3 position, GameObject parent, bool use_label) {
         GameObject button = FocusButtonUtil.create_focus_button(
