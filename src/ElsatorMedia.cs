@@ -305,6 +305,8 @@ public class ElsatorMedia : ElsatorBase {
     /// again, and the subtitle and spatial audio go back to the start.
     /// </summary>
     public void on_loop() {
+        // The viewer's loop handlers zero its clock; it counts again from the restart.
+        elsator_cinema.active.start_current_time();
         foreach (ElsatorBase3d marker in markers.ToList()) {
             marker.destroy();
             marker.create(root_object);

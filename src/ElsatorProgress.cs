@@ -43,6 +43,7 @@ public class ElsatorProgress {
 
         this.on_next = on_next;
         this.on_cancel = on_cancel;
+        this.urls = new List<string> (request.url_maps.Keys);
         if (opened != null && !opened.activeSelf) {
             // The return value is the number of files the cache manager will fetch; on_completed
             // counts down against it.
@@ -89,8 +90,6 @@ public class ElsatorProgress {
                 download_slider.value = progress;
             }
             if (text != null) {
-                // urls is never filled in this class, so total_count is 0 here and the clamp below
-                // makes count 0 as well.
                 int total_count = urls.Count;
                 // Shows the file currently being fetched, one past the finished ones. With 2 of 5
                 // done it reads "3" of 5.
@@ -181,7 +180,7 @@ public class ElsatorProgress {
 
     void on_download_cancel ()
     {
-        // Passes the urls list, which this class never fills.
+        // The urls of the request given to open().
         Core.get_instance ().cache_file_manager.cancel (urls);
         close ();
         if (on_cancel != null) {

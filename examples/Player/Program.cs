@@ -5,7 +5,7 @@
 //                    (a link at offset ratios x,y sits at yaw 3.6*x, pitch 1.8*(y-50))
 //   wait SECONDS     keep stepping frames that long before the next command
 //   key NAME         a key (KeyCode name, e.g. escape) pressed during the next frame
-//   click LABEL      the GUI button with that label pressed in the next OnGUI pass
+//   click LABEL      the GUI button with that label (may be empty) pressed in the next OnGUI pass
 //   type NAME TEXT   set the text of the Text on the active object NAME
 //   tree             print the active objects with their texts and textures (after a line
 //                    '== tree: SCENE, frame N, T s')
@@ -108,8 +108,8 @@ public static class Program {
 			if (w.Length == 2 && Enum.TryParse (w[1], true, out key)) { Engine.press_key (key); return true; }
 			break;
 		case "click":
-			if (rest != "") { Engine.click (rest); return true; }
-			break;
+			Engine.click (rest);
+			return true;
 		case "type":
 			if (w.Length >= 2) { type (w[1], w.Length == 3 ? w[2] : ""); return true; }
 			break;

@@ -31,6 +31,12 @@ public static class Player {
 	/// values, empty persistent folder, streaming assets of the example, nothing received yet.
 	/// </summary>
 	public static void reset () {
+		// The previous run's HTTP tasks end first: their continuations reach the program's
+		// singletons and persistent folder.
+		var in_flight = (System.Collections.ICollection)typeof (HttpTask).GetField ("cancellations", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null);
+		var clock = System.Diagnostics.Stopwatch.StartNew ();
+		while (in_flight.Count > 0 && clock.Elapsed.TotalSeconds < 5) Thread.Sleep (20);
+		Thread.Sleep (100);
 		Engine.reset ();
 		if (initial == null) {
 			initial = typeof (Core).Assembly.GetTypes ()
@@ -45,7 +51,9 @@ public static class Player {
 			f.SetValue (null, copy != null ? copy.Invoke (new[] { v }) : v);
 		}
 		string run = Path.Combine (root, "run");
-		if (Directory.Exists (run)) Directory.Delete (run, true);
+		for (int i = 0; Directory.Exists (run); i++) {
+			try { Directory.Delete (run, true); } catch (IOException) when (i < 30) { Thread.Sleep (100); }
+		}
 		Application.persistentDataPath = Directory.CreateDirectory (Path.Combine (run, "persistent")).FullName;
 		Application.streamingAssetsPath = Path.Combine (repo, "examples", "data", "streaming");
 		Application.isEditor = false;
