@@ -46,9 +46,9 @@ static class TestcFlow {
 
 	// A file of mb megabytes on the backend, slow enough to cancel.
 	public static ElsatorFile big (int mb = 32) {
-		string path = Path.Combine (Player.server_data, "media", "big.bin");
+		string path = Path.Combine (Player.server_data, "media", "big" + mb + ".bin");
 		if (!File.Exists (path)) File.WriteAllBytes (path, new byte[mb << 20]);
-		string url = Player.api + "media/big.bin";
+		string url = Player.api + "media/big" + mb + ".bin";
 		return new ElsatorFile { _id = "file_big", hash = "b1g", extension = ".bin", contents_path = url, preview_path = url, size = mb << 20, streaming = true, download = true };
 	}
 }

@@ -62,6 +62,7 @@ public static class Player {
 		Engine.log = Environment.GetEnvironmentVariable ("ELSATOR_TEST_LOG") is string l ? new StreamWriter (l, true) { AutoFlush = true } : TextWriter.Null;
 		if (server == null) {
 			copy (Path.Combine (repo, "examples", "data"), server_data);
+			Directory.CreateDirectory (Path.Combine (server_data, "remote"));
 			server = BackendServer.start (1337, server_data);
 		}
 		string received = Path.Combine (server_data, "received");
