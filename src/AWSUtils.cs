@@ -10,14 +10,12 @@ using System.Net.Http;
 public class AWSUtils {
 	protected static AWSUtils instance = null;
 
-	public string cognito_pool_id = string.Empty;
 	public string bucket = string.Empty;
 
 	private AWSUtils () {
 	}
 
 	public void init (string cognito_pool_id, string bucket) {
-		this.cognito_pool_id = cognito_pool_id;
 		this.bucket = bucket;
 	}
 

@@ -22,17 +22,12 @@ public class ApiManager {
 	/// Credentials from the editor's QR code, sent with every later request.
 	/// </summary>
 	public void set_credential (string key, string secret) {
-		credential_key = key ?? string.Empty;
-		credential_secret = secret ?? string.Empty;
+		credential_key = key;
+		credential_secret = secret;
 	}
 
 	public void post (string path, Dictionary<string, string> fields, Action<string> on_result) {
-		var form = fields != null ? new Dictionary<string, string> (fields) : new Dictionary<string, string> ();
-		if (credential_key != string.Empty) {
-			form ["credential_key"] = credential_key;
-			form ["credential_secret"] = credential_secret;
-		}
-		send (path, new FormUrlEncodedContent (form), on_result);
+		send (path, new FormUrlEncodedContent (fields), on_result);
 	}
 
 	public void post_object (string path, object payload, Action<string> on_result) {

@@ -153,11 +153,7 @@ public class CacheFileManager {
 			}
 		};
 		fetch = (c) => {
-			try {
-				c.download ().ContinueWith (t => file_done (c, t.Exception == null ? null : t.Exception.GetBaseException ().Message));
-			} catch (Exception e) {
-				file_done (c, e.Message);
-			}
+			c.download ().ContinueWith (t => file_done (c, t.Exception == null ? null : t.Exception.GetBaseException ().Message));
 		};
 		// The downloader's events are static, so every manager hears every file: keep ours.
 		Action<LargeFileDownloader.DownloadEvent, bool> large_event = (e, completed) => {

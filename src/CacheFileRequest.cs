@@ -25,9 +25,6 @@ public class CacheFileRequest {
 	/// Joins the maps, ORs required and sums the totals; the callbacks of this request stay.
 	/// </summary>
 	public void merge(CacheFileRequest request) {
-		if (request == null) {
-			return;
-		}
 		foreach (KeyValuePair<string, ElsatorFile> entry in request.url_maps) {
 			url_maps [entry.Key] = entry.Value;
 		}

@@ -194,7 +194,7 @@ public class Core {
 	}
 
 	void start_first_media () {
-		ElsatorMedia first = DataManager.get_instance ().medias != null ? ElsatorMedia.get_first () : null;
+		ElsatorMedia first = ElsatorMedia.get_first ();
 		if (first == null) {
 			// Nothing to show: the viewer opens empty (the editor's QR prompt).
 			Router.get_instance ().nagivate ("elsator_cinema");
@@ -246,13 +246,8 @@ public class Core {
 	}
 
 	static void destroy_markers<T> (System.Collections.Generic.List<T> markers) where T : ElsatorBase3d {
-		if (markers == null) {
-			return;
-		}
-		foreach (T marker in markers.ToList ()) {
-			if (marker != null) {
-				marker.destroy ();
-			}
+		foreach (T marker in markers) {
+			marker.destroy ();
 		}
 	}
 
@@ -271,9 +266,6 @@ public class Core {
 	}
 
 	public void on_application_quit () {
-		if (storable == null) {
-			storable = new CoreStorable ();
-		}
 		storable.save ();
 		Log.logging_complete ();
 	}

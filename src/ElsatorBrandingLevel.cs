@@ -1,6 +1,5 @@
 using Parse;
 
-using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
@@ -28,13 +27,9 @@ public class ElsatorBrandingLevel {
 	public bool packaged;
 
 	/// <summary>
-	/// Null when the id is not in the table or the tables are not loaded yet.
+	/// Null when the id is not in the table.
 	/// </summary>
 	public static ElsatorBrandingLevel get (int branding_level_id) {
-		List<ElsatorBrandingLevel> levels = DataManager.get_instance().branding_levels;
-		if (levels == null) {
-			return null;
-		}
-		return levels.FirstOrDefault (l => l.branding_level_id == branding_level_id);
+		return DataManager.get_instance().branding_levels.FirstOrDefault (l => l.branding_level_id == branding_level_id);
 	}
 }

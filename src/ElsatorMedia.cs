@@ -266,9 +266,6 @@ public class ElsatorMedia : ElsatorBase {
             GameObject.Destroy(old_fill.gameObject);
         }
         GameObject model = Resources.Load("Models/screens/sphere") as GameObject;
-        if (model == null) {
-            return;
-        }
         GameObject fill = GameObject.Instantiate(model);
         fill.name = "fill_back";
         fill.transform.SetParent(root_touch_object.transform);
@@ -276,10 +273,8 @@ public class ElsatorMedia : ElsatorBase {
         fill.transform.localScale = new Vector3(6500f, 6500f, 6500f);
         foreach (Renderer renderer in fill.GetComponentsInChildren<Renderer>()) {
             renderer.material = Resources.Load("Materials/unlit") as Material;
-            if (renderer.material != null) {
-                renderer.material.mainTexture = null;
-                renderer.material.color = fill_back_color;
-            }
+            renderer.material.mainTexture = null;
+            renderer.material.color = fill_back_color;
         }
     }
 

@@ -22,9 +22,7 @@ public class ElsatorResourceManager {
 	{
 		parse_base.run_on_main_thread (() => {
 			load_texture (resource_path);
-			if (on_done != null) {
-				on_done ();
-			}
+			on_done ();
 		});
 	}
 
@@ -34,7 +32,7 @@ public class ElsatorResourceManager {
 	public Texture2D load_texture(string resource_path)
 	{
 		Texture2D texture;
-		if (!textures.TryGetValue (resource_path, out texture) || texture == null) {
+		if (!textures.TryGetValue (resource_path, out texture)) {
 			texture = Resources.Load (resource_path) as Texture2D;
 			if (texture != null) {
 				textures [resource_path] = texture;

@@ -9,12 +9,6 @@ using UnityEngine;
 /// </summary>
 [ParseClassName("SceneLevel")]
 public class ElsatorSceneLevel {
-	[ParseFieldName("scene_level_id")]
-	public int scene_level_id;
-
-	[ParseFieldName("label")]
-	public string label = string.Empty;
-
 	[ParseFieldName("active")]
 	public bool active;
 

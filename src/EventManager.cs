@@ -19,7 +19,7 @@ public class EventManager {
 		}
 	}
 
-	public void execute (string name, object data = null) {
+	public void execute (string name, object data) {
 		Action<object> callback = null;
 		lock (callbacks) {
 			callbacks.TryGetValue (name, out callback);

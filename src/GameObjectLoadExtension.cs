@@ -42,7 +42,7 @@ public static class GameObjectLoadExtension {
 	/// </summary>
 	public static void SetInstance<T>(this GameObject go, T instance, bool search_children = true) {
 		Button button = search_children ? go.GetComponentInChildren<Button> () : go.GetComponent<Button> ();
-		MethodInfo method = instance == null ? null : instance.GetType ().GetMethod ("on_focus_button_pressed", new System.Type[] { typeof(GameObject) });
+		MethodInfo method = instance.GetType ().GetMethod ("on_focus_button_pressed", new System.Type[] { typeof(GameObject) });
 		if (button == null || method == null) {
 			Debug.Log ("SetInstance: no Button or no on_focus_button_pressed for " + go.name);
 			return;

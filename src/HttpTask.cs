@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 /// <summary>
 /// HTTP calls as tasks. Failures fault the task (never a synchronous throw); callers continue on a
-/// worker thread. file:// URLs are read from disk.
+/// worker thread.
 /// </summary>
 public static class HttpTask {
 	internal static readonly HttpClient client = new HttpClient ();
@@ -32,17 +32,9 @@ public static class HttpTask {
 		cts.Dispose ();
 	}
 
-	static string local_file (string url) {
-		return url.StartsWith ("file://") ? new Uri (url).LocalPath : null;
-	}
-
 	public static async Task<string> get_async (string url) {
 		var cts = begin (url);
 		try {
-			string path = local_file (url);
-			if (path != null) {
-				return await File.ReadAllTextAsync (path, cts.Token);
-			}
 			using (var response = await client.GetAsync (url, cts.Token)) {
 				response.EnsureSuccessStatusCode ();
 				return await response.Content.ReadAsStringAsync (cts.Token);
@@ -55,7 +47,7 @@ public static class HttpTask {
 	public static async Task<string> post_json_async (string url, string json) {
 		var cts = begin (url);
 		try {
-			using (var content = new StringContent (json ?? string.Empty, Encoding.UTF8, "application/json"))
+			using (var content = new StringContent (json, Encoding.UTF8, "application/json"))
 			using (var response = await client.PostAsync (url, content, cts.Token)) {
 				response.EnsureSuccessStatusCode ();
 				return await response.Content.ReadAsStringAsync (cts.Token);
@@ -74,18 +66,12 @@ public static class HttpTask {
 		// Each download has its own part file: the same file may be fetched twice at once.
 		string part_path = local_path + "." + Guid.NewGuid ().ToString ("N") + ".part";
 		try {
-			string dir = Path.GetDirectoryName (local_path);
-			if (!string.IsNullOrEmpty (dir)) {
-				Directory.CreateDirectory (dir);
-			}
+			Directory.CreateDirectory (Path.GetDirectoryName (local_path));
 			active_pogress = 0f;
-			string path = local_file (url);
-			using (var response = path == null ? await client.GetAsync (url, HttpCompletionOption.ResponseHeadersRead, cts.Token) : null) {
-				if (response != null) {
-					response.EnsureSuccessStatusCode ();
-				}
-				long total = response != null ? (response.Content.Headers.ContentLength ?? -1) : new FileInfo (path).Length;
-				using (Stream input = response != null ? await response.Content.ReadAsStreamAsync (cts.Token) : File.OpenRead (path))
+			using (var response = await client.GetAsync (url, HttpCompletionOption.ResponseHeadersRead, cts.Token)) {
+				response.EnsureSuccessStatusCode ();
+				long total = response.Content.Headers.ContentLength ?? -1;
+				using (Stream input = await response.Content.ReadAsStreamAsync (cts.Token))
 				using (Stream output = File.Create (part_path)) {
 					byte[] buffer = new byte[81920];
 					long done = 0;

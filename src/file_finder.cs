@@ -8,7 +8,6 @@ using System.Linq;
 /// </summary>
 public class file_finder {
 	public string pattern;
-	public string current_path = string.Empty;
 	public IEnumerable<string> files = new List<string> ();
 	public IEnumerable<string> directories = new List<string> ();
 
@@ -31,7 +30,6 @@ public class file_finder {
 		if (!Directory.Exists (dir)) {
 			return;
 		}
-		current_path = dir;
 		Core.get_instance ().current_finder_path = dir;
 		files = Directory.GetFiles (dir, pattern, recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).OrderBy (f => f).ToList ();
 		directories = Directory.GetDirectories (dir).OrderBy (d => d).ToList ();

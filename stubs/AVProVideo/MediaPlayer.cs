@@ -7,10 +7,10 @@ using UnityEngine.Events;
 
 namespace RenderHeads.Media.AVProVideo {
 
-public enum ErrorCode { None = 0, LoadFailed = 100, DecodeFailed = 200 }
+public enum ErrorCode { None = 0, LoadFailed = 100 }
 
 public class MediaPlayerEvent : UnityEvent<MediaPlayer, MediaPlayerEvent.EventType, ErrorCode> {
-    public enum EventType { MetaDataReady, ReadyToPlay, Started, FirstFrameReady, FinishedPlaying, Closing, Error }
+    public enum EventType { Started, FirstFrameReady, FinishedPlaying, Error }
 }
 
 public interface IMediaInfo {
@@ -20,22 +20,14 @@ public interface IMediaInfo {
 }
 
 public interface IMediaControl {
-    void Play();
-    void Pause();
-    void Stop();
-    void Rewind();
-    void Seek(float timeMs);
-    float GetCurrentTimeMs();
     bool IsPlaying();
-    bool IsFinished();
 }
 
 public class MediaPlayer : MonoBehaviour, IMediaInfo, IMediaControl {
-    public enum FileLocation { AbsolutePathOrURL, RelativeToProjectFolder, RelativeToStreamingAssetsFolder, RelativeToDataFolder, RelativeToPeristentDataFolder }
+    public enum FileLocation { AbsolutePathOrURL, RelativeToStreamingAssetsFolder }
 
     public FileLocation m_VideoLocation = FileLocation.RelativeToStreamingAssetsFolder;
     public string m_VideoPath;
-    public bool m_AutoOpen = true;
     public bool m_AutoStart = true;
     public bool m_Loop;
     // Project additions: looping done by the FinishedPlaying handler, which calls on_loop when set.
@@ -53,7 +45,7 @@ public class MediaPlayer : MonoBehaviour, IMediaInfo, IMediaControl {
     public string opened_path { get; private set; }
 
     void Start() {
-        if (m_AutoOpen && !string.IsNullOrEmpty(m_VideoPath)) OpenVideoFromFile(m_VideoLocation, m_VideoPath, m_AutoStart);
+        if (!string.IsNullOrEmpty(m_VideoPath)) OpenVideoFromFile(m_VideoLocation, m_VideoPath, m_AutoStart);
     }
 
     public bool OpenVideoFromFile(FileLocation location, string path, bool autoPlay = true) {
@@ -73,13 +65,8 @@ public class MediaPlayer : MonoBehaviour, IMediaInfo, IMediaControl {
         return true;
     }
 
-    static string resolve(FileLocation location, string path) {
-        switch (location) {
-            case FileLocation.RelativeToStreamingAssetsFolder: return Path.Combine(Application.streamingAssetsPath, path);
-            case FileLocation.RelativeToPeristentDataFolder: return Path.Combine(Application.persistentDataPath, path);
-            default: return path;
-        }
-    }
+    static string resolve(FileLocation location, string path) =>
+        location == FileLocation.RelativeToStreamingAssetsFolder ? Path.Combine(Application.streamingAssetsPath, path) : path;
 
     public void CloseVideo() {
         opened = playing = finished = first_frame_sent = started_sent = error_pending = false;
@@ -106,7 +93,6 @@ public class MediaPlayer : MonoBehaviour, IMediaInfo, IMediaControl {
     }
     public void Pause() { if (playing) { base_ms = GetCurrentTimeMs(); playing = false; } }
     public void Stop() => Pause();
-    public void Rewind() => Seek(0);
     public void Rewind(bool pause) { if (pause) Pause(); Seek(0); }
     public void Seek(float timeMs) {
         base_ms = duration_ms > 0 ? Mathf.Clamp(timeMs, 0, duration_ms) : Math.Max(0, timeMs);
@@ -117,7 +103,6 @@ public class MediaPlayer : MonoBehaviour, IMediaInfo, IMediaControl {
         return duration_ms > 0 ? Math.Min(t, duration_ms) : t;
     }
     public bool IsPlaying() => playing;
-    public bool IsFinished() => finished;
     public float GetDurationMs() => duration_ms;
     public int GetVideoWidth() => width;
     public int GetVideoHeight() => height;

@@ -7,9 +7,8 @@ public class MediaPlayerCtrl : MonoBehaviour {
     // Project additions to the plug-in: callbacks at the loop point and when the video is ready.
     public Action<MediaPlayerCtrl> on_loop;
     public Action<MediaPlayerCtrl> on_ready;
-    public bool stopped;
 
     public int GetVideoWidth() => 0;
     public int GetVideoHeight() => 0;
-    public void Stop() { stopped = true; }
+    public void Stop() { }
 }

@@ -2,7 +2,7 @@
 using UnityEngine;
 
 public class GvrViewer : MonoBehaviour {
-    public enum DistortionCorrectionMethod { None, Native, Unity }
+    public enum DistortionCorrectionMethod { None, Unity }
     public bool VRModeEnabled { get; set; } = true;
     public DistortionCorrectionMethod DistortionCorrection { get; set; } = DistortionCorrectionMethod.Unity;
 }

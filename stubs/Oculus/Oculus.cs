@@ -1,16 +1,14 @@
-// Stand-in for the Oculus Utilities for Unity (OVRManager, OVRInput): no headset; buttons reported
-// down are the ones a host or test puts in OVRInput.pressed.
-using System.Collections.Generic;
+// Stand-in for the Oculus Utilities for Unity (OVRManager, OVRInput): no headset, so no button is
+// ever down.
 using UnityEngine;
 
 public class OVRManager : MonoBehaviour { }
 
 public static class OVRInput {
-    public enum RawButton { None, A, B, X, Y, Back }
-    public enum Button { None, One, Two, Back, PrimaryIndexTrigger, PrimaryTouchpad }
-    public enum Controller { None, Touchpad, Remote, Active }
+    public enum RawButton { A }
+    public enum Button { PrimaryIndexTrigger, PrimaryTouchpad }
+    public enum Controller { Active }
 
-    public static readonly HashSet<object> pressed = new HashSet<object>();
-    public static bool GetDown(RawButton b, Controller c = Controller.Active) => pressed.Contains(b);
-    public static bool GetDown(Button b, Controller c = Controller.Active) => pressed.Contains(b);
+    public static bool GetDown(RawButton b, Controller c) => false;
+    public static bool GetDown(Button b, Controller c) => false;
 }

@@ -12,23 +12,22 @@ public struct TBVector3 {
 }
 
 public static class PInvAudioEngine {
-    public static TBVector3 listener_forward, listener_up;
-    public static void setListenerOrientation(TBVector3 forward, TBVector3 up) { listener_forward = forward; listener_up = up; }
+    public static TBVector3 listener_forward;
+    public static void setListenerOrientation(TBVector3 forward, TBVector3 up) { listener_forward = forward; }
 }
 
 public class TBSpatDecoder : MonoBehaviour {
     public string streamingAsset;
     public TriggerType loadTriggerType = TriggerType.None;
     public TriggerType playTriggerType = TriggerType.None;
-    public bool loaded, playing;
+    public bool playing;
     public float external_clock_ms;
 
     void Start() {
-        if (loadTriggerType == TriggerType.Start) loaded = true;
         if (playTriggerType == TriggerType.Start) play();
     }
 
-    public void play() { loaded = true; playing = true; }
+    public void play() { playing = true; }
     public void setExternalClockInMs(float ms) { external_clock_ms = ms; }
 }
 }

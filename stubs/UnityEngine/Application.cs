@@ -15,7 +15,6 @@ public enum RuntimePlatform {
 public static class Application {
     public static readonly List<string> opened_urls = new List<string>();
     public static bool isEditor { get; set; }
-    public static bool isPlaying => true;
     public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
     public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
     public static string loadedLevelName { get; set; } = "";
@@ -46,17 +45,10 @@ public enum KeyCode {
 
 public static class Input {
     public static bool GetKeyDown(KeyCode key) => Engine.key_down(key);
-    public static bool GetKey(KeyCode key) => Engine.key_down(key);
-    public static bool GetMouseButtonDown(int button) => Engine.key_down(KeyCode.Mouse0 + button);
-    public static bool GetMouseButton(int button) => Engine.key_down(KeyCode.Mouse0 + button);
 }
 
 public static class Time {
     public static float time => Engine.time;
-    public static float deltaTime => Engine.delta_time;
-    public static int frameCount => Engine.frame_count;
-    static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-    public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 }
 
 public static class Debug {
@@ -69,12 +61,10 @@ public static class Debug {
     }
     public static void Log(object message) => write("log", message);
     public static void Log(object message, Object context) => write("log", message);
-    public static void LogFormat(string format, params object[] args) => write("log", string.Format(format, args));
     public static void LogWarning(object message) => write("warning", message);
     public static void LogWarning(object message, Object context) => write("warning", message);
     public static void LogError(object message) => write("error", message);
     public static void LogError(object message, Object context) => write("error", message);
-    public static void LogErrorFormat(string format, params object[] args) => write("error", string.Format(format, args));
     public static void LogException(Exception exception) => write("error", exception);
     public static void LogException(Exception exception, Object context) => write("error", exception);
 }

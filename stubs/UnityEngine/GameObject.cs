@@ -26,8 +26,6 @@ public sealed class GameObject : Object {
     public GameObject gameObject => this;
     public bool activeSelf => active_self;
     public bool activeInHierarchy => active_self && (tr.parent_t == null || tr.parent_t.go.activeInHierarchy);
-    public bool isStatic { get; set; }
-    public bool CompareTag(string t) => tag == t;
 
     public void SetActive(bool value) {
         if (active_self == value) return;
@@ -110,6 +108,5 @@ public sealed class GameObject : Object {
         foreach (var g in Engine.scene_objects()) if (g.name == name && g.activeInHierarchy) return g;
         return null;
     }
-    public static GameObject FindWithTag(string tag) { foreach (var g in Engine.scene_objects()) if (g.tag == tag && g.activeInHierarchy) return g; return null; }
 }
 }

@@ -14,7 +14,6 @@ public class Object {
     internal int id = System.Threading.Interlocked.Increment(ref next_id);
     string own_name = "";
     public virtual string name { get => own_name; set => own_name = value; }
-    public int GetInstanceID() => id;
 
     internal static bool alive(Object o) => (object)o != null && !o.destroyed;
     public static implicit operator bool(Object o) => alive(o);
@@ -30,7 +29,6 @@ public class Object {
 
     public static void Destroy(Object obj) => Engine.destroy_later(obj);
     public static void Destroy(Object obj, float t) => Engine.destroy_later(obj);
-    public static void DestroyImmediate(Object obj) => Engine.destroy_now(obj);
     public static T Instantiate<T>(T original) where T : Object => (T)Resources.instantiate(original, null, false, default, default);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Resources.instantiate(original, parent, false, default, default);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Resources.instantiate(original, null, true, position, rotation);
@@ -87,8 +85,6 @@ public class MonoBehaviour : Behaviour {
     public void StopCoroutine(Coroutine routine) => Engine.stop_coroutines(this, c => c == routine);
     public void StopCoroutine(IEnumerator routine) => Engine.stop_coroutines(this, c => c.root == routine);
     public void StopCoroutine(string methodName) => Engine.stop_coroutines(this, c => c.method_name == methodName);
-    public void StopAllCoroutines() => Engine.stop_coroutines(this, c => true);
-    public static void print(object message) => Debug.Log(message);
 }
 
 public class YieldInstruction { }

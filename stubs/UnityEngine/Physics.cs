@@ -6,7 +6,6 @@ namespace UnityEngine {
 
 public class Collider : Component {
     public bool enabled { get; set; } = true;
-    public bool isTrigger { get; set; }
     internal virtual bool raycast(Ray ray, out RaycastHit hit) { hit = default; return false; }
 }
 
@@ -65,7 +64,6 @@ public struct RaycastHit {
 }
 
 public static class Physics {
-    public const int DefaultRaycastLayers = -5;
     public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray, float.PositiveInfinity);
     public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) {
         var hits = new List<RaycastHit>();
@@ -76,23 +74,15 @@ public static class Physics {
         }
         return hits.ToArray();
     }
-    public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity) {
-        hit = default; bool any = false;
-        foreach (var h in RaycastAll(ray, maxDistance)) if (!any || h.distance < hit.distance) { hit = h; any = true; }
-        return any;
-    }
 }
 
 public class Camera : Behaviour {
     public float fieldOfView { get; set; } = 60f;
     public float nearClipPlane { get; set; } = 0.3f;
-    public float farClipPlane { get; set; } = 1000f;
-    public int cullingMask { get; set; } = -1;
     public float depth { get; set; }
     float aspect_set;
     public float aspect { get => aspect_set > 0 ? aspect_set : screen_aspect(); set => aspect_set = value; }
     static float screen_aspect() => Screen.width > 0 && Screen.height > 0 ? (float)Screen.width / Screen.height : 16f / 9f;
-    public void ResetAspect() => aspect_set = 0;
 
     public static Camera main {
         get {
@@ -112,10 +102,6 @@ public class Camera : Behaviour {
         var l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
         if (Math.Abs(l.z) < 1e-12f) return new Vector3(0.5f, 0.5f, 0);
         return new Vector3((l.x / (l.z * tan_half * aspect) + 1) * 0.5f, (l.y / (l.z * tan_half) + 1) * 0.5f, l.z);
-    }
-    public Vector3 ViewportToWorldPoint(Vector3 v) {
-        var d = new Vector3((2 * v.x - 1) * tan_half * aspect, (2 * v.y - 1) * tan_half, 1);
-        return transform.position + transform.rotation * (d * v.z);
     }
 }
 }

@@ -34,7 +34,6 @@ public class Material : Object {
 
     public void SetInt(string name, int value) => values[name] = value;
     public void SetFloat(string name, float value) => values[name] = value;
-    public int GetInt(string name) => (int)GetFloat(name);
     public float GetFloat(string name) => values.TryGetValue(name, out var v) ? v : 0f;
 
     // {"name","shader","color":[r,g,b,a],"mainTexture":"Textures/x"}; other "_Name": number keys are float properties
@@ -92,15 +91,12 @@ public class Renderer : Component {
 public class MeshRenderer : Renderer { }
 
 public class Mesh : Object {
-    Vector3[] verts = new Vector3[0];
     Vector2[] uvs = new Vector2[0];
-    public Vector3[] vertices { get => (Vector3[])verts.Clone(); set => verts = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
     public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
-    internal Mesh copy() => new Mesh { name = name, verts = (Vector3[])verts.Clone(), uvs = (Vector2[])uvs.Clone() };
+    internal Mesh copy() => new Mesh { name = name, uvs = (Vector2[])uvs.Clone() };
     // the unit quad a MeshFilter holds when nothing else was given
     internal static Mesh quad() => new Mesh {
         name = "Quad",
-        verts = new[] { new Vector3(-0.5f, -0.5f, 0), new Vector3(0.5f, -0.5f, 0), new Vector3(-0.5f, 0.5f, 0), new Vector3(0.5f, 0.5f, 0) },
         uvs = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) },
     };
 }
@@ -108,10 +104,6 @@ public class Mesh : Object {
 public class MeshFilter : Component {
     Mesh shared, own;
     int own_for;
-    public Mesh sharedMesh {
-        get => own != null && own_for == id ? own : shared ??= Mesh.quad();
-        set { shared = value; own = null; }
-    }
     public Mesh mesh {
         get {
             if (own != null && own_for == id) return own;

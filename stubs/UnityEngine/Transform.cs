@@ -19,7 +19,6 @@ public class Transform : Component, IEnumerable {
     public Vector3 localPosition { get => lpos; set => lpos = value; }
     public Quaternion localRotation { get => lrot; set => lrot = value.normalized; }
     public Vector3 localScale { get => lscale; set => lscale = value; }
-    public Vector3 localEulerAngles { get => lrot.eulerAngles; set => lrot = Quaternion.Euler(value); }
 
     public Matrix4x4 localToWorldMatrix => parent_t == null ? Matrix4x4.TRS(lpos, lrot, lscale) : parent_t.localToWorldMatrix * Matrix4x4.TRS(lpos, lrot, lscale);
     public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
@@ -38,9 +37,7 @@ public class Transform : Component, IEnumerable {
     public Vector3 right => rotation * Vector3.right;
 
     public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-    public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
     public Vector3 TransformDirection(Vector3 d) => rotation * d;
-    public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
     public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
     public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
@@ -53,7 +50,6 @@ public class Transform : Component, IEnumerable {
         var q = Quaternion.Euler(euler);
         if (space == Space.Self) localRotation = lrot * q; else rotation = q * rotation;
     }
-    public void Translate(Vector3 d) => position += rotation * d;
 
     public Transform parent { get => parent_t; set => SetParent(value, true); }
     public Transform root { get { var t = this; while (t.parent_t != null) t = t.parent_t; return t; } }
@@ -74,11 +70,7 @@ public class Transform : Component, IEnumerable {
         if (go.in_scene && was != go.activeInHierarchy) Engine.activation_changed(go, !was);
     }
 
-    public int childCount => children.Count;
     public Transform GetChild(int i) => children[i];
-    public int GetSiblingIndex() => parent_t == null ? 0 : parent_t.children.IndexOf(this);
-    public void SetAsLastSibling() { if (parent_t != null) { parent_t.children.Remove(this); parent_t.children.Add(this); } }
-    public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parent_t) if (t == p) return true; return false; }
     public Transform Find(string path) {
         Transform t = this;
         foreach (var part in path.Split('/')) {

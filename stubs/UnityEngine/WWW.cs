@@ -49,7 +49,6 @@ public class WWW : IDisposable {
     public float progress => done ? 1f : 0f;
     public string error => done ? err : null;
     public byte[] bytes => done ? data : Array.Empty<byte>();
-    public int bytesDownloaded => done ? data.Length : 0;
     public string text {
         get {
             if (!done || data == null) return "";

@@ -15,7 +15,7 @@ public class AnalyticsTests {
 		Player.run ("look 120 40", "wait 1.5");
 		File.WriteAllText (remote, "[{\"_id\": \"go_garden\", \"code\": \"change_scene\", \"media\": \"media_garden\"}]");
 		try {
-			Assert.True (Player.until (() => ElsatorMedia.active_media == TestcFlow.media ("media_garden"), 12));
+			Assert.True (Player.until (() => ElsatorMedia.active_media == Player.media ("media_garden"), 12));
 		} finally {
 			File.Delete (remote);
 		}
@@ -62,7 +62,7 @@ public class AnalyticsTests {
 	[Fact]
 	public void logging_batches_known_events_once_a_second () {
 		var m = logging ();
-		m.execute ("scene_shown", new LoggingManager.LogData ("scene_shown", TestcFlow.media ("media_lobby")));
+		m.execute ("scene_shown", new LoggingManager.LogData ("scene_shown", Player.media ("media_lobby")));
 		m.execute ("on_home", new LoggingManager.LogData ("on_home", (ElsatorMedia)null));
 		m.execute ("link_selected", new LoggingManager.LogData ("link_selected", DataManager.get_instance ().links[0]));
 		frames (25);
@@ -96,7 +96,7 @@ public class AnalyticsTests {
 			File.Delete (remote);
 		}
 		Assert.Equal (new[] { "a", "b" }, m.used_instruction_ids);
-		Assert.True (Player.until (() => ElsatorMedia.active_media == TestcFlow.media ("media_clip")));
+		Assert.True (Player.until (() => ElsatorMedia.active_media == Player.media ("media_clip")));
 	}
 
 	[Fact]

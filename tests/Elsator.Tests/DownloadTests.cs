@@ -27,10 +27,6 @@ static class TestcFlow {
 		return g;
 	}
 
-	public static ElsatorMedia media (string id) {
-		return DataManager.get_instance ().medias.First (m => m._id == id);
-	}
-
 	// The example's way in: Stream on the home template (nothing downloaded), then OK on the
 	// keypad; before_ok runs while the keypad is open.
 	public static void to_lobby (Action before_ok = null) {
@@ -38,10 +34,10 @@ static class TestcFlow {
 		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
 		gaze ("on_streaming");
 		Assert.True (Player.until (() => Player.find ("on_input_done") != null));
-		Assert.False (media ("media_clip").file.is_copied_path_available ());
+		Assert.False (Player.media ("media_clip").file.is_copied_path_available ());
 		if (before_ok != null) before_ok ();
 		gaze ("on_input_done");
-		Assert.True (Player.until (() => ElsatorMedia.active_media == media ("media_lobby") && Player.find ("canvas_auth(Clone)") == null));
+		Assert.True (Player.until (() => ElsatorMedia.active_media == Player.media ("media_lobby") && Player.find ("canvas_auth(Clone)") == null));
 	}
 
 	// A file of mb megabytes on the backend, slow enough to cancel.
@@ -61,7 +57,7 @@ public class DownloadTests {
 		// on mobile data, with the clip to download and a paid way back.
 		ElsatorTemplateLevel.get_home_template ().app_3d = false;
 		Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
-		ElsatorMedia clip = TestcFlow.media ("media_clip");
+		ElsatorMedia clip = Player.media ("media_clip");
 		clip.file.download = true;
 		var back = DataManager.get_instance ().links.First (l => l._id == "link_clip_lobby");
 		back.purchase_required = true;

@@ -8,9 +8,9 @@ public class MarkerTests {
 	// The lobby's input leads to the clip: downloaded, then played on the sphere.
 	static MediaPlayer clip (System.Action<ElsatorMedia> before = null) {
 		ViewerFlow.lobby (true);
-		before?.Invoke (ViewerFlow.media ("media_clip"));
+		before?.Invoke (Player.media ("media_clip"));
 		Player.run ("look 270 9");
-		Assert.True (Player.until (() => ElsatorMedia.active_media == ViewerFlow.media ("media_clip") && elsator_cinema.active.active_media_player?.IsPlaying () == true));
+		Assert.True (Player.until (() => ElsatorMedia.active_media == Player.media ("media_clip") && elsator_cinema.active.active_media_player?.IsPlaying () == true));
 		return elsator_cinema.active.active_media_player;
 	}
 
@@ -108,7 +108,7 @@ public class MarkerTests {
 		var data = DataManager.get_instance ();
 		var first = data.hotspots.First ();
 		var second = new ElsatorHotspot { _id = "h2", media = first.media, offset_x_ratio = 60, offset_y_ratio = 50, stick = true, use_text = true, text = "Two", layout = "fullscreen", image = first.image };
-		var child = new ElsatorLink { _id = "child", media = first.media, parent_hotspot = second, label = "Inside", destination = ViewerFlow.media ("media_garden"), offset_x_ratio = 70, offset_y_ratio = 50 };
+		var child = new ElsatorLink { _id = "child", media = first.media, parent_hotspot = second, label = "Inside", destination = Player.media ("media_garden"), offset_x_ratio = 70, offset_y_ratio = 50 };
 		second.children.Add (child);
 		data.hotspots.Add (second);
 		ViewerFlow.show ("media_lobby");

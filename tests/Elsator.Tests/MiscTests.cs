@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RenderHeads.Media.AVProVideo;
@@ -15,33 +14,6 @@ public class MiscTests {
 			Assert.Equal ("42", Player.find ("input_text").GetComponent<Text> ().text);
 		});
 		Assert.True (Player.until (() => Player.received ("api/logging").Any (p => p.Contains ("\"enduser_id\":\"42\""))));
-	}
-
-	[Fact]
-	public void large_file_queue_reports_progress_and_completion_and_cancels () {
-		Player.reset ();
-		var big = TestcFlow.big (8);
-		var done = new List<LargeFileDownloader.DownloadEvent> ();
-		var progress = new List<LargeFileDownloader.DownloadEvent> ();
-		var m = new LargeFileDownloadManager ();
-		m.init (done.Add, progress.Add);
-		string dir = Application.persistentDataPath;
-		m.start (new List<LargeFileDownloaderInput> {
-			new LargeFileDownloaderInput (big.contents_path, Path.Combine (dir, "big.bin")),
-			new LargeFileDownloaderInput (Player.api + "media/clip.mp4", Path.Combine (dir, "clip.mp4")) });
-		Assert.True (Player.until (() => done.Count == 2));
-		Assert.Equal (new[] { big.contents_path, Player.api + "media/clip.mp4" }, done.Select (e => e.fileURL));
-		Assert.All (done, e => Assert.Null (e.error));
-		Assert.Equal (8 << 20, new FileInfo (Path.Combine (dir, "big.bin")).Length);
-		Assert.True (progress.Count (e => e.fileURL == big.contents_path) > 10);
-
-		done.Clear ();
-		m.start (new List<LargeFileDownloaderInput> { new LargeFileDownloaderInput (big.contents_path, Path.Combine (dir, "again.bin")) });
-		m.cancel_all ();
-		Player.wait (1);
-		m.despose ();
-		Assert.Empty (done);
-		Assert.False (File.Exists (Path.Combine (dir, "again.bin")));
 	}
 
 	[Fact]

@@ -114,6 +114,10 @@ public static class Player {
 		}
 	}
 
+	public static ElsatorMedia media (string id) {
+		return DataManager.get_instance ().medias.First (m => m._id == id);
+	}
+
 	public static GameObject find (string name) {
 		return Engine.all_objects ().FirstOrDefault (g => g.name == name && g.activeInHierarchy);
 	}

@@ -5,8 +5,6 @@ using Xunit;
 
 // The viewer as a new user reaches it: start-up, Stream, keypad OK, then the lobby media.
 static class ViewerFlow {
-	public static ElsatorMedia media (string id) => DataManager.get_instance ().medias.First (m => m._id == id);
-
 	public static string screen () => Player.find ("sphere(Clone)")?.GetComponent<Renderer> ().sharedMaterial?.mainTexture?.name;
 
 	// Stream (or Download, then Play) on the home screen, OK on the keypad.
@@ -24,8 +22,8 @@ static class ViewerFlow {
 	}
 
 	public static void show (string id) {
-		media (id).navigate ();
-		Assert.True (Player.until (() => ElsatorMedia.active_media == media (id) && !media (id).is_not_ready ()));
+		Player.media (id).navigate ();
+		Assert.True (Player.until (() => ElsatorMedia.active_media == Player.media (id) && !Player.media (id).is_not_ready ()));
 	}
 
 	public static GameObject marker (string label) => Engine.all_objects ().FirstOrDefault (g => g.name == "label" && g.activeInHierarchy && g.GetComponent<Text> ().text == label);
@@ -36,7 +34,7 @@ public class ViewerTests {
 	public void job5_the_first_media_is_shown_rotated_and_logged () {
 		ViewerFlow.lobby ();
 		Assert.True (Player.until (() => Player.received ("api/logging").Any (r => r.Contains ("scene_shown"))));
-		var garden = ViewerFlow.media ("media_garden");
+		var garden = Player.media ("media_garden");
 		garden.yaw = 30; garden.pitch = 10; garden.roll = 5;
 		ViewerFlow.show ("media_garden");
 		Assert.True (Player.until (() => ViewerFlow.screen () == "8b2d4e6f1a03"));
@@ -75,7 +73,7 @@ public class ViewerTests {
 		ViewerFlow.show ("media_clip");
 		elsator_cinema.active.add_link_to_first_media ();
 		Player.run ("look 270 0");
-		Assert.True (Player.until (() => ElsatorMedia.active_media == ViewerFlow.media ("media_lobby")));
+		Assert.True (Player.until (() => ElsatorMedia.active_media == Player.media ("media_lobby")));
 		Player.run ("look 0 -54");
 		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
 	}
@@ -96,7 +94,7 @@ public class ViewerTests {
 		var played = false;
 		input.effect_press = new PressEffect (() => played = true);
 		Player.run ("look 270 9");
-		Assert.True (Player.until (() => ElsatorMedia.active_media == ViewerFlow.media ("media_clip")));
+		Assert.True (Player.until (() => ElsatorMedia.active_media == Player.media ("media_clip")));
 		Assert.True (played && input.is_true ());
 	}
 
@@ -125,10 +123,10 @@ public class ViewerTests {
 	public void job32_folder_starts_its_first_media () {
 		ViewerFlow.lobby ();
 		var folder = new ElsatorFolder { _id = "folder_x" };
-		ViewerFlow.media ("media_clip").folder = "folder_x";
+		Player.media ("media_clip").folder = "folder_x";
 		folder.on_focus_button_pressed (null);
 		Assert.Same (folder, ElsatorFolder.active_folder);
-		Assert.True (Player.until (() => ElsatorMedia.active_media == ViewerFlow.media ("media_clip")));
+		Assert.True (Player.until (() => ElsatorMedia.active_media == Player.media ("media_clip")));
 	}
 
 	[Fact]
@@ -144,7 +142,7 @@ public class ViewerTests {
 		Player.wait (4);
 		Assert.Equal (1000f, overlay.transform.localPosition.z);
 		Assert.False (Player.find ("media_loading").GetComponent<RawImage> ().enabled);
-		ViewerFlow.media ("media_clip").navigate ();
+		Player.media ("media_clip").navigate ();
 		Player.step ();
 		Assert.True (Player.find ("media_loading").GetComponent<RawImage> ().enabled);
 		Assert.True (Player.until (() => !Player.find ("media_loading").GetComponent<RawImage> ().enabled));

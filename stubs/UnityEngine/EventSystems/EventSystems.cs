@@ -24,7 +24,6 @@ public class BaseEventData : AbstractEventData {
 public class PointerEventData : BaseEventData {
     public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     public Vector2 position { get; set; }
-    public GameObject pointerEnter { get; set; }
 }
 
 public interface IEventSystemHandler { }

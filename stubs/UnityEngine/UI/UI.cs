@@ -47,7 +47,6 @@ public class Text : MaskableGraphic {
 
 public class RawImage : MaskableGraphic {
     public Texture texture { get; set; }
-    public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     public override string describe() => texture != null ? texture.describe_texture() : null;
 }
 
@@ -56,9 +55,7 @@ public class Image : MaskableGraphic {
     public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
 }
 
-public class Selectable : UIBehaviour {
-    public bool interactable { get; set; } = true;
-}
+public class Selectable : UIBehaviour { }
 
 public class Button : Selectable {
     public class ButtonClickedEvent : UnityEvent { }
@@ -70,7 +67,6 @@ public class Slider : Selectable {
     public float minValue { get; set; } = 0f;
     public float maxValue { get; set; } = 1f;
     public float value { get => v; set => v = Math.Min(Math.Max(value, Math.Min(minValue, maxValue)), Math.Max(minValue, maxValue)); }
-    public float normalizedValue => maxValue == minValue ? 0 : (v - minValue) / (maxValue - minValue);
 }
 
 public static class LayoutUtility {
