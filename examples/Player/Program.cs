@@ -7,12 +7,15 @@
 //   key NAME         a key (KeyCode name, e.g. escape) pressed during the next frame
 //   click LABEL      the GUI button with that label (may be empty) pressed in the next OnGUI pass
 //   type NAME TEXT   set the text of the Text on the active object NAME
+//   send OBJECT METHOD [ARG]  a message from the device side to the active object OBJECT, as
+//                    a native plug-in sends it (e.g. a scanned QR code, a thumbnail's path)
 //   tree             print the active objects with their texts and textures (after a line
 //                    '== tree: SCENE, frame N, T s')
 //   quit             (end of input quits too, once the current wait is over)
 // Options: --scene NAME (first scene, default elsator_awake), --data PATH (persistent data,
 // default <temp>/elsator-player/persistent), --streaming PATH (streaming assets, default
-// examples/data/streaming of this repository), --fps N (default 30). `-platform NAME` is left to
+// examples/data/streaming of this repository), --fps N (default 30), --editor (run as in the
+// editor). `-platform NAME` is left to
 // the program, which reads it from the process arguments.
 using System;
 using System.Collections.Concurrent;
@@ -32,6 +35,7 @@ public static class Program {
 		for (int i = 0; i < args.Length; i++) {
 			string a = args[i], v = i + 1 < args.Length ? args[i + 1] : null;
 			if (a == "-platform") { i++; continue; }
+			if (a == "--editor") { Application.isEditor = true; continue; }
 			if (v == null || !a.StartsWith ("--")) return usage ("unexpected argument " + a);
 			i++;
 			if (a == "--scene") scene = v;
@@ -76,7 +80,7 @@ public static class Program {
 
 	static int usage (string why) {
 		Console.Error.WriteLine ("[host] " + why);
-		Console.Error.WriteLine ("usage: Player [--scene NAME] [--data PATH] [--streaming PATH] [--fps N] [-platform NAME] < commands");
+		Console.Error.WriteLine ("usage: Player [--scene NAME] [--data PATH] [--streaming PATH] [--fps N] [--editor] [-platform NAME] < commands");
 		return 2;
 	}
 
@@ -112,6 +116,11 @@ public static class Program {
 			return true;
 		case "type":
 			if (w.Length >= 2) { type (w[1], w.Length == 3 ? w[2] : ""); return true; }
+			break;
+		case "send":
+			string[] m = line.Split (new[] { ' ', '\t' }, 4, StringSplitOptions.RemoveEmptyEntries);
+			var target = m.Length >= 3 ? GameObject.Find (m[1]) : null;
+			if (target != null) { target.SendMessage (m[2], m.Length == 4 ? m[3] : null, SendMessageOptions.DontRequireReceiver); return true; }
 			break;
 		case "tree":
 			Console.Out.Write ("== tree: " + Application.loadedLevelName + ", frame " + Engine.frame_count
