@@ -7,23 +7,12 @@ using UnityEngine;
 /// markers live inside the open panel. Pressed again, or at play_end, it closes.
 /// </summary>
 public class ElsatorHotspot : ElsatorBase3d {
-    public string type = "hotspot";
     public bool use_label = false;
     public bool use_text = false;
     public string text = string.Empty;
     public int text_size = 12;
     public int text_font = 0;
-    public float offset_x = 0;
-    public float offset_y = 0;
-    public float offset_x_view = 0;
-    public float offset_y_view = 0;
     public bool stick = false;
-    public string icon_thumbnail_path = string.Empty;
-    public string icon_contents_path = string.Empty;
-    public string image_thumbnail_path = string.Empty;
-    public string image_contents_path = string.Empty;
-    public string audio_thumbnail_path = string.Empty;
-    public string audio_contents_path = string.Empty;
     public string layout = "default";
     public float image_size = 100f;
 

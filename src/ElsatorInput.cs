@@ -6,15 +6,7 @@ using UnityEngine;
 /// it (relative_inputs) may appear, and it leads to its destination.
 /// </summary>
 public class ElsatorInput : ElsatorBase3d {
-    public string type = "input";
     public bool use_label = true;
-    public float offset_x = 0f;
-    public float offset_y = 0f;
-    public float offset_x_view = 0f;
-    public float offset_y_view = 0f;
-    public bool icon_streaming = false;
-    public string icon_thumbnail_path = string.Empty;
-    public string icon_contents_path = string.Empty;
 
     bool pressed = false;
     GameObject root_object;

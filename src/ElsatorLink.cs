@@ -5,15 +5,7 @@ using UnityEngine;
 /// The offsets are the ElsatorBase3d fields that create reads; only the default differs.
 /// </summary>
 public class ElsatorLink : ElsatorBase3d {
-    public string type = "link";
     public bool use_label = true;
-    public float offset_x = 0;
-    public float offset_y = 0;
-    public float offset_x_view = 0;
-    public float offset_y_view = 0;
-    public bool icon_streaming = false;
-    public string icon_thumbnail_path = string.Empty;
-    public string icon_contents_path = string.Empty;
 
     bool home = false;
 

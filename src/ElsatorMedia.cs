@@ -16,25 +16,13 @@ public class ElsatorMedia : ElsatorBase {
     public int order = 0;
 
     public bool streaming = false;
-    public bool audio_streaming = false;
-    public bool music_streaming = false;
 
-    public string thumbnail_path = string.Empty;
-    public string contents_path = string.Empty;
     public bool use_label = true;
     public string label = string.Empty;
-    public float offset_y = 0;
-    public bool visibile_in_home = false;
-    public int timeout = 0;
     public string vrtype = string.Empty;
     public string geometry = "default";
     public string panoramic = "360";
 
-    public string audio_thumbnail_path = string.Empty;
-    public string audio_contents_path = string.Empty;
-
-    public string music_thumbnail_path = string.Empty;
-    public string music_contents_path = string.Empty;
     public bool music_loop = true;
     public float music_volume = 1.0f;
 

@@ -3,7 +3,7 @@
 using UnityEngine;
 
 public class Elravex : MonoBehaviour {
-    public bool VRModeEnabled { get; set; } = true;
+    public bool VRModeEnabled { set { } }
     public bool use_distortion_correction;
     public bool initialized;
     public void init() { initialized = true; }

@@ -15,7 +15,6 @@ namespace LargeFileDownloader {
 
 public class DownloadEvent {
     public string fileURL;
-    public string filePath;
     public float progress;   // 0..1; 1 on completion
     public string error;     // null on success
 }
@@ -62,7 +61,7 @@ public class FileDownloader {
             catch (Exception e) { error = (e is AggregateException a ? a.GetBaseException() : e).Message; }
             lock (gate) current = null;
             if (cts.IsCancellationRequested) { try { File.Delete(item.path + ".part"); } catch (Exception) { } continue; }
-            var ev = new DownloadEvent { fileURL = item.url, filePath = item.path, progress = error == null ? 1f : 0f, error = error };
+            var ev = new DownloadEvent { fileURL = item.url, progress = error == null ? 1f : 0f, error = error };
             EventPump.post(() => onComplete?.Invoke(ev));
         }
     }
@@ -93,7 +92,7 @@ public class FileDownloader {
                     float p = length > 0 ? Math.Min(1f, got / (float)length) : 0f;
                     if (p - last >= 0.01f) {
                         last = p;
-                        var ev = new DownloadEvent { fileURL = url, filePath = path, progress = p };
+                        var ev = new DownloadEvent { fileURL = url, progress = p };
                         EventPump.post(() => onProgress?.Invoke(ev));
                     }
                 }

@@ -14,7 +14,6 @@ public class ParseObject {
     public string ClassName { get; private set; }
     public string ObjectId { get; internal set; }
     public DateTime? CreatedAt { get; private set; }
-    public DateTime? UpdatedAt { get; private set; }
 
     public ParseObject(string className) { ClassName = className; }
 
@@ -35,7 +34,6 @@ public class ParseObject {
         lock (gate) {
             var now = DateTime.UtcNow;
             if (ObjectId == null) { ObjectId = new_id(); CreatedAt = now; }
-            UpdatedAt = now;
             doc["objectId"] = ObjectId; doc["className"] = ClassName;
             doc["createdAt"] = iso(CreatedAt.Value); doc["updatedAt"] = iso(now);
             foreach (var kv in new List<KeyValuePair<string, object>>(fields)) doc[kv.Key] = kv.Value;
@@ -93,8 +91,7 @@ public class ParseInstallation : ParseObject {
 }
 
 public class ParsePushNotificationEventArgs : EventArgs {
-    public ParsePushNotificationEventArgs(string payload) { StringPayload = payload; }
-    public string StringPayload { get; private set; }
+    public string StringPayload { get; }
 }
 
 public static class ParsePush {
@@ -103,13 +100,11 @@ public static class ParsePush {
 
 [AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
 public sealed class ParseClassNameAttribute : Attribute {
-    public ParseClassNameAttribute(string className) { ClassName = className; }
-    public string ClassName { get; private set; }
+    public ParseClassNameAttribute(string className) { }
 }
 
 [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 public sealed class ParseFieldNameAttribute : Attribute {
-    public ParseFieldNameAttribute(string fieldName) { FieldName = fieldName; }
-    public string FieldName { get; private set; }
+    public ParseFieldNameAttribute(string fieldName) { }
 }
 }

@@ -8,8 +8,6 @@ public class TextAsset : Object {
     readonly string content;
     public TextAsset(string text) { content = text ?? ""; }
     public string text => content;
-    public byte[] bytes => Encoding.UTF8.GetBytes(content);
-    public override string ToString() => content;
 }
 
 public class Font : Object {
@@ -52,25 +50,21 @@ public class AudioClip : Object {
 
 public class AudioSource : Behaviour {
     AudioClip clip_now;
-    bool playing, paused;
-    float play_start, paused_at;
+    bool playing;
+    float play_start;
 
     public AudioClip clip { get => clip_now; set => clip_now = value; }
-    public float volume { get; set; } = 1f;
+    public float volume { set { } }
     public bool loop { get; set; }
-    public bool isPlaying => playing && !paused && clip_now != null && (loop || Engine.time - play_start < clip_now.length);
+    public bool isPlaying => playing && clip_now != null && (loop || Engine.time - play_start < clip_now.length);
 
     public void Play() {
         if (clip_now == null) { Debug.LogWarning("AudioSource: no audio clip to play"); return; }
-        if (paused && playing) play_start = Engine.time - paused_at; else play_start = Engine.time;
-        playing = true; paused = false;
+        play_start = Engine.time;
+        playing = true;
     }
-    public void Stop() { playing = false; paused = false; }
-    public void Pause() { if (playing && !paused) { paused = true; paused_at = Engine.time - play_start; } }
+    public void Stop() { playing = false; }
 
-    // the one-shot source is not modelled: the last clip and point are kept
-    public static AudioClip last_clip_at_point;
-    public static Vector3 last_point;
-    public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { last_clip_at_point = clip; last_point = position; }
+    public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 }
 }

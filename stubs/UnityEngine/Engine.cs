@@ -12,7 +12,6 @@ public static class Engine {
     public static string resources_path = Path.Combine(AppContext.BaseDirectory, "Resources");
     public static Func<string, bool> scene_builder;
     public static float time;
-    public static float delta_time;
     public static int frame_count;
     public static TextWriter log = Console.Error;
     public static List<string> errors = new List<string>();
@@ -33,7 +32,7 @@ public static class Engine {
         if (in_step) return;
         in_step = true;
         try {
-            time += dt; delta_time = dt; frame_count++;
+            time += dt; frame_count++;
             if (pending_level != null) { var n = pending_level; pending_level = null; do_load(n); }
             keys_now = keys_pending; keys_pending = new HashSet<KeyCode>();
             foreach (var c in live_components()) if (c.awoken && !c.started && c.live_enabled) start(c);
@@ -59,7 +58,7 @@ public static class Engine {
         keys_pending.Clear(); keys_now.Clear(); clicks_pending.Clear(); clicks_now.Clear();
         lock (errors) errors.Clear();
         pending_level = null; in_step = in_gui = false; suppress = 0; loading_asset = false;
-        time = delta_time = 0; frame_count = 0;
+        time = 0; frame_count = 0;
         Resources.clear_cache();
         Application.opened_urls.Clear();
         Application.loadedLevelName = "";
@@ -209,14 +208,11 @@ public static class Engine {
             Debug.LogError("Coroutine couldn't be started because the the game object '" + mb?.name + "' is inactive!");
             return null;
         }
-        var co = new Coroutine { owner = mb, root = it };
+        var co = new Coroutine { owner = mb };
         co.stack.Push(it);
         coroutines.Add(co);
         advance(co);
         return co;
-    }
-    internal static void stop_coroutines(MonoBehaviour mb, Predicate<Coroutine> which) {
-        foreach (var co in coroutines) if (co.owner == mb && which(co)) co.done = true;
     }
     static void advance(Coroutine co) {
         while (!co.done) {
@@ -229,7 +225,6 @@ public static class Engine {
             var cur = top.Current;
             if (cur is IEnumerator nested) { co.stack.Push(nested); continue; }
             co.wait = cur; co.wait_frame = frame_count;
-            if (cur is WaitForSeconds w) co.wait_until = time + w.seconds;
             return;
         }
     }
@@ -237,7 +232,6 @@ public static class Engine {
         if (frame_count <= co.wait_frame) return false;
         switch (co.wait) {
             case WWW w: return w.isDone;
-            case WaitForSeconds _: return time >= co.wait_until;
             case Coroutine c: return c.done;
             default: return true;
         }

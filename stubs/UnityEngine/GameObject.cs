@@ -14,7 +14,6 @@ public sealed class GameObject : Object {
 
     public GameObject() : this("New Game Object") { }
     public GameObject(string name) : this(name, typeof(Transform), !Engine.loading_asset) { }
-    public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
     internal GameObject(string name, Type transform_type, bool scene) {
         this.name = name;
         tr = (Transform)Activator.CreateInstance(transform_type, true);
@@ -23,7 +22,6 @@ public sealed class GameObject : Object {
     }
 
     public Transform transform => tr;
-    public GameObject gameObject => this;
     public bool activeSelf => active_self;
     public bool activeInHierarchy => active_self && (tr.parent_t == null || tr.parent_t.go.activeInHierarchy);
 
@@ -60,7 +58,6 @@ public sealed class GameObject : Object {
     public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (!c.destroyed && c is T t) l.Add(t); return l.ToArray(); }
     public T GetComponentInChildren<T>(bool includeInactive = false) { var l = new List<T>(); collect(l, includeInactive, true); return l.Count > 0 ? l[0] : default; }
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); collect(l, includeInactive, false); return l.ToArray(); }
-    public T GetComponentInParent<T>() { for (var t = tr; t != null; t = t.parent_t) if (t.go.activeInHierarchy) { var c = t.go.GetComponent<T>(); if (c != null) return c; } return default; }
     bool collect<T>(List<T> l, bool inactive, bool first) {
         if (!inactive && !activeInHierarchy) return false;
         foreach (var c in components) if (!c.destroyed && c is T t) { l.Add(t); if (first) return true; }
@@ -68,9 +65,6 @@ public sealed class GameObject : Object {
         return false;
     }
 
-    public void SendMessage(string method) => SendMessage(method, null, SendMessageOptions.RequireReceiver);
-    public void SendMessage(string method, object value) => SendMessage(method, value, SendMessageOptions.RequireReceiver);
-    public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
     public void SendMessage(string method, object value, SendMessageOptions options) {
         bool any = false;
         foreach (var c in components.ToArray()) {

@@ -7,29 +7,11 @@ namespace UnityEngine {
 public struct Vector2 {
     public float x, y;
     public Vector2(float x, float y) { this.x = x; this.y = y; }
-    public static Vector2 zero => new Vector2(0, 0);
-    public static Vector2 one => new Vector2(1, 1);
-    public float magnitude => (float)Math.Sqrt(x * x + y * y);
-    public float sqrMagnitude => x * x + y * y;
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-    public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
-    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-    public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
-    public override int GetHashCode() => HashCode.Combine(x, y);
-    public override string ToString() => "(" + Mathf.f1(x) + ", " + Mathf.f1(y) + ")";
 }
 
 public struct Vector3 {
     public float x, y, z;
     public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-    public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
     public static Vector3 zero => new Vector3(0, 0, 0);
     public static Vector3 one => new Vector3(1, 1, 1);
     public static Vector3 forward => new Vector3(0, 0, 1);
@@ -45,31 +27,10 @@ public struct Vector3 {
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-    public static float Angle(Vector3 a, Vector3 b) {
-        float d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
-        return d < 1e-15f ? 0 : (float)(Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg);
-    }
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-    public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-    public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
-    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-    public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
-    public override int GetHashCode() => HashCode.Combine(x, y, z);
-    public override string ToString() => "(" + Mathf.f1(x) + ", " + Mathf.f1(y) + ", " + Mathf.f1(z) + ")";
-}
-
-public struct Vector4 {
-    public float x, y, z, w;
-    public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-    public static Vector4 zero => new Vector4(0, 0, 0, 0);
-    public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
-    public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-    public override string ToString() => "(" + Mathf.f1(x) + ", " + Mathf.f1(y) + ", " + Mathf.f1(z) + ", " + Mathf.f1(w) + ")";
 }
 
 public struct Quaternion {
@@ -105,7 +66,6 @@ public struct Quaternion {
             }
             return new Vector3(wrap(ex * Mathf.Rad2Deg), wrap(ey * Mathf.Rad2Deg), wrap(ez * Mathf.Rad2Deg));
         }
-        set { this = Euler(value); }
     }
     static float wrap(float a) { a %= 360f; if (a < 0) a += 360f; if (a >= 360f) a -= 360f; return a; }
     public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
@@ -138,10 +98,6 @@ public struct Quaternion {
     public static Quaternion Inverse(Quaternion q) { float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w; return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
     public static float Angle(Quaternion a, Quaternion b) { float d = Math.Min(Math.Abs(Dot(a, b)), 1f); return d > 0.999999f ? 0 : (float)(Math.Acos(d) * 2 * Mathf.Rad2Deg); }
-    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) {
-        t = Mathf.Clamp01(t); float s = Dot(a, b) < 0 ? -1 : 1;
-        return new Quaternion(a.x + (s * b.x - a.x) * t, a.y + (s * b.y - a.y) * t, a.z + (s * b.z - a.z) * t, a.w + (s * b.w - a.w) * t).normalized;
-    }
     public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
         a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
         a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -153,8 +109,6 @@ public struct Quaternion {
                            (xy + wz) * v.x + (1 - (xx + zz)) * v.y + (yz - wx) * v.z,
                            (xz - wy) * v.x + (yz + wx) * v.y + (1 - (xx + yy)) * v.z);
     }
-    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
     public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
     public override int GetHashCode() => HashCode.Combine(x, y, z, w);
     public override string ToString() => "(" + Mathf.f1(x) + ", " + Mathf.f1(y) + ", " + Mathf.f1(z) + ", " + Mathf.f1(w) + ")";
@@ -169,7 +123,6 @@ public struct Matrix4x4 {
                 case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break; case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break; default: throw new IndexOutOfRangeException("Invalid matrix index!"); } }
     }
     public static Matrix4x4 zero => new Matrix4x4();
-    public static Matrix4x4 identity { get { var m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1; return m; } }
     public static Matrix4x4 TRS(Vector3 t, Quaternion q, Vector3 s) {
         Vector3 r = q * Vector3.right * s.x, u = q * Vector3.up * s.y, f = q * Vector3.forward * s.z;
         var m = new Matrix4x4();
@@ -181,9 +134,6 @@ public struct Matrix4x4 {
         for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) { float s = 0; for (int k = 0; k < 4; k++) s += a[r, k] * b[k, c]; m[r, c] = s; }
         return m;
     }
-    public static Vector4 operator *(Matrix4x4 a, Vector4 v) => new Vector4(
-        a.m00 * v.x + a.m01 * v.y + a.m02 * v.z + a.m03 * v.w, a.m10 * v.x + a.m11 * v.y + a.m12 * v.z + a.m13 * v.w,
-        a.m20 * v.x + a.m21 * v.y + a.m22 * v.z + a.m23 * v.w, a.m30 * v.x + a.m31 * v.y + a.m32 * v.z + a.m33 * v.w);
     public Vector3 MultiplyVector(Vector3 v) => new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
     public Vector3 MultiplyPoint3x4(Vector3 v) => MultiplyVector(v) + new Vector3(m03, m13, m23);
     public Matrix4x4 inverse {
@@ -201,7 +151,6 @@ public struct Matrix4x4 {
             var m = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, 4 + c]; return m;
         }
     }
-    public override string ToString() { var sb = new System.Text.StringBuilder(); for (int r = 0; r < 4; r++) sb.Append(this[r, 0].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[r, 1].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[r, 2].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[r, 3].ToString("F5", CultureInfo.InvariantCulture) + "\n"); return sb.ToString(); }
 }
 
 public struct Color {
@@ -213,15 +162,6 @@ public struct Color {
     public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
     public static Color yellow => new Color(1, 0.92156863f, 0.015686275f, 1);
     public static Color clear => new Color(0, 0, 0, 0);
-    public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
-    public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
-    public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-    public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-    public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-    public static bool operator !=(Color x, Color y) => !(x == y);
-    public override bool Equals(object o) => o is Color c && this == c;
-    public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-    public override string ToString() => "RGBA(" + r.ToString("F3", CultureInfo.InvariantCulture) + ", " + g.ToString("F3", CultureInfo.InvariantCulture) + ", " + b.ToString("F3", CultureInfo.InvariantCulture) + ", " + a.ToString("F3", CultureInfo.InvariantCulture) + ")";
 }
 
 public struct Color32 {
@@ -235,29 +175,22 @@ public struct Color32 {
 public struct Rect {
     public float x, y, width, height;
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    public Vector2 center => new Vector2(x + width / 2, y + height / 2);
-    public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
-    public override string ToString() => "(x:" + Mathf.f2(x) + ", y:" + Mathf.f2(y) + ", width:" + Mathf.f2(width) + ", height:" + Mathf.f2(height) + ")";
 }
 
 public struct Ray {
     Vector3 o, d;
     public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
-    public Vector3 origin { get => o; set => o = value; }
-    public Vector3 direction { get => d; set => d = value.normalized; }
+    public Vector3 origin => o;
+    public Vector3 direction => d;
     public Vector3 GetPoint(float t) => o + d * t;
-    public override string ToString() => "Origin: " + o + ", Dir: " + d;
 }
 
 public static class Mathf {
     public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
     internal static string f1(float v) => v.ToString("F1", CultureInfo.InvariantCulture);
-    internal static string f2(float v) => v.ToString("F2", CultureInfo.InvariantCulture);
     public static float Floor(float f) => (float)Math.Floor(f);
-    public static float Abs(float f) => Math.Abs(f);
     public static int Abs(int i) => Math.Abs(i);
     public static float Clamp(float v, float lo, float hi) => v < lo ? lo : v > hi ? hi : v;
-    public static int Clamp(int v, int lo, int hi) => v < lo ? lo : v > hi ? hi : v;
     public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
@@ -268,7 +201,6 @@ public static class Mathf {
 public static class Random {
     static System.Random rng = new System.Random();
     public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-    public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
     public static float value => (float)rng.NextDouble();
 }
 }

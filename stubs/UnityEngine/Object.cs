@@ -28,11 +28,9 @@ public class Object {
     public override string ToString() => alive(this) ? name + " (" + GetType().FullName + ")" : "null";
 
     public static void Destroy(Object obj) => Engine.destroy_later(obj);
-    public static void Destroy(Object obj, float t) => Engine.destroy_later(obj);
     public static T Instantiate<T>(T original) where T : Object => (T)Resources.instantiate(original, null, false, default, default);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Resources.instantiate(original, parent, false, default, default);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Resources.instantiate(original, null, true, position, rotation);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Resources.instantiate(original, parent, true, position, rotation);
     internal Object shallow_copy() { var o = (Object)MemberwiseClone(); o.id = System.Threading.Interlocked.Increment(ref next_id); o.destroyed = false; return o; }
 }
 
@@ -42,17 +40,8 @@ public class Component : Object {
     public GameObject gameObject => go;
     public Transform transform => go?.transform;
     public override string name { get => go?.name; set { if (go != null) go.name = value; } }
-    public string tag { get => go?.tag; set { if (go != null) go.tag = value; } }
     public virtual string describe() => null;
     public T GetComponent<T>() => go.GetComponent<T>();
-    public Component GetComponent(Type t) => go.GetComponent(t);
-    public T[] GetComponents<T>() => go.GetComponents<T>();
-    public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-    public void SendMessage(string method) => go.SendMessage(method);
-    public void SendMessage(string method, object value) => go.SendMessage(method, value);
-    public void SendMessage(string method, object value, SendMessageOptions options) => go.SendMessage(method, value, options);
-    public void SendMessage(string method, SendMessageOptions options) => go.SendMessage(method, options);
     internal bool live_enabled => !destroyed && go != null && go.in_scene && !go.destroyed && go.activeInHierarchy && (!(this is Behaviour b) || b.enabled);
 }
 
@@ -77,31 +66,20 @@ public class MonoBehaviour : Behaviour {
             foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (m.Name == methodName && typeof(IEnumerator).IsAssignableFrom(m.ReturnType) && m.GetParameters().Length == (value == null ? 0 : 1)) {
                     var it = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
-                    var c = StartCoroutine(it); if (c != null) c.method_name = methodName; return c;
+                    return StartCoroutine(it);
                 }
         Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
         return null;
     }
-    public void StopCoroutine(Coroutine routine) => Engine.stop_coroutines(this, c => c == routine);
-    public void StopCoroutine(IEnumerator routine) => Engine.stop_coroutines(this, c => c.root == routine);
-    public void StopCoroutine(string methodName) => Engine.stop_coroutines(this, c => c.method_name == methodName);
 }
 
 public class YieldInstruction { }
 
 public sealed class Coroutine : YieldInstruction {
     internal MonoBehaviour owner;
-    internal IEnumerator root;
-    internal string method_name;
     internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
     internal object wait;
     internal int wait_frame;
-    internal float wait_until;
     internal bool done;
-}
-
-public sealed class WaitForSeconds : YieldInstruction {
-    internal float seconds;
-    public WaitForSeconds(float seconds) { this.seconds = seconds; }
 }
 }

@@ -5,37 +5,34 @@ using System.Collections.Generic;
 namespace UnityEngine {
 
 public class Collider : Component {
-    public bool enabled { get; set; } = true;
+    public bool enabled { get; } = true;
     internal virtual bool raycast(Ray ray, out RaycastHit hit) { hit = default; return false; }
 }
 
 public class SphereCollider : Collider {
     public float radius { get; set; } = 0.5f;
-    public Vector3 center { get; set; }
     internal override bool raycast(Ray ray, out RaycastHit hit) {
         hit = default;
         var t = transform; var s = t.lossyScale;
         float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-        Vector3 c = t.TransformPoint(center), oc = ray.origin - c;
+        Vector3 c = t.position, oc = ray.origin - c;
         float cc = oc.sqrMagnitude - r * r;
         if (cc <= 0) return false;                 // origin inside: Unity reports no hit
         float b = Vector3.Dot(oc, ray.direction), disc = b * b - cc;
         if (disc < 0) return false;
         float d = -b - (float)Math.Sqrt(disc);
         if (d < 0) return false;
-        Vector3 p = ray.GetPoint(d);
-        hit = new RaycastHit { col = this, point = p, distance = d, normal = (p - c).normalized };
+        hit = new RaycastHit { col = this, distance = d };
         return true;
     }
 }
 
 public class BoxCollider : Collider {
     public Vector3 size { get; set; } = Vector3.one;
-    public Vector3 center { get; set; }
     internal override bool raycast(Ray ray, out RaycastHit hit) {
         hit = default;
         var w2l = transform.worldToLocalMatrix;
-        Vector3 o = w2l.MultiplyPoint3x4(ray.origin) - center, d = w2l.MultiplyVector(ray.direction), h = size * 0.5f;
+        Vector3 o = w2l.MultiplyPoint3x4(ray.origin), d = w2l.MultiplyVector(ray.direction), h = size * 0.5f;
         if (Math.Abs(o.x) < h.x && Math.Abs(o.y) < h.y && Math.Abs(o.z) < h.z) return false;   // origin inside
         float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; int axis = -1;
         for (int i = 0; i < 3; i++) {
@@ -47,9 +44,8 @@ public class BoxCollider : Collider {
             if (tmin > tmax) return false;
         }
         if (tmin < 0 || axis < 0) return false;
-        Vector3 lp = o + d * tmin + center, p = transform.TransformPoint(lp);
-        var n = Vector3.zero; n[axis] = d[axis] > 0 ? -1 : 1;
-        hit = new RaycastHit { col = this, point = p, distance = (p - ray.origin).magnitude, normal = transform.TransformDirection(n).normalized };
+        Vector3 p = transform.TransformPoint(o + d * tmin);
+        hit = new RaycastHit { col = this, distance = (p - ray.origin).magnitude };
         return true;
     }
 }
@@ -57,9 +53,6 @@ public class BoxCollider : Collider {
 public struct RaycastHit {
     internal Collider col;
     public Collider collider => col;
-    public Transform transform => col?.transform;
-    public Vector3 point { get; set; }
-    public Vector3 normal { get; set; }
     public float distance { get; set; }
 }
 
@@ -77,12 +70,9 @@ public static class Physics {
 }
 
 public class Camera : Behaviour {
-    public float fieldOfView { get; set; } = 60f;
-    public float nearClipPlane { get; set; } = 0.3f;
-    public float depth { get; set; }
-    float aspect_set;
-    public float aspect { get => aspect_set > 0 ? aspect_set : screen_aspect(); set => aspect_set = value; }
-    static float screen_aspect() => Screen.width > 0 && Screen.height > 0 ? (float)Screen.width / Screen.height : 16f / 9f;
+    public float fieldOfView { get; } = 60f;
+    public float nearClipPlane { get; } = 0.3f;
+    public float aspect => Screen.width > 0 && Screen.height > 0 ? (float)Screen.width / Screen.height : 16f / 9f;
 
     public static Camera main {
         get {

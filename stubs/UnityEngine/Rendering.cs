@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): renderers, materials, shaders, meshes, canvas, gizmos.
 // They only hold their values; nothing is drawn.
-using System.Collections.Generic;
 using System.Text.Json;
 
 namespace UnityEngine {
@@ -11,32 +10,21 @@ public class Shader : Object {
 
 public class Material : Object {
     internal bool is_instance;          // made by Renderer.material, owned by the renderer(s) it is assigned to
-    string texture_path;                // Resources path of mainTexture, loaded on first use
-    Texture main_texture;
-    readonly Dictionary<string, float> values = new Dictionary<string, float>();
 
     public Shader shader { get; set; }
     public Color color { get; set; } = Color.white;
-    public Texture mainTexture {
-        get {
-            if (main_texture == null && texture_path != null) { main_texture = Resources.Load(texture_path) as Texture; texture_path = null; }
-            return main_texture;
-        }
-        set { main_texture = value; texture_path = null; }
-    }
+    public Texture mainTexture { get; set; }
 
     public Material(Shader shader) { this.shader = shader; }
     public Material(Material source) {
         name = source.name; shader = source.shader; color = source.color;
-        main_texture = source.main_texture; texture_path = source.texture_path;
-        foreach (var kv in source.values) values[kv.Key] = kv.Value;
+        mainTexture = source.mainTexture;
     }
 
-    public void SetInt(string name, int value) => values[name] = value;
-    public void SetFloat(string name, float value) => values[name] = value;
-    public float GetFloat(string name) => values.TryGetValue(name, out var v) ? v : 0f;
+    public void SetInt(string name, int value) { }
+    public void SetFloat(string name, float value) { }
 
-    // {"name","shader","color":[r,g,b,a],"mainTexture":"Textures/x"}; other "_Name": number keys are float properties
+    // {"name","shader","color":[r,g,b,a]}
     public static Material from_json(string json) {
         using var doc = JsonDocument.Parse(json);
         var m = new Material((Shader)null);
@@ -45,12 +33,10 @@ public class Material : Object {
             switch (p.Name) {
                 case "name": m.name = v.GetString(); break;
                 case "shader": m.shader = Shader.Find(v.GetString()); break;
-                case "mainTexture": m.texture_path = v.ValueKind == JsonValueKind.String ? v.GetString() : null; break;
                 case "color":
                     var c = new float[] { 1, 1, 1, 1 }; int i = 0;
                     foreach (var x in v.EnumerateArray()) if (i < 4) c[i++] = x.GetSingle();
                     m.color = new Color(c[0], c[1], c[2], c[3]); break;
-                default: if (v.ValueKind == JsonValueKind.Number) m.values[p.Name] = v.GetSingle(); break;
             }
         }
         return m;
@@ -102,26 +88,25 @@ public class Mesh : Object {
 }
 
 public class MeshFilter : Component {
-    Mesh shared, own;
+    Mesh own;
     int own_for;
     public Mesh mesh {
         get {
             if (own != null && own_for == id) return own;
-            var src = own ?? shared ?? Mesh.quad();
+            var src = own ?? Mesh.quad();
             own = src.copy(); own.name = src.name + " Instance"; own_for = id;
             return own;
         }
-        set { shared = value; own = value; own_for = id; }
     }
 }
 
-public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+public enum RenderMode { ScreenSpaceOverlay = 0, WorldSpace = 2 }
 
 public class Canvas : Behaviour {
-    public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+    public RenderMode renderMode { set { } }
 }
 
 public static class Gizmos {
-    public static Color color { get; set; } = Color.white;
+    public static Color color { set { } }
 }
 }

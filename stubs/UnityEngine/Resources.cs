@@ -17,7 +17,6 @@ public static class Resources {
     internal static void clear_cache() { lock (cache) cache.Clear(); }
     internal static void forget(Object o) { lock (cache) foreach (var k in new List<string>(cache.Keys)) if (ReferenceEquals(cache[k], o)) cache.Remove(k); }
 
-    public static T Load<T>(string path) where T : Object => Load(path) as T;
     public static Object Load(string path) {
         if (string.IsNullOrEmpty(path)) return null;
         path = path.Replace('\\', '/').TrimStart('/');
@@ -70,7 +69,6 @@ public static class Resources {
         for (int i = 0; i < l.Count; i++) arr.SetValue(l[i], i);
         return (Object[])arr;
     }
-    public static T[] FindObjectsOfTypeAll<T>() where T : Object => (T[])FindObjectsOfTypeAll(typeof(T));
 
     // ---- prefab JSON ----
     static GameObject load_prefab(string file) {
@@ -88,9 +86,6 @@ public static class Resources {
     static GameObject build(JsonElement e, Transform parent, List<Action<GameObject>> refs, string file) {
         var go = new GameObject(e.TryGetProperty("name", out var n) ? n.GetString() : "GameObject", typeof(Transform), false);
         if (parent != null) go.transform.SetParent(parent, false);
-        if (e.TryGetProperty("active", out var a)) go.active_self = a.GetBoolean();
-        if (e.TryGetProperty("tag", out var tg)) go.tag = tg.GetString();
-        if (e.TryGetProperty("layer", out var ly)) go.layer = ly.GetInt32();
         if (e.TryGetProperty("components", out var comps))
             foreach (var ce in comps.EnumerateArray()) {
                 string tn = ce.TryGetProperty("type", out var tp) ? tp.GetString() : null;
@@ -125,48 +120,28 @@ public static class Resources {
             });
             return;
         }
-        try { set(convert(v, mt, file, refs)); }
+        try { set(convert(v, mt, file)); }
         catch (Exception ex) { Debug.LogWarning(file + ": cannot set " + key + ": " + ex.Message); }
     }
 
     static float[] floats(JsonElement v) { var l = new List<float>(); foreach (var x in v.EnumerateArray()) l.Add(x.GetSingle()); while (l.Count < 4) l.Add(float.NaN); return l.ToArray(); }
     static float or(float x, float d) => float.IsNaN(x) ? d : x;
 
-    static object convert(JsonElement v, Type t, string file, List<Action<GameObject>> refs = null) {
-        if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
+    static object convert(JsonElement v, Type t, string file) {
         if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
         if (t == typeof(bool)) return v.ValueKind == JsonValueKind.String ? bool.Parse(v.GetString()) : v.GetBoolean();
-        if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString(), true) : Enum.ToObject(t, v.GetInt64());
         if (t.IsPrimitive || t == typeof(decimal))
             return Convert.ChangeType(v.ValueKind == JsonValueKind.String ? double.Parse(v.GetString(), CultureInfo.InvariantCulture) : v.GetDouble(), t, CultureInfo.InvariantCulture);
-        if (v.ValueKind == JsonValueKind.Array && (t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Vector4) || t == typeof(Color) || t == typeof(Color32) || t == typeof(Quaternion) || t == typeof(Rect))) {
+        if (v.ValueKind == JsonValueKind.Array && (t == typeof(Vector2) || t == typeof(Vector3))) {
             var a = floats(v);
-            if (t == typeof(Vector2)) return new Vector2(or(a[0], 0), or(a[1], 0));
-            if (t == typeof(Vector3)) return new Vector3(or(a[0], 0), or(a[1], 0), or(a[2], 0));
-            if (t == typeof(Vector4)) return new Vector4(or(a[0], 0), or(a[1], 0), or(a[2], 0), or(a[3], 0));
-            if (t == typeof(Rect)) return new Rect(or(a[0], 0), or(a[1], 0), or(a[2], 0), or(a[3], 0));
-            if (t == typeof(Quaternion)) return float.IsNaN(a[3]) ? Quaternion.Euler(or(a[0], 0), or(a[1], 0), or(a[2], 0)) : new Quaternion(a[0], a[1], a[2], a[3]);
-            var c = new Color(or(a[0], 0), or(a[1], 0), or(a[2], 0), or(a[3], 1));
-            return t == typeof(Color) ? c : (object)(Color32)c;
+            return t == typeof(Vector2) ? new Vector2(or(a[0], 0), or(a[1], 0)) : new Vector3(or(a[0], 0), or(a[1], 0), or(a[2], 0));
         }
         if (typeof(Object).IsAssignableFrom(t) && v.ValueKind == JsonValueKind.String) {
             var o = Load(v.GetString());
             if (o != null && !t.IsInstanceOfType(o)) { Debug.LogWarning(file + ": asset '" + v.GetString() + "' is not a " + t.Name); return null; }
             return o;
         }
-        if (t.IsArray && v.ValueKind == JsonValueKind.Array) {
-            var items = new List<object>(); foreach (var x in v.EnumerateArray()) items.Add(convert(x, t.GetElementType(), file, refs));
-            var arr = Array.CreateInstance(t.GetElementType(), items.Count); for (int i = 0; i < items.Count; i++) arr.SetValue(items[i], i); return arr;
-        }
-        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && v.ValueKind == JsonValueKind.Array) {
-            var list = (IList)Activator.CreateInstance(t); foreach (var x in v.EnumerateArray()) list.Add(convert(x, t.GetGenericArguments()[0], file, refs)); return list;
-        }
-        if (v.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null) {
-            var o = Activator.CreateInstance(t);
-            foreach (var p in v.EnumerateObject()) set_member(o, p.Name, p.Value, refs ?? new List<Action<GameObject>>(), file);
-            return o;
-        }
-        return JsonSerializer.Deserialize(v.GetRawText(), t);
+        throw new NotSupportedException(t.Name);
     }
 
     internal static Type find_type(string name) {

@@ -13,8 +13,6 @@ public class Texture : Object {
 
 public class Texture2D : Texture {
     byte[] pixels; // width*height*4 bytes, bottom row first
-    // Unity's get-only isReadable; settable here so a loader can mark a texture as not readable
-    public bool isReadable { get; set; } = true;
 
     public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new byte[Math.Max(0, width * height * 4)]; }
 
@@ -26,7 +24,7 @@ public class Texture2D : Texture {
         int row = r.Width * 4;
         var p = new byte[row * r.Height];
         for (int y = 0; y < r.Height; y++) Buffer.BlockCopy(r.Data, (r.Height - 1 - y) * row, p, y * row, row);
-        width = r.Width; height = r.Height; pixels = p; isReadable = true;
+        width = r.Width; height = r.Height; pixels = p;
         return true;
     }
 
@@ -38,14 +36,12 @@ public class Texture2D : Texture {
     }
 
     public Color GetPixel(int x, int y) {
-        if (!isReadable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
         if (width <= 0 || height <= 0) return Color.clear;
         int i = index(x, y);
         return new Color32(pixels[i], pixels[i + 1], pixels[i + 2], pixels[i + 3]);
     }
 
     public void SetPixel(int x, int y, Color color) {
-        if (!isReadable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts.");
         if (width <= 0 || height <= 0) return;
         int i = index(x, y);
         Color32 c = color;
@@ -53,9 +49,5 @@ public class Texture2D : Texture {
     }
 
     public void Apply() { }
-}
-
-public class UnityException : System.Exception {
-    public UnityException(string message) : base(message) { }
 }
 }

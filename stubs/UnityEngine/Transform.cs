@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-public enum Space { World = 0, Self = 1 }
-
 public class Transform : Component, IEnumerable {
     internal Transform parent_t;
     internal readonly List<Transform> children = new List<Transform>();
@@ -30,11 +28,9 @@ public class Transform : Component, IEnumerable {
         get => parent_t == null ? lrot : (parent_t.rotation * lrot).normalized;
         set => lrot = (parent_t == null ? value : Quaternion.Inverse(parent_t.rotation) * value).normalized;
     }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 lossyScale { get { var s = lscale; for (var p = parent_t; p != null; p = p.parent_t) s = Vector3.Scale(s, p.lscale); return s; } }
-    public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+    public Vector3 forward => rotation * Vector3.forward;
     public Vector3 up => rotation * Vector3.up;
-    public Vector3 right => rotation * Vector3.right;
 
     public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
     public Vector3 TransformDirection(Vector3 d) => rotation * d;
@@ -44,15 +40,9 @@ public class Transform : Component, IEnumerable {
         Vector3 d = worldPosition - position;
         if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
     }
-    public void LookAt(Transform target) { if (target != null) LookAt(target.position); }
-    public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-    public void Rotate(Vector3 euler, Space space = Space.Self) {
-        var q = Quaternion.Euler(euler);
-        if (space == Space.Self) localRotation = lrot * q; else rotation = q * rotation;
-    }
+    public void Rotate(float x, float y, float z) => localRotation = lrot * Quaternion.Euler(x, y, z);
 
     public Transform parent { get => parent_t; set => SetParent(value, true); }
-    public Transform root { get { var t = this; while (t.parent_t != null) t = t.parent_t; return t; } }
     public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays) {
         if (p == parent_t) return;
@@ -87,7 +77,6 @@ public class Transform : Component, IEnumerable {
 public class RectTransform : Transform {
     public Vector2 sizeDelta = new Vector2(100, 100);
     public Vector2 anchoredPosition, anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
-    public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     internal override void copy_local(Transform o) {
         base.copy_local(o);
         if (o is RectTransform r) { sizeDelta = r.sizeDelta; anchoredPosition = r.anchoredPosition; anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; }

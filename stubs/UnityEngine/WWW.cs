@@ -46,9 +46,7 @@ public class WWW : IDisposable {
     }
 
     public bool isDone => done;
-    public float progress => done ? 1f : 0f;
     public string error => done ? err : null;
-    public byte[] bytes => done ? data : Array.Empty<byte>();
     public string text {
         get {
             if (!done || data == null) return "";

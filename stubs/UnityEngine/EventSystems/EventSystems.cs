@@ -4,27 +4,11 @@ namespace UnityEngine.EventSystems {
 
 public class UIBehaviour : MonoBehaviour { }
 
-public class EventSystem : UIBehaviour {
-    public static EventSystem current { get; set; }
-    void OnEnable() { if (current == null) current = this; }
-    void OnDisable() { if (current == this) current = null; }
-}
+public abstract class AbstractEventData { }
 
-public abstract class AbstractEventData {
-    public bool used { get; private set; }
-    public void Use() => used = true;
-    public void Reset() => used = false;
-}
+public class BaseEventData : AbstractEventData { }
 
-public class BaseEventData : AbstractEventData {
-    public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-    public EventSystem eventSystem { get; }
-}
-
-public class PointerEventData : BaseEventData {
-    public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-    public Vector2 position { get; set; }
-}
+public class PointerEventData : BaseEventData { }
 
 public interface IEventSystemHandler { }
 public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }

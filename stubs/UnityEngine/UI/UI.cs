@@ -18,11 +18,10 @@ public class MaskableGraphic : Graphic { }
 public class Text : MaskableGraphic {
     string content = "";
     public string text { get => content; set => content = value ?? ""; }
-    public Font font { get; set; }
+    public Font font { set { } }
     public int fontSize { get; set; } = 14;
-    public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
+    public TextAnchor alignment { set { } }
     public HorizontalWrapMode horizontalOverflow { get; set; } = HorizontalWrapMode.Wrap;
-    public float lineSpacing { get; set; } = 1f;
 
     // estimate: a glyph is half the font size wide, a line 1.15 font sizes high
     float glyph => fontSize * 0.5f;
@@ -38,7 +37,7 @@ public class Text : MaskableGraphic {
                 float w = l.Length * glyph;
                 lines += horizontalOverflow == HorizontalWrapMode.Wrap && box > 0 && w > box ? (int)Math.Ceiling(w / box) : 1;
             }
-            return lines * fontSize * 1.15f * lineSpacing;
+            return lines * fontSize * 1.15f;
         }
     }
 
@@ -51,22 +50,18 @@ public class RawImage : MaskableGraphic {
 }
 
 public class Image : MaskableGraphic {
-    float fill = 1f;
-    public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
+    public float fillAmount { set { } }
 }
 
 public class Selectable : UIBehaviour { }
 
 public class Button : Selectable {
     public class ButtonClickedEvent : UnityEvent { }
-    public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+    public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 }
 
 public class Slider : Selectable {
-    float v;
-    public float minValue { get; set; } = 0f;
-    public float maxValue { get; set; } = 1f;
-    public float value { get => v; set => v = Math.Min(Math.Max(value, Math.Min(minValue, maxValue)), Math.Max(minValue, maxValue)); }
+    public float value { set { } }
 }
 
 public static class LayoutUtility {
