@@ -105,6 +105,7 @@ public class Core {
 		EventManager.get_instance ().add_callback ("on_intent", (d) => {
 			active_movie_path = d as string;
 			active_shared_movie = true;
+			Router.get_instance ().nagivate ("elsator_advertisement");
 		});
 		EventManager.get_instance ().add_callback ("on_path_changed", (d) => active_movie_path = d as string);
 	}

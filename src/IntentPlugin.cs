@@ -4,15 +4,13 @@ using System.IO;
 
 /// <summary>
 /// Lazily created singleton talking to the Android side of the app through its plug-in class.
-/// The device answers through Unity messages: set_path for an intent's file, and
-/// on_post_execute_thumbnail once a requested thumbnail is saved.
+/// The device keeps the path of a file opened from another app (get_path / set_path) and answers
+/// through a Unity message, on_post_execute_thumbnail, once a requested thumbnail is saved.
 /// </summary>
 public class IntentPlugin {
 	protected static IntentPlugin instance = null;
 
 	static string plugin_class_name = "com.elravex.elsator.IntentPlugin";
-
-	string path = string.Empty;
 
 	string thumbnail_save_path = string.Empty;
 	GameObject thumbnail_target;
@@ -35,14 +33,20 @@ public class IntentPlugin {
 	}
 
 	/// <summary>
-	/// The pending intent path; empty when none.
+	/// The device's pending intent path; empty when none or when the device does not answer.
 	/// </summary>
 	public string get_path () {
-		return path;
+		try {
+			AndroidJavaClass player = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject activity = player.GetStatic<AndroidJavaObject> ("currentActivity");
+			return new AndroidJavaClass (plugin_class_name).CallStatic<string> ("get_path", activity) ?? string.Empty;
+		} catch (Exception) {
+			return string.Empty;
+		}
 	}
 
 	public void set_path (string path) {
-		this.path = path ?? string.Empty;
+		call ("set_path", path);
 	}
 
 	public void volume_raise () {

@@ -9,6 +9,7 @@
 //   type NAME TEXT   set the text of the Text on the active object NAME
 //   send OBJECT METHOD [ARG]  a message from the device side to the active object OBJECT, as
 //                    a native plug-in sends it (e.g. a scanned QR code, a thumbnail's path)
+//   open PATH        a file opened from another app: the device's pending intent path
 //   tree             print the active objects with their texts and textures (after a line
 //                    '== tree: SCENE, frame N, T s')
 //   quit             (end of input quits too, once the current wait is over)
@@ -121,6 +122,9 @@ public static class Program {
 			string[] m = line.Split (new[] { ' ', '\t' }, 4, StringSplitOptions.RemoveEmptyEntries);
 			var target = m.Length >= 3 ? GameObject.Find (m[1]) : null;
 			if (target != null) { target.SendMessage (m[2], m.Length == 4 ? m[3] : null, SendMessageOptions.DontRequireReceiver); return true; }
+			break;
+		case "open":
+			if (rest != "") { AndroidJavaObject.intent_path = rest; return true; }
 			break;
 		case "tree":
 			Console.Out.Write ("== tree: " + Application.loadedLevelName + ", frame " + Engine.frame_count

@@ -62,6 +62,7 @@ public static class Engine {
         time = delta_time = 0; frame_count = 0;
         Resources.clear_cache();
         Application.opened_urls.Clear();
+        AndroidJavaObject.intent_path = null;
         Application.loadedLevelName = "";
         Application.quit_requested = false;
     }

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): Screen, SystemInfo and the Android bridge. Values that
 // Unity reads from the device are settable statics here; there is no Android device, so Java calls do
-// nothing and return default values.
+// nothing and return default values, except that the plug-in class com.elravex.elsator.IntentPlugin
+// keeps the pending path of a file opened from another app (its set_path replaces it, its get_path
+// answers it; the host sets it as the device does when another app shares a file).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -59,13 +61,22 @@ public static class SystemInfo {
 public class AndroidJavaObject : IDisposable {
     // every call made through the bridge, "Class.method" (tests may read it)
     public static readonly List<string> calls = new List<string>();
+    // com.elravex.elsator.IntentPlugin's pending path
+    public static string intent_path;
+    const string intent_plugin = "com.elravex.elsator.IntentPlugin";
     protected readonly string class_name;
     public AndroidJavaObject(string className, params object[] args) { class_name = className; record("<init>"); }
     protected void record(string what) { lock (calls) calls.Add(class_name + "." + what); }
     public void Call(string methodName, params object[] args) => record(methodName);
     public ReturnType Call<ReturnType>(string methodName, params object[] args) { record(methodName); return default; }
-    public void CallStatic(string methodName, params object[] args) => record(methodName);
-    public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { record(methodName); return default; }
+    public void CallStatic(string methodName, params object[] args) {
+        record(methodName);
+        if (class_name == intent_plugin && methodName == "set_path") intent_path = args[1] as string;
+    }
+    public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) {
+        record(methodName);
+        return class_name == intent_plugin && methodName == "get_path" && intent_path is ReturnType path ? path : default;
+    }
     public FieldType GetStatic<FieldType>(string fieldName) { record(fieldName); return default; }
     public void Dispose() { }
 }

@@ -88,11 +88,10 @@ public class MiscTests {
 		Player.run ("click Raise", "click Lower");
 		Player.step ();
 		Player.start ("IntentPluginTestGallery");
-		IntentPlugin.get_instance ().set_path ("/sdcard/DCIM/dive.mp4");
-		Player.run ("click /sdcard/DCIM/dive.mp4");
+		Player.run ("open /sdcard/DCIM/dive.mp4", "click /sdcard/DCIM/dive.mp4");
 		Player.step ();
-		Assert.Equal (new[] { "volume_raise", "volume_lower", "open_gallery" },
-			AndroidJavaObject.calls.Where (c => c.StartsWith ("com.elravex.elsator.IntentPlugin.") && !c.EndsWith ("<init>")).Select (c => c.Substring (33)));
+		Assert.Equal (new[] { "volume_raise", "volume_lower", "get_path", "open_gallery" },
+			AndroidJavaObject.calls.Where (c => c.StartsWith ("com.elravex.elsator.IntentPlugin.") && !c.EndsWith ("<init>")).Select (c => c.Substring (33)).Distinct ());
 
 		Player.reset ();
 		string clip = Path.Combine (Player.server_data, "media", "clip.mp4");

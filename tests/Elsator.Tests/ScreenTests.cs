@@ -91,11 +91,9 @@ public class ScreenTests {
 		string movie = Path.Combine (Application.persistentDataPath, "shared", "My clip.mp4");
 		Directory.CreateDirectory (Path.GetDirectoryName (movie));
 		File.Copy (Path.Combine (Player.server_data, "media", "clip.mp4"), movie);
-		Core.get_instance ().active_movie_path = movie;
-		Core.get_instance ().active_shared_movie = true;
-		Router.get_instance ().nagivate ("elsator_advertisement");
-		Player.step ();
-		Player.step ();
+		AndroidJavaObject.calls.Clear ();
+		Player.run ("open file://" + movie);
+		Assert.True (Player.until (() => AndroidJavaObject.calls.Contains ("com.elravex.elsator.IntentPlugin.create_and_save_thumbnail")));
 		Assert.Equal ("My clip.mp4", Player.find ("movie_file_name_text").GetComponent<UnityEngine.UI.Text> ().text);
 		// The device's answer: the thumbnail it saved.
 		string thumbnail = VideoThumbnailRawImage.get_save_path (movie);
@@ -114,7 +112,7 @@ public class ScreenTests {
 	[InlineData ("file:///sdcard/elravex-failed.mp4", "")]
 	public void files_opened_from_other_apps_raise_the_decoded_path (string intent, string path) {
 		viewer ();
-		IntentPlugin.get_instance ().set_path (intent);
+		Player.run ("open " + intent);
 		Player.step ();
 		Assert.Equal ("", IntentPlugin.get_instance ().get_path ());
 		Assert.Equal (path, Core.get_instance ().active_movie_path);
