@@ -61,6 +61,7 @@ public static class Engine {
         time = 0; frame_count = 0;
         Resources.clear_cache();
         Application.opened_urls.Clear();
+        AndroidJavaObject.intent_path = null;
         Application.loadedLevelName = "";
         Application.quit_requested = false;
     }
