@@ -170,7 +170,9 @@ public static class Scenes {
 		focus_manager ();
 		var canvas = page ();
 		ui<Text> ("feedback_text", canvas, 0, 50, 400);
-		ui<Text> ("Text", ui<FocusButtonBehaviour> ("on_feedback_send", canvas, 0, -200, 350).gameObject, 0, 0, 0).text = "Send";
+		var send = ui<FocusButtonBehaviour> ("on_feedback_send", canvas, 0, -200, 350);
+		send.refocus = true;
+		ui<Text> ("Text", send.gameObject, 0, 0, 0).text = "Send";
 		ui<Image> ("loading", canvas, 0, 0, 400);
 	}
 }

@@ -120,6 +120,10 @@ public class MarkerTests {
 		Player.step ();
 		var image = second.opened.GetComponentInChildren<RawImage> ();
 		Assert.False (image.enabled);
+		var full = second.opened.transform.Find ("image_fullscreen").GetComponent<RawImage> ();
+		Assert.True (Player.until (() => full.texture != null, 3));
+		Assert.True (full.enabled);
+		Assert.Equal (new Vector2 (320, 320), full.rectTransform.sizeDelta);
 		var text = second.opened.GetComponentInChildren<HotspotTextBehaviour> ().GetComponent<Text> ();
 		Core.get_instance ().hotspot_visiblity = -1f;
 		Player.step ();
@@ -128,6 +132,15 @@ public class MarkerTests {
 		second.close ();
 		Player.step ();
 		Assert.Null (ViewerFlow.marker ("Inside"));
+		second.image = Player.media ("media_clip").file;
+		second.image.download = false;
+		Player.run ("look 180 30", "wait 1", "look 216 0");
+		Assert.True (Player.until (() => second.opened != null, 3));
+		var video = second.opened.transform.Find ("video_fullscreen");
+		Assert.True (Player.until (() => video.localScale.y == 32f, 3));
+		Assert.True (video.GetComponent<Renderer> ().enabled);
+		Assert.EndsWith ("hls_2M.m3u8", video.GetComponent<MediaPlayer> ().opened_path);
+		Assert.False (second.opened.transform.Find ("video").GetComponent<Renderer> ().enabled);
 	}
 
 	[Fact]

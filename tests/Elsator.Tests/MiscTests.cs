@@ -9,9 +9,16 @@ using Xunit;
 public class MiscTests {
 	[Fact]
 	public void keypad_digits_typed_and_deleted_become_the_viewer_id_of_the_logs () {
+		// A key fires again once the gaze has left it and come back.
+		void keys (params string[] keys) {
+			foreach (var key in keys) if (key == "away") Player.run ("look 9.5 60", "wait 1"); else TestcFlow.gaze ("on_input_" + key);
+		}
 		TestcFlow.to_lobby (() => {
-			foreach (var key in new[] { "on_input_4", "on_input_7", "on_input_10", "on_input_2" }) TestcFlow.gaze (key);
-			Assert.Equal ("42", Player.find ("input_text").GetComponent<Text> ().text);
+			var input = Player.find ("input_text").GetComponent<Text> ();
+			keys ("4", "2", "10", "7", "away", "7");
+			Assert.Equal ("477", input.text);
+			keys ("10", "away", "10", "2");
+			Assert.Equal ("42", input.text);
 		});
 		Assert.True (Player.until (() => Player.received ("api/logging").Any (p => p.Contains ("\"enduser_id\":\"42\""))));
 	}

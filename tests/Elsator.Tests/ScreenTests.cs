@@ -79,7 +79,9 @@ public class ScreenTests {
 		string saved = Path.Combine (Application.persistentDataPath, "parse", "Feedback");
 		if (text == "") {
 			Assert.False (Directory.Exists (saved));
-			return;
+			text = "Later";
+			Player.run ("type feedback_text " + text, "look 0 0", "wait 1", "look 0 -30", "wait 4");
+			Assert.Equal ("elsator_feedback_completed", Application.loadedLevelName);
 		}
 		Assert.Equal (text, Player.find ("feedback_result_text").GetComponent<UnityEngine.UI.Text> ().text);
 		Assert.Contains (text, File.ReadAllText (Assert.Single (Directory.GetFiles (saved))));

@@ -142,6 +142,14 @@ public class ViewerTests {
 		Player.wait (4);
 		Assert.Equal (1000f, overlay.transform.localPosition.z);
 		Assert.False (Player.find ("media_loading").GetComponent<RawImage> ().enabled);
+		var hotspot = DataManager.get_instance ().hotspots.First ();
+		Player.run ("look 180 -9");
+		Assert.True (Player.until (() => hotspot.opened != null, 3));
+		var loading = hotspot.opened.transform.Find ("loading").GetComponent<Image> ();
+		Player.step ();
+		Assert.True (loading.enabled);
+		Assert.True (Player.until (() => !loading.enabled));
+		Assert.NotNull (hotspot.opened.transform.Find ("image").GetComponent<RawImage> ().texture);
 		Player.media ("media_clip").navigate ();
 		Player.step ();
 		Assert.True (Player.find ("media_loading").GetComponent<RawImage> ().enabled);
