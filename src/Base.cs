@@ -578,6 +578,7 @@ public class ElsatorFile
                                 callback(target);
                             }
                         });
+                        return;
                     }
                 }
                 else if (is_copied_path_available())

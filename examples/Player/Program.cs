@@ -5,6 +5,7 @@
 //                    (a link at offset ratios x,y sits at yaw 3.6*x, pitch 1.8*(y-50))
 //   wait SECONDS     keep stepping frames that long before the next command
 //   key NAME         a key (KeyCode name, e.g. escape) pressed during the next frame
+//   button           the VR controller's button (Daydream click, Gear VR) pressed during the next frame
 //   click LABEL      the GUI button with that label (may be empty) pressed in the next OnGUI pass
 //   type NAME TEXT   set the text of the Text on the active object NAME
 //   send OBJECT METHOD [ARG]  a message from the device side to the active object OBJECT, as
@@ -15,10 +16,12 @@
 // Options: --scene NAME (first scene, default elsator_awake), --data PATH (persistent data,
 // default <temp>/elsator-player/persistent), --streaming PATH (streaming assets, default
 // examples/data/streaming of this repository), --fps N (default 30), --editor (run as in the
-// editor). `-platform NAME` is left to
+// editor), --network wifi|carrier|none (the device's network, default wifi), --android (run as on
+// an Android phone). `-platform NAME` is left to
 // the program, which reads it from the process arguments.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -28,6 +31,10 @@ using UnityEngine.UI;
 
 public static class Program {
 	static float wait_until;
+	static readonly Dictionary<string, NetworkReachability> networks = new Dictionary<string, NetworkReachability> {
+		{ "wifi", NetworkReachability.ReachableViaLocalAreaNetwork },
+		{ "carrier", NetworkReachability.ReachableViaCarrierDataNetwork },
+		{ "none", NetworkReachability.NotReachable } };
 
 	static int Main (string[] args) {
 		string scene = "elsator_awake", data = null, streaming = null;
@@ -36,11 +43,13 @@ public static class Program {
 			string a = args[i], v = i + 1 < args.Length ? args[i + 1] : null;
 			if (a == "-platform") { i++; continue; }
 			if (a == "--editor") { Application.isEditor = true; continue; }
+			if (a == "--android") { Application.platform = RuntimePlatform.Android; continue; }
 			if (v == null || !a.StartsWith ("--")) return usage ("unexpected argument " + a);
 			i++;
 			if (a == "--scene") scene = v;
 			else if (a == "--data") data = v;
 			else if (a == "--streaming") streaming = v;
+			else if (a == "--network" && networks.ContainsKey (v)) Application.internetReachability = networks[v];
 			else if (a == "--fps" && float.TryParse (v, NumberStyles.Float, CultureInfo.InvariantCulture, out fps) && fps > 0) { }
 			else return usage ("unknown option " + a + " " + v);
 		}
@@ -80,7 +89,7 @@ public static class Program {
 
 	static int usage (string why) {
 		Console.Error.WriteLine ("[host] " + why);
-		Console.Error.WriteLine ("usage: Player [--scene NAME] [--data PATH] [--streaming PATH] [--fps N] [--editor] [-platform NAME] < commands");
+		Console.Error.WriteLine ("usage: Player [--scene NAME] [--data PATH] [--streaming PATH] [--fps N] [--editor] [--network wifi|carrier|none] [--android] [-platform NAME] < commands");
 		return 2;
 	}
 
@@ -111,6 +120,9 @@ public static class Program {
 			KeyCode key;
 			if (w.Length == 2 && Enum.TryParse (w[1], true, out key)) { Engine.press_key (key); return true; }
 			break;
+		case "button":
+			Engine.press_button ();
+			return true;
 		case "click":
 			Engine.click (rest);
 			return true;

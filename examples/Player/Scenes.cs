@@ -118,12 +118,14 @@ public static class Scenes {
 	}
 
 	// The gaze and controller pointers of the focus buttons; without pointer objects the gaze goes
-	// through the centre of the main camera and no controller is connected.
-	static void focus_manager () {
+	// through the centre of the main camera and no controller is connected. On Daydream, where the
+	// gaze casts no ray, the controller is connected and points where the head looks.
+	static void focus_manager (GameObject head) {
 		var g = obj ("FocusDataManager", null, 0, 0, 0);
 		var m = g.AddComponent<FocusDataManager> ();
 		m.gaze_behaviour = obj ("gaze_pointer", g, 0, 0, 0).AddComponent<ElsatorPointerGazeBehaviour> ();
 		m.controller_behaviour = obj ("controller_pointer", g, 0, 0, 0).AddComponent<ElsatorPointerControllerBehaviour> ();
+		if (Core.get_instance ().is_daydream ()) m.controller_behaviour.pointer = obj ("controller_laser", head, 0, 0, 10);
 	}
 
 	// The viewer: the media rotations (touch-look root > root > yaw > pitch > roll, the screens go
@@ -140,7 +142,7 @@ public static class Scenes {
 		c.roll_object = obj ("roll", c.pitch_object, 0, 0, 0);
 		c.spatial_audio_root_object = c.roll_object;
 		obj ("log_update", null, 0, 0, 0).AddComponent<LogUpdateBehaviour> ();
-		focus_manager ();
+		focus_manager (c.cardboard_head);
 
 		foreach (string eye in new[] { "StereoManagerLeft", "StereoManagerRight" }) {
 			var g = obj (eye, null, 0, 0, 0);
@@ -166,8 +168,7 @@ public static class Scenes {
 	// Feedback form: the text typed in, the send button below it (look down ~30 degrees) and the
 	// loading icon shown while sending.
 	static void feedback () {
-		rig<elsator_feedback> ("elsator_feedback");
-		focus_manager ();
+		focus_manager (rig<elsator_feedback> ("elsator_feedback").cardboard_head);
 		var canvas = page ();
 		ui<Text> ("feedback_text", canvas, 0, 50, 400);
 		ui<Text> ("Text", ui<FocusButtonBehaviour> ("on_feedback_send", canvas, 0, -200, 350).gameObject, 0, 0, 0).text = "Send";

@@ -1,4 +1,5 @@
-// Stand-in for the Google VR SDK for Unity (GvrViewer, GvrController): holds the values set on it.
+// Stand-in for the Google VR SDK for Unity (GvrViewer, GvrController): holds the values set on it; the
+// controller's click is the host's button press (one frame).
 using UnityEngine;
 
 public class GvrViewer : MonoBehaviour {
@@ -8,6 +9,5 @@ public class GvrViewer : MonoBehaviour {
 }
 
 public static class GvrController {
-    // Daydream controller click this frame; set by a host or test in place of the controller.
-    public static bool ClickButtonDown { get; set; }
+    public static bool ClickButtonDown => Engine.button_down;
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the player loop and the host hooks (frame step, scene loading, input).
+// Stand-in for the Unity engine (UnityEngine): the player loop and the host hooks (frame step, scene loading, input, controller button).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,6 +21,7 @@ public static class Engine {
     static readonly List<Object> destroy_queue = new List<Object>();
     static readonly List<Coroutine> coroutines = new List<Coroutine>();
     static HashSet<KeyCode> keys_pending = new HashSet<KeyCode>(), keys_now = new HashSet<KeyCode>();
+    static bool button_pending, button_now;
     static List<string> clicks_pending = new List<string>(), clicks_now = new List<string>();
     static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
     static bool in_step, in_gui;
@@ -36,6 +37,7 @@ public static class Engine {
             time += dt; delta_time = dt; frame_count++;
             if (pending_level != null) { var n = pending_level; pending_level = null; do_load(n); }
             keys_now = keys_pending; keys_pending = new HashSet<KeyCode>();
+            button_now = button_pending; button_pending = false;
             foreach (var c in live_components()) if (c.awoken && !c.started && c.live_enabled) start(c);
             foreach (var c in live_components()) if (c.started && c.live_enabled) send(c, "Update");
             tick_coroutines();
@@ -44,7 +46,7 @@ public static class Engine {
             try { foreach (var c in live_components()) if (c.started && c.live_enabled) send(c, "OnGUI"); }
             finally { in_gui = false; clicks_now.Clear(); }
             flush_destroy();
-            keys_now.Clear();
+            keys_now.Clear(); button_now = false;
         } finally { in_step = false; }
         if (pending_level != null) { var n = pending_level; pending_level = null; do_load(n); }
     }
@@ -57,6 +59,7 @@ public static class Engine {
         foreach (var g in objects.ToArray()) if (g.transform.parent_t == null) destroy_go(g);
         objects.Clear(); destroy_queue.Clear(); coroutines.Clear();
         keys_pending.Clear(); keys_now.Clear(); clicks_pending.Clear(); clicks_now.Clear();
+        button_pending = button_now = false;
         lock (errors) errors.Clear();
         pending_level = null; in_step = in_gui = false; suppress = 0; loading_asset = false;
         time = delta_time = 0; frame_count = 0;
@@ -67,9 +70,11 @@ public static class Engine {
     }
 
     public static void press_key(KeyCode k) => keys_pending.Add(k);
+    public static void press_button() => button_pending = true;
     public static void click(string label) => clicks_pending.Add(label);
     public static bool consume_click(string label) => in_gui && label != null && clicks_now.Remove(label);
     internal static bool key_down(KeyCode k) => keys_now.Contains(k);
+    internal static bool button_down => button_now;
 
     public static string tree() {
         var sb = new StringBuilder();

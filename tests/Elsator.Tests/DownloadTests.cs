@@ -66,7 +66,8 @@ public class DownloadTests {
 		TestcFlow.gaze (TestcFlow.marker ("To the garden"));
 		TestcFlow.gaze (TestcFlow.marker ("Watch the clip"));
 		Assert.Equal ("Download 0.0 MB of media now?", Player.find ("StickDialog(Clone)").transform.Find ("Text").GetComponent<Text> ().text);
-		TestcFlow.gaze ("ButtonYes");
+		TestcFlow.gaze (Player.find ("ButtonYes"), 0);
+		Assert.True (Player.until (() => Player.find ("StickDownload(Clone)") != null, 3));
 		Assert.True (Player.until (() => ElsatorMedia.active_media == clip));
 		Assert.True (clip.file.is_copied_path_available ());
 

@@ -43,6 +43,16 @@ public class FocusTests {
 		FocusDataManager.get_instance ().on_press ();
 		Assert.Equal (1, none);
 		Assert.Equal ("12", input.text);
+
+		// On Daydream the gaze fills nothing; the controller's button fires what it points at.
+		Player.reset ();
+		Core.get_instance ().platform = "daydream";
+		Engine.load_level ("elsator_awake");
+		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
+		Player.run ("look 9.5 3.8", "wait 2.5");
+		Assert.Null (Player.find ("on_input_done"));
+		Player.run ("button", "wait 0.1");
+		Assert.NotNull (Player.find ("on_input_done"));
 	}
 
 	[Fact]

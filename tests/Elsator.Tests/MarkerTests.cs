@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
@@ -16,10 +17,22 @@ public class MarkerTests {
 
 	static string subtitle () => Player.find ("subtitle").GetComponent<Text> ().text;
 
-	[Fact]
-	public void job6_video_plays_on_the_sphere_and_loops () {
-		var player = clip ();
+	// A packaged video over 1 GB: the downloaded copy moved into the streaming assets.
+	static void packaged_large (ElsatorMedia m) {
+		m.file.streaming = m.file.download = false;
+		m.file.size = 2000000000;
+		string apk = Directory.CreateDirectory (Path.Combine (Application.persistentDataPath, "..", "apk")).FullName;
+		File.Move (m.file.get_copied_path (), Path.Combine (apk, m.file.get_short_name ()));
+		Core.get_instance ().streaming_assets_path = apk;
+	}
+
+	[Theory]
+	[InlineData (false)]
+	[InlineData (true)]
+	public void job6_video_plays_on_the_sphere_and_loops (bool packaged) {
+		var player = clip (packaged ? packaged_large : null);
 		Assert.EndsWith ("5c7e9a1b3d05.mp4", player.opened_path);
+		Assert.Single (player.GetComponents<MediaPlayer> ());
 		Assert.Equal (3000f, player.GetDurationMs ());
 		float last = 0;
 		Assert.True (Player.until (() => { float t = player.GetCurrentTimeMs (), was = last; last = t; return t < was; }, 4));

@@ -58,6 +58,7 @@ public static class Player {
 		Application.streamingAssetsPath = Path.Combine (repo, "examples", "data", "streaming");
 		Application.isEditor = false;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Application.platform = RuntimePlatform.LinuxPlayer;
 		Engine.scene_builder = Scenes.build;
 		Engine.log = Environment.GetEnvironmentVariable ("ELSATOR_TEST_LOG") is string l ? new StreamWriter (l, true) { AutoFlush = true } : TextWriter.Null;
 		if (server == null) {
