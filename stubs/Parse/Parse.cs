@@ -18,7 +18,6 @@ public class ParseObject {
     public ParseObject(string className) { ClassName = className; }
 
     public object this[string key] {
-        get { lock (gate) return fields.TryGetValue(key, out var v) ? v : null; }
         set { lock (gate) fields[key] = value; }
     }
 

@@ -32,7 +32,7 @@ public class MarkerTests {
 	public void job6_video_plays_on_the_sphere_and_loops (bool packaged) {
 		var player = clip (packaged ? packaged_large : null);
 		Assert.EndsWith ("5c7e9a1b3d05.mp4", player.opened_path);
-		Assert.Single (player.GetComponents<MediaPlayer> ());
+		Assert.Single (player.gameObject.GetComponents<MediaPlayer> ());
 		Assert.Equal (3000f, player.GetDurationMs ());
 		float last = 0;
 		Assert.True (Player.until (() => { float t = player.GetCurrentTimeMs (), was = last; last = t; return t < was; }, 4));
