@@ -11,8 +11,8 @@
 //   send OBJECT METHOD [ARG]  a message from the device side to the active object OBJECT, as
 //                    a native plug-in sends it (e.g. a scanned QR code, a thumbnail's path)
 //   open PATH        a file opened from another app: the device's pending intent path
-//   tree             print the active objects with their texts and textures (after a line
-//                    '== tree: SCENE, frame N, T s')
+//   tree             print the active objects with the texts and textures of their enabled parts
+//                    (after a line '== tree: SCENE, frame N, T s')
 //   quit             (end of input quits too, once the current wait is over)
 // Options: --scene NAME (first scene, default elsator_awake), --data PATH (persistent data,
 // default <temp>/elsator-player/persistent), --streaming PATH (streaming assets, default

@@ -85,7 +85,7 @@ public static class Engine {
         if (!g.activeInHierarchy) return;
         sb.Append(' ', depth * 2).Append(g.name);
         foreach (var c in g.components) {
-            if (c.destroyed) continue;
+            if (c.destroyed || c is Behaviour b && !b.enabled || c is Renderer r && !r.enabled) continue;
             string d = null;
             try { d = c.describe(); } catch (Exception) { }
             if (d != null) sb.Append(" [").Append(c.GetType().Name).Append(": ").Append(d).Append(']');

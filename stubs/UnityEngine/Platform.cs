@@ -1,9 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): Screen, SystemInfo and the Android bridge. Values that
 // Unity reads from the device are fixed statics here (the gyroscope flag is settable); there is no
-// Android device, so Java calls do nothing and return default values, except that the plug-in class
-// com.elravex.elsator.IntentPlugin keeps the pending path of a file opened from another app (its
-// set_path replaces it, its get_path answers it; the host sets it as the device does when another app
-// shares a file).
+// Android device, so Java calls are recorded (static calls without a result also logged), do nothing
+// and return default values, except that the plug-in class com.elravex.elsator.IntentPlugin keeps the
+// pending path of a file opened from another app (its set_path replaces it, its get_path answers it;
+// the host sets it as the device does when another app shares a file).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -69,6 +69,7 @@ public class AndroidJavaObject : IDisposable {
     protected void record(string what) { lock (calls) calls.Add(class_name + "." + what); }
     public void CallStatic(string methodName, params object[] args) {
         record(methodName);
+        Debug.Log("AndroidJavaObject: " + class_name + "." + methodName);
         if (class_name == intent_plugin && methodName == "set_path") intent_path = args[1] as string;
     }
     public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) {
