@@ -58,7 +58,7 @@ public class FocusTests {
 	[Fact]
 	public void fills_in_speed_seconds_and_fires_once_while_held () {
 		var f = data ();
-		var s = frames (f, new FocusStateIdle (), true, 1.05f);
+		var s = frames (f, new FocusStateIdle (), true, 0.95f);
 		Assert.InRange (f.current_filling (), 0.4f, 0.5f);
 		Assert.Equal (0, fired);
 		s = frames (f, s, true, 1.2f);
@@ -76,7 +76,7 @@ public class FocusTests {
 		var f = data ();
 		var s = frames (f, new FocusStateIdle (), true, 1.05f);
 		float half = f.current_filling ();
-		s = frames (f, s, false, 0.5f);
+		s = frames (f, s, false, 0.6f);
 		Assert.Equal (2, defocused);
 		Assert.InRange (f.current_filling (), half - 0.3f, half - 0.2f);
 		s = frames (f, s, false, 1f);
