@@ -8,10 +8,13 @@ public class ActionFromUrl : MonoBehaviour {
 	public System.Action<WWW> action = null;
 	public int timeout = 50000;
 	public int start_time;
+	// Set by run (): the throwaway object goes with the component; otherwise only the component.
+	public bool own_object = false;
+	WWW www;
 
 	IEnumerator Start () {
 		// Start a download of the given URL
-		WWW www = new WWW (url);
+		www = new WWW (url);
 		yield return www;
 
 		if (www.error != null) {
@@ -22,8 +25,8 @@ public class ActionFromUrl : MonoBehaviour {
 			action.Invoke (www);
 		}
 
-		// Destroys the whole host GameObject, not just this component.
-		Destroy (gameObject);
+		www.Dispose ();
+		Destroy (own_object ? (Object)gameObject : this);
 	}
 
 	void Update() {
@@ -33,7 +36,8 @@ public class ActionFromUrl : MonoBehaviour {
 
 			action.Invoke(null);
 
-			Destroy (gameObject);
+			www.Dispose ();
+			Destroy (own_object ? (Object)gameObject : this);
 		}
 	}
 
@@ -43,6 +47,7 @@ public class ActionFromUrl : MonoBehaviour {
 	public static void run(string url, System.Action<WWW> action) {
 		var obj = new GameObject ("ActionFromUrl");
 		var action_comp = obj.AddComponent<ActionFromUrl> ();
+		action_comp.own_object = true;
 		action_comp.url = url;
 		action_comp.action = action;
 		action_comp.start_time = TimeUtils.now_in_milliseconds ();

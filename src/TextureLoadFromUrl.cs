@@ -28,6 +28,7 @@ public class TextureLoadFromUrl : MonoBehaviour {
 			action_gameobject (gameObject);
 		}
 
+		www.Dispose ();
 		Destroy (this);
 	}
 
@@ -54,6 +55,7 @@ public class AudioClipLoadFromUrl : MonoBehaviour {
 			action_audiosource (audio_source, www.GetAudioClip ());
 		}
 
+		www.Dispose ();
 		// Removes only this component, so the AudioSource stays.
 		Destroy (this);
 	}
@@ -66,6 +68,7 @@ public static class AudioSourceExtension{
 		var c = audio_source.gameObject.AddComponent<AudioClipLoadFromUrl> ();
 		c.url = url;
 		c.action = action;
+		c.action_audiosource = (source, clip) => source.clip = clip;
 	}
 
 }

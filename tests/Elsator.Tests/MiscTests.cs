@@ -76,6 +76,23 @@ public class MiscTests {
 		Assert.Equal ("Unknown\nDuration", movie.get_ui_instance ().duration_text);
 	}
 
+	[Fact]
+	public void clip_and_download_loaded_onto_an_existing_object () {
+		Player.reset ();
+		string wav = Path.Combine (Application.persistentDataPath, "bell.wav");
+		File.WriteAllBytes (wav, System.Text.Encoding.ASCII.GetBytes ("RIFF\x04\0\0\0WAVE"));
+		var speaker = new GameObject ("speaker");
+		var source = speaker.AddComponent<AudioSource> ();
+		source.load_from_url ("file://" + wav);
+		string got = null;
+		speaker.action_from_url ("file://" + wav, w => got = w.url);
+		Player.wait (0.2f);
+		Assert.Equal ("bell", source.clip?.name);
+		Assert.Equal ("file://" + wav, got);
+		Assert.Same (speaker, Player.find ("speaker"));
+		Assert.Same (source, speaker.GetComponent<AudioSource> ());
+	}
+
 	[Theory]
 	[InlineData ("http://media.example/v.mp4", false, true)]
 	[InlineData ("https://media.example/v.mp4", false, true)]
