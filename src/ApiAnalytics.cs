@@ -41,7 +41,7 @@ public class ApiAnalytics {
 				if(t.Exception != null) {
 					Debug.Log("Exception:" + t.Exception);
 				}
-				if(t.IsCompleted){
+				if(t.Status == System.Threading.Tasks.TaskStatus.RanToCompletion){
 					Debug.Log("Success" + t.Result);
 				}
 			}

@@ -27,6 +27,12 @@ public class LargeFileDownloaderDebug : MonoBehaviour
         controller.start (files);
     }
 
+    // The static download events hold the manager; they are let go with this component.
+    private void OnDestroy () {
+        if (controller != null)
+            controller.despose ();
+    }
+
     private void on_complete(LargeFileDownloader.DownloadEvent e) {
         Debug.Log ("Download completed: " + e.fileURL);
         // Failures also arrive through the completion event, with error set.

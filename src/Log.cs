@@ -121,15 +121,15 @@ public class Log {
 	}
 
 	/// <summary>
-	/// Black 256x128 map with one white pixel per sample; v is flipped so v=0 maps to row 128, just
-	/// past the top row.
+	/// Black 256x128 map with one white pixel per sample; v is flipped so v=0 maps to the top row,
+	/// 127.
 	/// </summary>
 	public static Texture2D loggin_generate() {
 		if (logging != null) {
 			if (logging.samples.Count > 0) {
 				var w = 256;
 				var h = 128;
-				var y_offset = h;
+				var y_offset = h - 1;
 
 				var texture = new Texture2D (w, h);
 				for (int y=0; y<texture.height; y++) {

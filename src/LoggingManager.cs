@@ -201,8 +201,7 @@ public class LoggingManager {
 		}
 
 		public string generate_viewing_id() {
-			// Ten characters from 36 symbols; Random.value is below 1, so the index stays in
-			// 0..35.
+			// Ten characters from 36 symbols, each index drawn in 0..35.
 			var new_viewing_id = create_random_string (10);
 			Debug.Log ("==new_viewing_id: " + new_viewing_id);
 			return new_viewing_id;
@@ -214,7 +213,7 @@ public class LoggingManager {
 			var charsLen = chars.Length;
 			var random_str = string.Empty;
 			for (var i = 0; i < len; i++) {
-				random_str += char_arr [(int)Mathf.Floor(Random.value*charsLen)];
+				random_str += char_arr [Random.Range (0, charsLen)];
 			}
 			return random_str;
 		}
@@ -243,8 +242,8 @@ public class LoggingManager {
 		}
 
 		if (event_type_list.Contains (event_name) == true) {
-			// The data must be a LogData; store() dereferences it without a null check.
-			store (data as LogData);
+			// Data that is not a LogData (or none) is stored as the event name alone.
+			store (data as LogData ?? new LogData (event_name, (ElsatorMedia)null));
 		
 		}
 	}
@@ -271,7 +270,9 @@ public class LoggingManager {
 
 		// Remote instructions may be applied again after a restart, because the used list is
 		// emptied here.
-		used_instruction_ids.Clear ();
+		lock (used_instruction_ids) {
+			used_instruction_ids.Clear ();
+		}
 	}
 
 	public void update() {
@@ -334,15 +335,17 @@ public class LoggingManager {
 					if(instuction_list.Count > 0){
 						// Only the first unseen instruction is applied per poll; later ones wait
 						// for following polls.
-						var instruction = instuction_list.FirstOrDefault( i => used_instruction_ids.Contains(i._id) == false);
-						if(instruction == null){
-							return;
-						}
-						Debug.Log ("instruction._id :" + instruction._id);
-						used_instruction_ids.Add(instruction._id);
+						lock (used_instruction_ids) {
+							var instruction = instuction_list.FirstOrDefault( i => used_instruction_ids.Contains(i._id) == false);
+							if(instruction == null){
+								return;
+							}
+							Debug.Log ("instruction._id :" + instruction._id);
+							used_instruction_ids.Add(instruction._id);
 
-						if(instruction.code == "change_scene"){
-							ElsatorMedia.navigate_remotely(instruction.media);
+							if(instruction.code == "change_scene"){
+								ElsatorMedia.navigate_remotely(instruction.media);
+							}
 						}
 					}
 				}
@@ -390,13 +393,11 @@ public class LoggingManager {
 		var call_task = HttpTask.post_json_async (ConfigManager.get_instance().app_config.answer_api_url, json_string);
 		call_task.ContinueWith (
 			t => {
-				// Result is read before the exception check; on a faulted task this throws inside
-				// the continuation.
-				Debug.Log(t.Result);
 				if(t.Exception != null) {
 					Debug.Log(t.Exception.ToString());
 					return;
 				}
+				Debug.Log(t.Result);
 
 			}
 		);

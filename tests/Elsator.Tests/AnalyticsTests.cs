@@ -65,6 +65,7 @@ public class AnalyticsTests {
 		m.execute ("scene_shown", new LoggingManager.LogData ("scene_shown", Player.media ("media_lobby")));
 		m.execute ("on_home", new LoggingManager.LogData ("on_home", (ElsatorMedia)null));
 		m.execute ("link_selected", new LoggingManager.LogData ("link_selected", DataManager.get_instance ().links[0]));
+		m.execute ("action_selected");
 		frames (25);
 		Thread.Sleep (300);
 		Assert.Empty (Player.received ("api/logging"));
@@ -74,7 +75,7 @@ public class AnalyticsTests {
 		Thread.Sleep (300);
 		var batch = JObject.Parse (Assert.Single (Player.received ("api/logging")));
 		Assert.Equal ("7e1b5a9c3d204f68_" + m.storage.partial_viewing_id, (string)batch["viewing_id"]);
-		Assert.Equal (new[] { "scene_shown", "link_selected" }, batch["log_list"].Select (l => (string)l["data"]["event_type"]));
+		Assert.Equal (new[] { "scene_shown", "link_selected", "action_selected" }, batch["log_list"].Select (l => (string)l["data"]["event_type"]));
 		Assert.Equal ("Link", (string)batch["log_list"][1]["data"]["marker_type"]);
 	}
 
