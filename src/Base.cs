@@ -140,7 +140,6 @@ public class ElsatorBundle
 
     public static void update_with_latest_online_bundle(string project_id)
     {
-		updating = false;
 		Debug.Log ("update_with_latest_online_bundle " + updating.ToString ());
         if (!updating)
         {
@@ -154,12 +153,16 @@ public class ElsatorBundle
             // manager reports it is initialized again.
             ApiManager.get_instance().post("api/bundle/get_latest", fields, (bundle) =>
             {
-                // A null response leaves updating set and initialized false, so on_update never
-                // completes this update.
+                // A null response leaves initialized false, so on_update never completes this
+                // update; updating is cleared so that a later call can try again.
                 if (bundle != null)
                 {
                     Debug.Log("Done: " + bundle);
                     DataManager.get_instance().init_customizes_with_bundle(bundle);
+                }
+                else
+                {
+                    updating = false;
                 }
             });
         }
@@ -234,7 +237,7 @@ public class ElsatorEffect : ElsatorBase3d
             return destination.download_required(force);
         }
 
-        return base.download_required();
+        return base.download_required(force);
     }
 }
 
@@ -271,10 +274,9 @@ public class ElsatorFile
     public string get_streaming_path(string rendition = "best", string external_path = "")
 	{
         string extension = Path.GetExtension(contents_path);
-        // Strips the extension from the contents path and adds a slash, giving a folder that holds
-        // the HLS renditions. Every occurrence of the extension text is removed, not only the
-        // trailing one.
-        string path = to_cdn(contents_path.Replace(extension, string.Empty) + "/");
+        // Strips the trailing extension (if any) from the contents path and adds a slash, giving a
+        // folder that holds the HLS renditions.
+        string path = to_cdn(contents_path.Substring(0, contents_path.Length - extension.Length) + "/");
         // The dev host is rewritten first. Its name contains the production host name, so the
         // reverse order would already have changed it.
         path = path.Replace("dev-cdn.media.example/content", "dev-cdn.media.example/movie");

@@ -107,12 +107,11 @@ public class ElsatorBaseReader {
 
 			List<string> texts = new List<string>(text_without_rgba.Split(','));
 
-			// float.Parse uses the current culture, so a locale with a decimal comma may misread
-			// the alpha value.
-			float r = float.Parse(texts[0])/ 255.0f;
-			float g = float.Parse(texts[1])/ 255.0f;
-			float b = float.Parse(texts[2])/ 255.0f;
-			float a = float.Parse(texts[3]);
+			// Read with the invariant culture, so the alpha's decimal point holds on any locale.
+			float r = float.Parse(texts[0], System.Globalization.CultureInfo.InvariantCulture)/ 255.0f;
+			float g = float.Parse(texts[1], System.Globalization.CultureInfo.InvariantCulture)/ 255.0f;
+			float b = float.Parse(texts[2], System.Globalization.CultureInfo.InvariantCulture)/ 255.0f;
+			float a = float.Parse(texts[3], System.Globalization.CultureInfo.InvariantCulture);
 			return new Color(r,g,b,a);		
 		}
 		else {

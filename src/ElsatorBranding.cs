@@ -48,7 +48,7 @@ public class ElsatorBranding : ElsatorBase {
         if(Core.get_instance().skip_home_enabled()) {            
             this.template_media.navigate();
         } else {            
-            Debug.Log ("active_media + " + ElsatorMedia.active_media.file.safe_name);
+            Debug.Log ("active_media + " + ElsatorMedia.active_media?.file.safe_name);
             Router.get_instance().nagivate(template_level().scene_name);
         }
     }
@@ -155,10 +155,11 @@ public class ElsatorBranding : ElsatorBase {
     public static float get_float(int branding_level_id, float default_value) {
         ElsatorBranding branding = ElsatorBranding.get(branding_level_id);
 
-        if (branding != null) {
-            // float.Parse uses the current culture and throws on empty or malformed text; the
-            // default applies only when the branding is absent.
-            return float.Parse (branding.text);
+        float value;
+        // The text is read with a decimal point whatever the device's culture; an absent branding
+        // or empty or malformed text gives the default.
+        if (branding != null && float.TryParse (branding.text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value)) {
+            return value;
         }
 
         return default_value;
@@ -167,8 +168,9 @@ public class ElsatorBranding : ElsatorBase {
     public static int get_int(int branding_level_id, int default_value) {
         ElsatorBranding branding = ElsatorBranding.get(branding_level_id);
 
-        if (branding != null) {
-            return int.Parse (branding.text);
+        int value;
+        if (branding != null && int.TryParse (branding.text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out value)) {
+            return value;
         }
 
         return default_value;

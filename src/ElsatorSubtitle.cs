@@ -34,6 +34,8 @@ public class ElsatorSubtitle
                 separators.Add(i+1);
             }
         }
+        // The end of the text closes the last block as a blank line would.
+        separators.Add(splits.Count + 1);
 
         UnityEngine.Debug.Log(separators.Count);
         for (int i = 0; i < separators.Count -1; i++)
@@ -44,8 +46,7 @@ public class ElsatorSubtitle
             // Subtracts the index line, the time line and the blank line. A separator of 0 and
             // then 5 gives 5 - 0 - 3 = 2 text lines.
             int interval = second - first - 3;
-            // Blocks with no text lines are skipped, and so is a final block that has no trailing
-            // blank line.
+            // Blocks with no text lines are skipped.
             if(interval>0)
             {
                 string _contents = string.Empty;

@@ -77,9 +77,8 @@ public class Movie : ParseModelBase {
 			return false;
 		}
 		
-		// The dots are unescaped, so any run of four 1-3 digit groups split by any character also
-		// matches.
-		if (Regex.IsMatch (host, "[0-9]{1,3}.[0-9]{1,3}.[0-9]{1,3}.[0-9]{1,3}")) {
+		// Four 1-3 digit groups split by dots (an IP address) anywhere in the host.
+		if (Regex.IsMatch (host, "[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}")) {
 			return false;
 		}
 		

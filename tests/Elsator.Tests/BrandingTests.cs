@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,30 @@ public class BrandingTests {
 		ElsatorMedia.active_media = active == "template_media" ? ElsatorBranding.active_branding.template_media : data.medias.First (m => m._id == active);
 		ElsatorBranding.on_next_branding ();
 		Assert.True (Player.until (() => media_id == expected && Player.find ("canvas_auth(Clone)") == null));
+	}
+
+	[Fact]
+	public void a_branding_screen_opens_before_any_media_when_home_is_not_skipped () {
+		at_home ();
+		ElsatorTemplateLevel.get_home_template ().app_3d = false;
+		ElsatorMedia.active_media = null;
+		var viewer = elsator_cinema.active;
+		ElsatorBranding.active_branding.get_next ().navigate ();
+		Assert.True (Player.until (() => elsator_cinema.active != viewer && elsator_cinema.active != null));
+	}
+
+	[Fact]
+	public void numbers_in_texts_read_the_same_on_a_comma_decimal_locale () {
+		TestaData.link (TestaData.bundle (brandings: "{'_id': 'd', 'branding_level_id': 176, 'text': '0.5'}, {'_id': 'e', 'branding_level_id': 105, 'text': ''}"));
+		var culture = CultureInfo.CurrentCulture;
+		try {
+			CultureInfo.CurrentCulture = new CultureInfo ("de-DE");
+			Assert.Equal (0.5f, ElsatorBranding.get_float (176, 0));
+			Assert.Equal (2f, ElsatorBranding.get_float (105, 2));
+			Assert.Equal (new Color (1, 0, 0, 0.5f), new ElsatorBaseReader ().text_to_color ("rgba(255,0,0,0.5)"));
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Theory]

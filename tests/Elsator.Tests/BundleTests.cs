@@ -198,6 +198,7 @@ public class BundleTests {
 	[InlineData (s3, "original", "http://cdn.media.example/content/u1/clip.mp4")]
 	[InlineData (s3, "external", "http://other.example/x.m3u8")]
 	[InlineData ("http://localhost:1337/media/clip.mp4", "best", "http://localhost:1337/media/clip/hls_12M_2048-1536.m3u8")]
+	[InlineData ("http://localhost:1337/media/clip", "safe", "http://localhost:1337/media/clip/hls_2M.m3u8")]
 	public void streaming_paths_rewrite_storage_to_the_cdn (string contents, string rendition, string expected) {
 		var file = new ElsatorFile { contents_path = contents };
 		Assert.Equal (expected, file.get_streaming_path (rendition, "http://other.example/x.m3u8"));

@@ -24,6 +24,8 @@ public class MarkerTests {
 		string apk = Directory.CreateDirectory (Path.Combine (Application.persistentDataPath, "..", "apk")).FullName;
 		File.Move (m.file.get_copied_path (), Path.Combine (apk, m.file.get_short_name ()));
 		Core.get_instance ().streaming_assets_path = apk;
+		m.file.ensure_existence ();
+		Assert.False (m.file.streaming);
 	}
 
 	[Theory]

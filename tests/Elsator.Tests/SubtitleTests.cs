@@ -13,7 +13,10 @@ public class SubtitleTests {
 		Assert.Equal (60000, s.active_line.end_time);
 		Assert.Equal ("Two a\nTwo b\n", s.get_active_subtitle (4000));
 		s.sync_time (150000);
+		Assert.Equal ("Last without blank line\n", s.get_active_subtitle (150000));
+		s.sync_time (180000);
 		Assert.Null (s.active_line);
+		Assert.Equal ("Only\n", new ElsatorSubtitle ("1\n00:00:01,000 --> 00:00:02,000\nOnly").get_active_subtitle (1000));
 		Assert.Throws<System.ArgumentOutOfRangeException> (() => new ElsatorSubtitle ("1\n00:00:01,000 --> 00:00:02,000\n"));
 	}
 
