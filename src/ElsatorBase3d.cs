@@ -20,6 +20,7 @@ public class ElsatorBase3d : ElsatorBase {
 
     public bool use_show_start = false;
     public float show_start = 0f;
+    bool show_started = false;
     public bool use_show_end = false;
     public float show_end = 0f;
     public bool use_play_start = false;
@@ -72,11 +73,12 @@ public class ElsatorBase3d : ElsatorBase {
     }
 
     /// <summary>
-    /// Called on every create so that timed auto-press and auto-close can fire again when the
-    /// hotspot is recreated.
+    /// Called on every create so that timed show, auto-press and auto-close can fire again when
+    /// the hotspot is recreated.
     /// </summary>
     void reset_on_create() {
         this.should_create = false;
+        this.show_started = false;
         this.play_started = false;
         this.play_ended = false;
     }
@@ -360,11 +362,12 @@ public class ElsatorBase3d : ElsatorBase {
             download.update ();
         }
 
-        // Times are compared as whole units after truncation. show_start and show_end are checked
-        // on every frame, so they keep re-showing or re-hiding the hotspot for as long as the time
-        // is past them.
+        // Times are compared as whole units after truncation. show_start shows the hotspot once
+        // per create, so a dialog that hid it keeps it hidden; show_end is checked on every frame
+        // and keeps re-hiding it for as long as the time is past it.
         if (!should_create && link_object != null) {            
-            if (this.use_show_start && current_time > (int)show_start) {
+            if (this.use_show_start && show_started == false && current_time > (int)show_start) {
+                show_started = true;
                 this.on_show_start ();
             }
 

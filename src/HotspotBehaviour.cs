@@ -107,7 +107,7 @@ public class HotspotBehaviour : MonoBehaviour
                 }
                 // Turn off this hotspot's audio, by stopping the audiosource if necessary.
 
-		if (audio_source && Core.get_instance ().hotspot_visiblity < 0f) {
+		if (audio_source && Core.get_instance ().hotspot_visiblity <= 0f) {
 			audio_path = string.Empty;
 			audio_source.Stop ();
 		}

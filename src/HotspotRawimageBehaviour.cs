@@ -52,14 +52,16 @@ public class HotspotRawimageBehaviour : HotspotDeferredBehaviour
 				if (hotspot != null && hotspot.image != null) {
 					if (hotspot.image.element == "image") {
 						loading_started ();
+						// The callback may come after the hotspot is cleared or replaced.
+						ElsatorHotspot loaded = hotspot;
 						hotspot.image.assign_image (raw_image, true, (RawImage r) => {
 							if (r.texture != null) {
 								// image_size is a percentage: 50 gives 100 tall in default layout,
 								// 160 in any other layout.
-								float coef = hotspot.image_size / 100f;
+								float coef = loaded.image_size / 100f;
 
 								float size = 200f * coef;
-								if (hotspot.layout != "default") {
+								if (loaded.layout != "default") {
 									size = 320f * coef;
 								}
 

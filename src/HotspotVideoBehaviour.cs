@@ -35,13 +35,15 @@ public class HotspotVideoBehaviour : HotspotDeferredBehaviour
 					gameObject.transform.localScale = Vector3.zero;
 					loading_started ();
 					Debug.Log ("hotspot.image.assign_video");
+					// The callback may come after the hotspot is cleared or replaced.
+					ElsatorHotspot loaded = hotspot;
 					hotspot.image.assign_video (gameObject, (GameObject go) => {
 						// image_size is a percentage: 100 gives a height of 20, or 32 in
 						// fullscreen layout.
-						float coef = hotspot.image_size / 100f;
+						float coef = loaded.image_size / 100f;
 						float multiplier = 20f * coef;
 						
-						if (hotspot.layout == "fullscreen") {
+						if (loaded.layout == "fullscreen") {
 							multiplier = 32 * coef;
 						}
 
@@ -49,7 +51,7 @@ public class HotspotVideoBehaviour : HotspotDeferredBehaviour
 						if (media_player_ctrl != null) {
 							media_player_ctrl.on_loop = (MediaPlayerCtrl m) => {
 								Debug.Log ("on_loop");
-								hotspot.on_video_loop ();
+								loaded.on_video_loop ();
 							};
 
 							media_player_ctrl.on_ready = (MediaPlayerCtrl m) => {
@@ -69,7 +71,7 @@ public class HotspotVideoBehaviour : HotspotDeferredBehaviour
 						if (media_player != null) {
 							media_player.on_loop = (MediaPlayer m) => {
 								Debug.Log ("on_loop");
-								hotspot.on_video_loop ();
+								loaded.on_video_loop ();
 							};
 
 							// The player here reports size through an event, so scaling waits for

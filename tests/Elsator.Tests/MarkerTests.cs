@@ -98,6 +98,15 @@ public class MarkerTests {
 		Assert.InRange (elsator_cinema.active.get_current_time (), 1500, 1600);
 		Player.wait (1);
 		Assert.Null (hotspot.opened);
+		// Shown at its start time, then hidden behind its purchase question.
+		hotspot.use_play_start = hotspot.use_play_end = false;
+		hotspot.use_show_start = hotspot.purchase_required = true;
+		ViewerFlow.show ("media_garden");
+		ViewerFlow.show ("media_lobby");
+		Player.run ("look 180 -9");
+		Assert.True (Player.until (() => Player.find ("StickDialog(Clone)") != null, 3));
+		Player.run ("look 180 30", "wait 0.5");
+		Assert.Null (ViewerFlow.marker ("Reception"));
 	}
 
 	[Fact]
@@ -113,6 +122,31 @@ public class MarkerTests {
 		Player.step ();
 		Assert.Equal (-1f, Core.get_instance ().hotspot_visiblity);
 		Assert.Equal ("", Player.find ("hotspot_text").GetComponent<Text> ().text);
+		// Faded to zero, its audio stops.
+		var audio = Player.find ("hotspot_audio").GetComponent<AudioSource> ();
+		audio.clip = AudioClip.from_wav ("a", null);
+		audio.loop = true;
+		audio.Play ();
+		Core.get_instance ().hotspot_visiblity = 0f;
+		Player.step ();
+		Assert.False (audio.isPlaying);
+	}
+
+	[Fact]
+	public void hotspot_video_cleared_while_it_is_extracted_ends_its_loading () {
+		ViewerFlow.lobby ();
+		// A packaged video over 1 GB, copied out of the package before it plays.
+		var hotspot = DataManager.get_instance ().hotspots.First ();
+		hotspot.image = new ElsatorFile { hash = "v1", extension = ".mp4", element = "video", size = 2000000000, download = false };
+		string apk = Directory.CreateDirectory (Path.Combine (Application.persistentDataPath, "..", "apk")).FullName;
+		File.WriteAllBytes (Path.Combine (apk, hotspot.image.get_short_name ()), new byte[16]);
+		Core.get_instance ().streaming_assets_path = apk;
+		Player.run ("look 180 -9");
+		Assert.True (Player.until (() => hotspot.opened != null, 3));
+		var loading = hotspot.opened.transform.Find ("loading").GetComponent<Image> ();
+		Assert.True (Player.until (() => VideoManager.get_instance ().extract_zip_started && loading.enabled, 1));
+		foreach (var video in hotspot.opened.GetComponentsInChildren<HotspotVideoBehaviour> ()) video.clear ();
+		Assert.True (Player.until (() => !loading.enabled, 2));
 	}
 
 	[Fact]
