@@ -45,6 +45,9 @@ public class ElsatorProgress {
         this.on_cancel = on_cancel;
         this.urls = new List<string> (request.url_maps.Keys);
         if (opened != null && !opened.activeSelf) {
+            downloaded_urls.Clear ();
+            completed = false;
+            completed_executed = false;
             // The return value is the number of files the cache manager will fetch; on_completed
             // counts down against it.
             this.urls_count_to_download = Core.get_instance ().cache_file_manager.start (request, on_completed, on_progress, null, null, null);
@@ -90,7 +93,7 @@ public class ElsatorProgress {
                 download_slider.value = progress;
             }
             if (text != null) {
-                int total_count = urls.Count;
+                int total_count = urls_count_to_download;
                 // Shows the file currently being fetched, one past the finished ones. With 2 of 5
                 // done it reads "3" of 5.
                 int count = downloaded_urls.Count + 1;
@@ -111,8 +114,8 @@ public class ElsatorProgress {
     public void update ()
     {
         update_ui ();
-        // completed_executed is never reset, so on_next fires at most once for the life of this
-        // object, even if open() is called again.
+        // completed_executed is reset by open() and set by a cancel, so on_next fires at most once
+        // per open and never after a cancel.
         if (completed && !completed_executed) {
             completed_executed = true;
             close ();
@@ -182,6 +185,7 @@ public class ElsatorProgress {
     {
         // The urls of the request given to open().
         Core.get_instance ().cache_file_manager.cancel (urls);
+        completed_executed = true;
         close ();
         if (on_cancel != null) {
             on_cancel ();
@@ -190,7 +194,7 @@ public class ElsatorProgress {
 
     public void on_focus_button_pressed (GameObject go)
     {
-        on_cancel ();
+        on_download_cancel ();
     }
 
     public void destroy ()

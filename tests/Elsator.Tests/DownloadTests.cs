@@ -79,8 +79,10 @@ public class DownloadTests {
 		Assert.Null (Player.find ("StickDialog(Clone)"));
 	}
 
-	[Fact]
-	public void progress_overlay_cancel_stops_its_download () {
+	[Theory]
+	[InlineData (false)]
+	[InlineData (true)]
+	public void progress_overlay_cancel_stops_its_download (bool click) {
 		Player.start ();
 		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
 		var request = new CacheFileRequest ();
@@ -91,10 +93,33 @@ public class DownloadTests {
 		overlay.update ();
 		Assert.Equal ("Downloading 1 of 1: 0%", Player.find ("StickDownload(Clone)").transform.Find ("Text").GetComponent<Text> ().text);
 		var cancel = Player.find ("StickDownload(Clone)").transform.Find ("ButtonNo").GetComponent<FocusButtonBehaviour> ();
-		cancel.on_pressed_action (cancel.gameObject);
+		if (click) overlay.on_focus_button_pressed (cancel.gameObject); else cancel.on_pressed_action (cancel.gameObject);
 		Assert.False (Player.until (() => { overlay.update (); return next; }, 2));
 		Assert.True (cancelled);
 		Assert.False (Core.get_instance ().cache_file_manager.is_ready (request.url_maps));
+	}
+
+	[Fact]
+	public void progress_overlay_fires_next_once_per_open_and_not_after_a_cancel () {
+		Player.start ();
+		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
+		var request = new CacheFileRequest ();
+		request.merge (TestcFlow.big (1), true, true);
+		int next = 0;
+		var overlay = new ElsatorProgress (0.5f, 0.5f, null);
+		// The file arrives in the frame the cancel is pressed, before the overlay's update.
+		overlay.open (request, () => next++, null);
+		Assert.True (Player.until (() => Core.get_instance ().cache_file_manager.is_ready (request.url_maps)));
+		Player.step ();
+		var cancel = Player.find ("StickDownload(Clone)").transform.Find ("ButtonNo").GetComponent<FocusButtonBehaviour> ();
+		cancel.on_pressed_action (cancel.gameObject);
+		overlay.update ();
+		Assert.Equal (0, next);
+		for (int i = 1; i <= 2; i++) {
+			overlay.open (request, () => next++, null);
+			overlay.update ();
+			Assert.Equal (i, next);
+		}
 	}
 
 	[Fact]
