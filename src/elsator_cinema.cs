@@ -188,7 +188,7 @@ public class elsator_cinema : elsator_base {
         Quaternion head_horizontal = Quaternion.LookRotation(new Vector3(direction.x, 0f, direction.z));
         
         // calculate vision of user
-        float vision_altitude = direction.y * 90;
+        float vision_altitude = Mathf.Asin(direction.y) * Mathf.Rad2Deg;
         // Converts Unity's clockwise yaw from +z into an azimuth measured from +x: a yaw of 0
         // gives 90 and a yaw of 90 gives 0.
         float vision_azimuth = 90f - head_horizontal.eulerAngles.y;
@@ -397,8 +397,8 @@ public class elsator_cinema : elsator_base {
             roll_object.transform.localRotation = Quaternion.Euler(ElsatorMedia.active_media.roll, 0f, 0f);
             
             if (right_yaw != null) {
-                right_yaw.transform.localRotation = Quaternion.Euler(0f, -ElsatorMedia.active_media.right_pitch, 0f);
-                right_pitch.transform.localRotation = Quaternion.Euler(0f, 0f, -ElsatorMedia.active_media.right_yaw);
+                right_yaw.transform.localRotation = Quaternion.Euler(0f, -ElsatorMedia.active_media.right_yaw, 0f);
+                right_pitch.transform.localRotation = Quaternion.Euler(0f, 0f, -ElsatorMedia.active_media.right_pitch);
                 right_roll.transform.localRotation = Quaternion.Euler(ElsatorMedia.active_media.right_roll, 0f, 0f);
             }
         }
@@ -657,8 +657,8 @@ public class elsator_cinema : elsator_base {
                 local_scale = ElsatorMedia.active_media.template_level.get_branding_by_tag("template_local_scale");
             }
             if (local_scale != null) {
-                // The branding text must parse as a float or this throws.
-                canvas.transform.localScale *= float.Parse(local_scale.text);
+                // The branding text must parse as a float (a dot decimal) or this throws.
+                canvas.transform.localScale *= float.Parse(local_scale.text, System.Globalization.CultureInfo.InvariantCulture);
             }
             
             if (is_geometric_stereo()) {
@@ -689,8 +689,11 @@ public class elsator_cinema : elsator_base {
     }
     
     void remove_canvas(string canvas_name) {
-        // Restores the stereo layers and the right screen on every call, even when no canvas of
-        // that name exists.
+        // Does nothing when no canvas of that name exists; otherwise the stereo layers and the
+        // right screen are restored before it is destroyed.
+        if (!canvas_instances.ContainsKey(canvas_name)) {
+            return;
+        }
         if (is_geometric_stereo()) {
             if (screen_left != null && screen_right != null) {
                 screen_left.layer = VRUtils.left_eye_layer_id;

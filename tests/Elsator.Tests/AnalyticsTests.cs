@@ -23,7 +23,7 @@ public class AnalyticsTests {
 		Assert.True (posts.Length >= 2);
 		Assert.Contains ("\"start_viewer\"", posts[0]);
 		Assert.Contains ("\"scene_shown\"", posts[0]);
-		Assert.Contains (posts.Skip (1), p => p.Contains ("\"vision_grid_changed\"") && p.Contains ("\"x60_y330\""));
+		Assert.Contains (posts.Skip (1), p => p.Contains ("\"vision_grid_changed\"") && p.Contains ("\"x30_y330\""));
 	}
 
 	[Fact]

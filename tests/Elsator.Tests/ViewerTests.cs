@@ -42,6 +42,20 @@ public class ViewerTests {
 		Assert.True (Quaternion.Angle (Quaternion.Euler (0, -30, 0), cinema.yaw_object.transform.localRotation) < 0.1f);
 		Assert.True (Quaternion.Angle (Quaternion.Euler (0, 0, -10), cinema.pitch_object.transform.localRotation) < 0.1f);
 		Assert.True (Quaternion.Angle (Quaternion.Euler (5, 0, 0), cinema.roll_object.transform.localRotation) < 0.1f);
+		Player.run ("look 0 30", "wait 0.1");
+		Assert.Equal (30, VisionManager.get_instance ().x_grid);
+	}
+
+	[Fact]
+	public void world_canvas_on_stereo_media_keeps_the_viewer_mono () {
+		Player.start ();
+		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
+		Core.get_instance ().dual_view = true;
+		ElsatorMedia.active_media.vrtype = "TopBottom";
+		elsator_cinema.active.apply ();
+		VideoManager.get_instance ().extract_zip_completed = true;
+		Player.step ();
+		Assert.False (StereoManager.get_instance ().get_stereo ());
 	}
 
 	[Theory]
