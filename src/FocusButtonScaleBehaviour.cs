@@ -6,9 +6,9 @@ public class FocusButtonScaleBehaviour : MonoBehaviour {
 		this.gameObject.transform.LookAt (Camera.main.transform.position);
 		float ratio = 0f;
 		if (focus.current_filling () > 0f) {
-			// Scale shrinks as filling grows: 5 at filling 1, 10 at 0.5; zero filling gives zero
+			// Scale grows with the filling: 5 at filling 1, 2.5 at 0.5; zero filling gives zero
 			// scale.
-			ratio = 5f / focus.current_filling ();
+			ratio = 5f * focus.current_filling ();
 		}
 		gameObject.transform.localScale = new Vector3 (ratio, ratio, ratio);
 	}

@@ -63,8 +63,9 @@ public class elsator_advertisement : elsator_base {
 	public override void on_update () {
 		base.on_update();
 		
-		// Keeps firing every frame after the timeout, since send_clicked is never cleared here.
+		// Fires once after the timeout: send_clicked is cleared here.
 		if (send_clicked && TimeUtils.elapsed_in_milliseconds (send_clicked_time) > send_timeout) {
+			send_clicked = false;
 			Core.get_instance().active_shared_movie = false;
 			EventManager.get_instance().execute ("on_cinema", null);
 		}

@@ -79,6 +79,11 @@ public class FocusTests {
 		s = frames (f, s, false, 0.6f);
 		Assert.Equal (2, defocused);
 		Assert.InRange (f.current_filling (), half - 0.3f, half - 0.2f);
+		// A draining ring shrinks with it.
+		new GameObject ("camera") { tag = "MainCamera" }.AddComponent<Camera> ();
+		var ring = new GameObject ("ring").AddComponent<FocusButtonScaleBehaviour> ();
+		ring.OnFocus (f);
+		Assert.InRange (ring.transform.localScale.x, 0f, 5f * half);
 		s = frames (f, s, false, 1f);
 		Assert.True (f.is_unfilled ());
 		Assert.IsType<FocusStateIdle> (s);
