@@ -143,11 +143,15 @@ public class MarkerTests {
 		string apk = Directory.CreateDirectory (Path.Combine (Application.persistentDataPath, "..", "apk")).FullName;
 		File.WriteAllBytes (Path.Combine (apk, hotspot.image.get_short_name ()), new byte[16]);
 		Core.get_instance ().streaming_assets_path = apk;
+		// Extractions queue behind this gate, so none ends before the hotspot is cleared.
+		var gate = new System.Threading.Tasks.TaskCompletionSource ();
+		typeof (VideoManager).GetField ("extract_task", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue (VideoManager.get_instance (), gate.Task);
 		Player.run ("look 180 -9");
 		Assert.True (Player.until (() => hotspot.opened != null, 3));
 		var loading = hotspot.opened.transform.Find ("loading").GetComponent<Image> ();
 		Assert.True (Player.until (() => VideoManager.get_instance ().extract_zip_started && loading.enabled, 1));
 		foreach (var video in hotspot.opened.GetComponentsInChildren<HotspotVideoBehaviour> ()) video.clear ();
+		gate.SetResult ();
 		Assert.True (Player.until (() => !loading.enabled, 2));
 	}
 

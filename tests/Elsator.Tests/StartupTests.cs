@@ -7,6 +7,8 @@ public class StartupTests {
 	public void start_up_caches_the_packaged_bundle_and_opens_the_viewer () {
 		Player.start ();
 		Assert.True (Player.until (() => Application.loadedLevelName == "elsator_cinema"));
+		// The dynamic fetch rewrites the cache on a worker thread and may end after the viewer opens.
+		Assert.True (Player.until (() => DataManager.get_instance ().ready_to_initialize));
 		Assert.Equal (File.ReadAllText (Path.Combine (Application.streamingAssetsPath, "bundle.txt")),
 			File.ReadAllText (Path.Combine (Application.persistentDataPath, "bundle.txt")));
 		Assert.Equal ("7e1b5a9c3d204f68", Core.get_instance ().package_hash);

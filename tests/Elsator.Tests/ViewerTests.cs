@@ -163,7 +163,8 @@ public class ViewerTests {
 		Player.step ();
 		Assert.True (loading.enabled);
 		Assert.True (Player.until (() => !loading.enabled));
-		Assert.NotNull (hotspot.opened.transform.Find ("image").GetComponent<RawImage> ().texture);
+		// The default and fullscreen images share the indicator; the first of the two to load ends it.
+		Assert.True (Player.until (() => hotspot.opened.transform.Find ("image").GetComponent<RawImage> ().texture != null));
 		Player.media ("media_clip").navigate ();
 		Player.step ();
 		Assert.True (Player.find ("media_loading").GetComponent<RawImage> ().enabled);
