@@ -11,7 +11,7 @@ public class AnalyticsTests {
 
 	[Fact]
 	public void events_posted_each_second_with_vision_grid_and_remote_change_scene () {
-		TestcFlow.to_lobby ();
+		TestFlow.to_lobby ();
 		Player.run ("look 120 40", "wait 1.5");
 		File.WriteAllText (remote, "[{\"_id\": \"go_garden\", \"code\": \"change_scene\", \"media\": \"media_garden\"}]");
 		try {
@@ -28,12 +28,12 @@ public class AnalyticsTests {
 
 	[Fact]
 	public void head_samples_heatmap_then_file_uploaded_when_the_scene_ends () {
-		TestcFlow.to_lobby (() => DataManager.get_instance ().brandings.Add (new ElsatorBranding { branding_level_id = branding.keys.enableHeatmapCollection, enable = true }));
+		TestFlow.to_lobby (() => DataManager.get_instance ().brandings.Add (new ElsatorBranding { branding_level_id = branding.keys.enableHeatmapCollection, enable = true }));
 		Player.run ("look 30 10", "wait 1.6");
 		Texture2D map = Log.loggin_generate ();
 		Assert.Equal (256, map.width);
 		Assert.Contains (Enumerable.Range (0, 256 * 128), i => map.GetPixel (i % 256, i / 256).g == 1f);
-		TestcFlow.gaze (TestcFlow.marker ("To the garden"));
+		TestFlow.gaze (TestFlow.marker ("To the garden"));
 		System.Func<string, bool> lobby = t => t.Contains ("\"samples\"") && t.Contains ("\"media\":\"media_lobby\"");
 		Assert.True (Player.until (() => Player.received ("").Any (lobby)));
 		var log = JObject.Parse (Player.received ("").First (lobby));

@@ -65,7 +65,7 @@ public class BrandingTests {
 
 	[Fact]
 	public void numbers_in_texts_read_the_same_on_a_comma_decimal_locale () {
-		TestaData.link (TestaData.bundle (brandings: "{'_id': 'd', 'branding_level_id': 176, 'text': '0.5'}, {'_id': 'e', 'branding_level_id': 105, 'text': ''}"));
+		TestData.link (TestData.bundle (brandings: "{'_id': 'd', 'branding_level_id': 176, 'text': '0.5'}, {'_id': 'e', 'branding_level_id': 105, 'text': ''}"));
 		var culture = CultureInfo.CurrentCulture;
 		try {
 			CultureInfo.CurrentCulture = new CultureInfo ("de-DE");
@@ -84,7 +84,7 @@ public class BrandingTests {
 	[InlineData (257, false, "")]
 	[InlineData (9999, true, "")]
 	public void get_text_gives_the_branding_text_else_the_level_placeholder (int id, bool want_default, string expected) {
-		TestaData.link (TestaData.bundle (brandings: "{'_id': 'b', 'branding_level_id': 145, 'text': 'Custom'}"));
+		TestData.link (TestData.bundle (brandings: "{'_id': 'b', 'branding_level_id': 145, 'text': 'Custom'}"));
 		Assert.Equal (expected, ElsatorBranding.get_text (id, want_default));
 		Assert.Equal (id == 145 ? "Custom" : "given", ElsatorBranding.get_text (id, "given"));
 	}
@@ -95,7 +95,7 @@ public class BrandingTests {
 	[InlineData (56, false, false)]
 	[InlineData (56, true, true)]
 	public void get_bool_gives_the_branding_switch_else_the_default (int id, bool default_value, bool expected) {
-		TestaData.link (TestaData.bundle (brandings: "{'_id': 'off', 'branding_level_id': 294, 'enable': false}, {'_id': 'on', 'branding_level_id': 110}"));
+		TestData.link (TestData.bundle (brandings: "{'_id': 'off', 'branding_level_id': 294, 'enable': false}, {'_id': 'on', 'branding_level_id': 110}"));
 		Assert.Equal (expected, ElsatorBranding.get_bool (id, default_value));
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // Bundles for the linking rules: JSON written with ' for ".
-static class TestaData {
+static class TestData {
 	public const string hash = "7e1b5a9c3d204f68";
 	public static string example => File.ReadAllText (Path.Combine (Player.repo, "examples", "data", "streaming", "bundle.txt"));
 	public static string cache => Path.Combine (Application.persistentDataPath, "bundle.txt");
@@ -44,31 +44,31 @@ public class BundleTests {
 	[InlineData (false, true)]
 	public void load_the_tour_fetches_a_dynamic_bundle_and_falls_back_to_the_cache (bool dynamic, bool online) {
 		Player.reset ();
-		string old = TestaData.example.Replace ("\"Lobby\"", "\"Old lobby\"");
+		string old = TestData.example.Replace ("\"Lobby\"", "\"Old lobby\"");
 		if (!dynamic) old = old.Replace ("\"enable\": true", "\"enable\": false");
-		File.WriteAllText (TestaData.cache, old);
+		File.WriteAllText (TestData.cache, old);
 		if (!online) Application.internetReachability = NetworkReachability.NotReachable;
 		Engine.load_level ("elsator_awake");
 		Assert.True (Player.until (() => Player.find ("canvas_download_or_streaming(Clone)") != null));
 		Assert.Equal ("Old lobby", DataManager.get_instance ().medias[0].label);
-		string served = File.ReadAllText (Path.Combine (Player.server_data, "bundles", TestaData.hash));
+		string served = File.ReadAllText (Path.Combine (Player.server_data, "bundles", TestData.hash));
 		Player.wait (1);
-		Assert.Equal (dynamic && online ? served : old, File.ReadAllText (TestaData.cache));
+		Assert.Equal (dynamic && online ? served : old, File.ReadAllText (TestData.cache));
 	}
 
 	[Theory]
-	[InlineData (TestaData.hash, "Lobby", false)]
+	[InlineData (TestData.hash, "Lobby", false)]
 	[InlineData ("missing", "Old lobby", true)]
 	public void online_loader_caches_the_fetched_bundle_or_goes_offline_keeping_the_cache (string hash, string label, bool offline) {
 		Player.reset ();
 		Core.get_instance ();
-		string old = TestaData.example.Replace ("\"Lobby\"", "\"Old lobby\"");
-		File.WriteAllText (TestaData.cache, old);
+		string old = TestData.example.Replace ("\"Lobby\"", "\"Old lobby\"");
+		File.WriteAllText (TestData.cache, old);
 		ElsatorBundle.update_with_using_cache (hash);
 		Assert.True (Player.until (() => DataManager.get_instance ().ready_to_initialize));
 		Assert.Equal ("packaged_media_1", DataManager.get_instance ().medias[0]._id);
 		Assert.Equal (offline, Core.get_instance ().offline);
-		Assert.Equal (offline, File.ReadAllText (TestaData.cache) == old);
+		Assert.Equal (offline, File.ReadAllText (TestData.cache) == old);
 		ElsatorBundle.init_customizes ();
 		Assert.Equal (label, DataManager.get_instance ().medias[0].label);
 	}
@@ -79,7 +79,7 @@ public class BundleTests {
 	public void offline_loader_links_the_cache_else_the_packaged_bundle_and_goes_home (bool cached, string first) {
 		Player.reset ();
 		Core.get_instance ();
-		if (cached) File.WriteAllText (TestaData.cache, TestaData.example);
+		if (cached) File.WriteAllText (TestData.cache, TestData.example);
 		Application.internetReachability = NetworkReachability.NotReachable;
 		ElsatorBundle.update_with_using_cache ("any");
 		Assert.Equal (first, DataManager.get_instance ().medias[0]._id);
@@ -92,7 +92,7 @@ public class BundleTests {
 		Player.start ();
 		Assert.True (Player.until (() => Application.loadedLevelName == "elsator_cinema"));
 		var data = DataManager.get_instance ();
-		Assert.Equal (new[] { "media_lobby", "media_garden", "media_clip" }, TestaData.ids (data.medias));
+		Assert.Equal (new[] { "media_lobby", "media_garden", "media_clip" }, TestData.ids (data.medias));
 		var link = data.links.First (l => l._id == "link_lobby_garden");
 		Assert.Same (data.medias[0], link.media);
 		Assert.Same (data.medias[1], link.destination);
@@ -101,14 +101,14 @@ public class BundleTests {
 		Assert.Equal ("sign.png", data.hotspots[0].image.name);
 		Assert.Same (data.medias[2], data.inputs[0].destination);
 		Assert.Equal (3, data.links.Count (l => l._id.EndsWith ("_home")));
-		Assert.Equal (new[] { "branding_home_download", "branding_auth" }, TestaData.ids (data.before_brandings));
+		Assert.Equal (new[] { "branding_home_download", "branding_auth" }, TestData.ids (data.before_brandings));
 		Assert.Equal ("8b2d4e6f1a03", data.before_brandings[0].template_media.file.hash);
 	}
 
 	[Fact]
 	public void media_without_file_are_dropped_the_rest_ordered_with_renditions_by_panoramic () {
-		var data = TestaData.link (TestaData.bundle (medias, files));
-		Assert.Equal (new[] { "m1", "m3" }, TestaData.ids (data.medias));
+		var data = TestData.link (TestData.bundle (medias, files));
+		Assert.Equal (new[] { "m1", "m3" }, TestData.ids (data.medias));
 		var r360 = Assert.Single (data.medias[0].renditions);
 		Assert.Equal ("r360", r360._id);
 		Assert.True (r360.streaming);
@@ -118,7 +118,7 @@ public class BundleTests {
 
 	[Fact]
 	public void references_to_dropped_media_are_cleared_and_missing_destinations_lead_to_the_next () {
-		var data = TestaData.link (TestaData.bundle (medias, files,
+		var data = TestData.link (TestData.bundle (medias, files,
 			links: "{'_id': 'l_next', 'media': 'm1'}, {'_id': 'l_gone', 'media': 'm1', 'destination': 'm2'}, {'_id': 'l_in_gone', 'media': 'm2'}",
 			hotspots: "{'_id': 'h', 'media': 'm2'}",
 			inputs: "{'_id': 'i_next', 'media': 'm1'}, {'_id': 'i_last', 'media': 'm3'}",
@@ -129,7 +129,7 @@ public class BundleTests {
 		Assert.Null (link ("l_in_gone").media);
 		Assert.Null (data.hotspots[0].media);
 		Assert.Null (data.questions[0].media);
-		Assert.Equal (new[] { "m3", null }, TestaData.ids (data.inputs.Select (i => i.destination)));
+		Assert.Equal (new[] { "m3", null }, TestData.ids (data.inputs.Select (i => i.destination)));
 	}
 
 	[Theory]
@@ -137,7 +137,7 @@ public class BundleTests {
 	[InlineData ("{'_id': 'b', 'branding_level_id': 76, 'enable': true}", 2)]
 	[InlineData ("{'_id': 'b', 'branding_level_id': 76, 'enable': false}", 0)]
 	public void home_links_follow_branding_76 (string brandings, int home_links) {
-		var data = TestaData.link (TestaData.bundle (medias, files, brandings: brandings));
+		var data = TestData.link (TestData.bundle (medias, files, brandings: brandings));
 		var homes = data.links.Where (l => l._id.EndsWith ("_home")).ToList ();
 		Assert.Equal (home_links, homes.Count);
 		Assert.All (homes, l => Assert.Same (data.medias.First (m => m._id + "_home" == l._id), l.media));
@@ -155,10 +155,10 @@ public class BundleTests {
 	[InlineData (true, "home,auth_a,auth_b")]
 	[InlineData (false, "auth_a,auth_b")]
 	public void template_brandings_home_first_by_order_with_template_media_when_home_is_skipped (bool skip_home, string expected) {
-		var data = TestaData.link (TestaData.bundle (medias, files, brandings: templates),
+		var data = TestData.link (TestData.bundle (medias, files, brandings: templates),
 			d => d.template_levels[0].app_3d = skip_home);
-		Assert.Equal (expected.Split (','), TestaData.ids (data.before_brandings));
-		Assert.Equal (new[] { "child" }, TestaData.ids (data.before_brandings.First (b => b._id == "auth_a").children));
+		Assert.Equal (expected.Split (','), TestData.ids (data.before_brandings));
+		Assert.Equal (new[] { "child" }, TestData.ids (data.before_brandings.First (b => b._id == "auth_a").children));
 		if (skip_home) {
 			Assert.All (data.before_brandings, b => Assert.Equal ("template_media", b.template_media._id));
 			Assert.Equal ("f", data.before_brandings[0].template_media.file._id);
@@ -170,7 +170,7 @@ public class BundleTests {
 
 	[Fact]
 	public void missing_marker_icon_brandings_get_packaged_defaults () {
-		var data = TestaData.link (TestaData.bundle (medias, files, brandings: "{'_id': 'own', 'branding_level_id': 123, 'file': 'f'}"));
+		var data = TestData.link (TestData.bundle (medias, files, brandings: "{'_id': 'own', 'branding_level_id': 123, 'file': 'f'}"));
 		Assert.Equal (new[] { "default_hotspot_icon", "f", "default_input_icon", "default_action_icon" },
 			new[] { 122, 123, 124, 125 }.Select (id => ElsatorBranding.get (id)).Select (b => b.file._id == "f" ? "f" : b.file.hash));
 		Assert.Single (data.brandings, b => b.branding_level_id == 123);
@@ -182,7 +182,7 @@ public class BundleTests {
 	[InlineData ("Production", "http://cdn.media.example")]
 	[InlineData ("Other", "http://cdn.media.example")]
 	public void cdn_follows_the_bundle_mode (string mode, string cdn) {
-		TestaData.link (TestaData.bundle (medias, files, mode: mode));
+		TestData.link (TestData.bundle (medias, files, mode: mode));
 		Assert.Equal (cdn, Core.get_instance ().get_cdn_url ());
 		ElsatorBundle.bundle_hash = "h1";
 		Assert.StartsWith (cdn + "/bundles/h1?", ElsatorBundle.to_url ());

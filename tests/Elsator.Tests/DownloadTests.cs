@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Gaze and flow steps shared by the download, analytics and misc tests.
-static class TestcFlow {
+static class TestFlow {
 	// Turns the head at the object and holds the gaze while its focus button fills (2 s).
 	public static void gaze (GameObject g, float hold = 2.6f) {
 		Vector3 d = g.transform.position - Camera.main.transform.position;
@@ -52,7 +52,7 @@ static class TestcFlow {
 public class DownloadTests {
 	[Fact]
 	public void mobile_data_question_then_progress_then_destination_and_purchase_stays_unpaid () {
-		TestcFlow.to_lobby ();
+		TestFlow.to_lobby ();
 		// The example skips home (3D home template), which never asks: an app with a home screen
 		// on mobile data, with the clip to download and a paid way back.
 		ElsatorTemplateLevel.get_home_template ().app_3d = false;
@@ -63,17 +63,17 @@ public class DownloadTests {
 		back.purchase_required = true;
 		back.purchase_price = "2.99 ";
 		back.purchase_currency = "EUR";
-		TestcFlow.gaze (TestcFlow.marker ("To the garden"));
-		TestcFlow.gaze (TestcFlow.marker ("Watch the clip"));
+		TestFlow.gaze (TestFlow.marker ("To the garden"));
+		TestFlow.gaze (TestFlow.marker ("Watch the clip"));
 		Assert.Equal ("Download 0.0 MB of media now?", Player.find ("StickDialog(Clone)").transform.Find ("Text").GetComponent<Text> ().text);
-		TestcFlow.gaze (Player.find ("ButtonYes"), 0);
+		TestFlow.gaze (Player.find ("ButtonYes"), 0);
 		Assert.True (Player.until (() => Player.find ("StickDownload(Clone)") != null, 3));
 		Assert.True (Player.until (() => ElsatorMedia.active_media == clip));
 		Assert.True (clip.file.is_copied_path_available ());
 
-		TestcFlow.gaze (TestcFlow.marker ("Back to the lobby"));
+		TestFlow.gaze (TestFlow.marker ("Back to the lobby"));
 		Assert.Equal ("Buy this content for 2.99 EUR?", Player.find ("StickDialog(Clone)").transform.Find ("Text").GetComponent<Text> ().text);
-		TestcFlow.gaze ("ButtonYes");
+		TestFlow.gaze ("ButtonYes");
 		Player.wait (1);
 		Assert.Equal (clip, ElsatorMedia.active_media);
 		Assert.Null (Player.find ("StickDialog(Clone)"));
@@ -86,7 +86,7 @@ public class DownloadTests {
 		Player.start ();
 		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
 		var request = new CacheFileRequest ();
-		request.merge (TestcFlow.big (), true, true);
+		request.merge (TestFlow.big (), true, true);
 		bool next = false, cancelled = false;
 		var overlay = new ElsatorProgress (0.5f, 0.5f, null);
 		overlay.open (request, () => next = true, () => cancelled = true);
@@ -104,7 +104,7 @@ public class DownloadTests {
 		Player.start ();
 		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
 		var request = new CacheFileRequest ();
-		request.merge (TestcFlow.big (1), true, true);
+		request.merge (TestFlow.big (1), true, true);
 		int next = 0;
 		var overlay = new ElsatorProgress (0.5f, 0.5f, null);
 		// The file arrives in the frame the cancel is pressed, before the overlay's update.
@@ -126,10 +126,10 @@ public class DownloadTests {
 	public void download_all_media_then_play () {
 		Player.start ();
 		Assert.True (Player.until (() => Player.find ("on_download") != null));
-		TestcFlow.gaze ("on_download");
+		TestFlow.gaze ("on_download");
 		Assert.True (Player.until (() => Player.find ("on_download_play") != null));
 		Assert.All (DataManager.get_instance ().medias, m => Assert.True (m.file.is_copied_path_available ()));
-		TestcFlow.gaze ("on_download_play");
+		TestFlow.gaze ("on_download_play");
 		Assert.True (Player.until (() => Player.find ("canvas_auth(Clone)") != null));
 	}
 
@@ -141,7 +141,7 @@ public class DownloadTests {
 		try {
 			Player.start ();
 			Assert.True (Player.until (() => Player.find ("on_download") != null));
-			TestcFlow.gaze ("on_download");
+			TestFlow.gaze ("on_download");
 			Assert.True (Player.until (() => Player.received ("api/platform/incident_report").Length > 0));
 			string incident = Player.received ("api/platform/incident_report")[0];
 			Assert.Contains ("\"download_error\"", incident);
@@ -153,11 +153,11 @@ public class DownloadTests {
 		}
 	}
 
-	// CacheFileManager.start with the HTTP downloader and with the large-file queue (branding 300).
+	// CacheFileManager.start with the HTTP downloader and with the large-file queue.
 	static CacheFileManager manager (bool large) {
 		Player.start ();
 		Assert.True (Player.until (() => Player.find ("on_streaming") != null));
-		if (large) DataManager.get_instance ().brandings.Add (new ElsatorBranding { branding_level_id = 300, enable = true });
+		if (large) DataManager.get_instance ().brandings.Add (new ElsatorBranding { branding_level_id = ElsatorBranding.enable_large_file_manager, enable = true });
 		return Core.get_instance ().cache_file_manager;
 	}
 
@@ -207,7 +207,7 @@ public class DownloadTests {
 		Assert.Contains (missing.contents_path, failed);
 		Assert.Same (missing, failed_file.file);
 
-		var big = request (TestcFlow.big ());
+		var big = request (TestFlow.big ());
 		m.start (big, null, null, () => completed = true, (msg, c) => failed = "after cancel", () => cancelled = true);
 		m.cancel (big.url_maps.Keys.ToList ());
 		Assert.True (Player.until (() => cancelled));

@@ -22,7 +22,7 @@ public class FocusTests {
 	}
 
 	[Fact]
-	public void job7_gaze_fills_and_presses_a_key_once_click_fires_the_active_one_and_nothing_goes_to_core () {
+	public void gaze_fills_and_presses_a_key_once_click_fires_the_active_one_and_nothing_goes_to_core () {
 		Player.start ();
 		Assert.True (Player.until (() => Player.find ("on_streaming") != null && Player.find ("on_download_play") == null));
 		Player.run ("look 9.5 3.8");

@@ -31,7 +31,7 @@ public class MarkerTests {
 	[Theory]
 	[InlineData (false)]
 	[InlineData (true)]
-	public void job6_video_plays_on_the_sphere_and_loops (bool packaged) {
+	public void video_plays_on_the_sphere_and_loops (bool packaged) {
 		var player = clip (packaged ? packaged_large : null);
 		Assert.EndsWith ("5c7e9a1b3d05.mp4", player.opened_path);
 		Assert.Single (player.gameObject.GetComponents<MediaPlayer> ());
@@ -59,7 +59,7 @@ public class MarkerTests {
 	}
 
 	[Fact]
-	public void job16_subtitle_lines_follow_the_video_and_restart_on_loop () {
+	public void subtitle_lines_follow_the_video_and_restart_on_loop () {
 		clip ();
 		Assert.True (Player.until (() => subtitle () == "Welcome to the example tour.\n", 1));
 		Assert.True (Player.until (() => subtitle () == "Look around, then follow a link.\n", 2));
@@ -68,7 +68,7 @@ public class MarkerTests {
 	}
 
 	[Fact]
-	public void job12_markers_show_and_hide_at_their_times_and_rearm_on_loop () {
+	public void markers_show_and_hide_at_their_times_and_rearm_on_loop () {
 		GameObject marker = null;
 		clip (m => {
 			var link = DataManager.get_instance ().links.First (l => l._id == "link_clip_lobby");
@@ -112,7 +112,7 @@ public class MarkerTests {
 	}
 
 	[Fact]
-	public void job9_hotspot_opens_and_closes_by_gaze () {
+	public void hotspot_opens_and_closes_by_gaze () {
 		ViewerFlow.lobby ();
 		var hotspot = DataManager.get_instance ().hotspots.First ();
 		Player.run ("look 180 -9");
@@ -197,7 +197,7 @@ public class MarkerTests {
 	}
 
 	[Fact]
-	public void job31_spatial_audio_decoder_follows_the_video_clock_and_the_head () {
+	public void spatial_audio_decoder_follows_the_video_clock_and_the_head () {
 		clip (m => m.spatial_audio = new ElsatorFile { hash = "tbe01", extension = ".tbe" });
 		var decoder = Engine.all_objects ().Select (g => g.GetComponent<TBE.TBSpatDecoder> ()).First (d => d != null);
 		Assert.Equal ("tbe01.tbe", decoder.streamingAsset);

@@ -11,9 +11,9 @@ public class MiscTests {
 	public void keypad_digits_typed_and_deleted_become_the_viewer_id_of_the_logs () {
 		// A key fires again once the gaze has left it and come back.
 		void keys (params string[] keys) {
-			foreach (var key in keys) if (key == "away") Player.run ("look 9.5 60", "wait 1"); else TestcFlow.gaze ("on_input_" + key);
+			foreach (var key in keys) if (key == "away") Player.run ("look 9.5 60", "wait 1"); else TestFlow.gaze ("on_input_" + key);
 		}
-		TestcFlow.to_lobby (() => {
+		TestFlow.to_lobby (() => {
 			var input = Player.find ("input_text").GetComponent<Text> ();
 			keys ("4", "2", "10", "7", "away", "7");
 			Assert.Equal ("477", input.text);

@@ -18,7 +18,7 @@ public class ScreenTests {
 	}
 
 	static void with_branding (string json) {
-		File.WriteAllText (TestaData.cache, TestaData.example.Replace ("\"brandings\": [", "\"brandings\": [" + json.Replace ('\'', '"') + ","));
+		File.WriteAllText (TestData.cache, TestData.example.Replace ("\"brandings\": [", "\"brandings\": [" + json.Replace ('\'', '"') + ","));
 	}
 
 	[Fact]
@@ -47,7 +47,7 @@ public class ScreenTests {
 		string latest = Path.Combine (Player.server_data, "bundles", "testa-latest.json");
 		try {
 			viewer (() => Application.isEditor = true);
-			File.WriteAllText (latest, TestaData.example.Replace ("2024-01-01", "2099-01-01").Replace ("\"Lobby\"", "\"Latest lobby\""));
+			File.WriteAllText (latest, TestData.example.Replace ("2024-01-01", "2099-01-01").Replace ("\"Lobby\"", "\"Latest lobby\""));
 			int links = Engine.all_objects ().Count (g => g.GetComponent<FocusButtonBehaviour> () != null);
 			elsator_cinema.active.on_qrcode_changed ("key:secret:project_example");
 			Assert.True (Player.until (() => !ElsatorBundle.updating));

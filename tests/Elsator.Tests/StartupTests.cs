@@ -22,7 +22,7 @@ public class StartupTests {
 		Player.reset ();
 		Application.isEditor = editor;
 		string splash = "{'_id': 'splash', 'branding_level_id': 82, 'file': 'file_" + (element == "video" ? "clip" : "lobby") + "'},";
-		File.WriteAllText (TestaData.cache, TestaData.example.Replace ("\"brandings\": [", "\"brandings\": [" + splash.Replace ('\'', '"')));
+		File.WriteAllText (TestData.cache, TestData.example.Replace ("\"brandings\": [", "\"brandings\": [" + splash.Replace ('\'', '"')));
 		Engine.load_level ("elsator_awake");
 		Assert.True (Player.until (() => Application.loadedLevelName != "elsator_awake", 5));
 		Assert.Equal (scene, Application.loadedLevelName);

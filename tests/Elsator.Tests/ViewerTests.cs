@@ -31,7 +31,7 @@ static class ViewerFlow {
 
 public class ViewerTests {
 	[Fact]
-	public void job5_the_first_media_is_shown_rotated_and_logged () {
+	public void the_first_media_is_shown_rotated_and_logged () {
 		ViewerFlow.lobby ();
 		Assert.True (Player.until (() => Player.received ("api/logging").Any (r => r.Contains ("scene_shown"))));
 		var garden = Player.media ("media_garden");
@@ -82,7 +82,7 @@ public class ViewerTests {
 	}
 
 	[Fact]
-	public void job8_home_link_goes_home_and_editor_link_to_the_first_media () {
+	public void home_link_goes_home_and_editor_link_to_the_first_media () {
 		ViewerFlow.lobby ();
 		ViewerFlow.show ("media_clip");
 		elsator_cinema.active.add_link_to_first_media ();
@@ -93,7 +93,7 @@ public class ViewerTests {
 	}
 
 	[Fact]
-	public void job10_action_opens_its_web_page () {
+	public void action_opens_its_web_page () {
 		ViewerFlow.lobby ();
 		int opened = Application.opened_urls.Count;
 		ViewerFlow.show ("media_garden");
@@ -102,7 +102,7 @@ public class ViewerTests {
 	}
 
 	[Fact]
-	public void job11_input_plays_its_effect_and_leads_to_its_destination () {
+	public void input_plays_its_effect_and_leads_to_its_destination () {
 		ViewerFlow.lobby ();
 		var input = DataManager.get_instance ().inputs.First ();
 		var played = false;
@@ -119,7 +119,7 @@ public class ViewerTests {
 	}
 
 	[Fact]
-	public void job15_question_at_begin_posts_the_gazed_answer () {
+	public void question_at_begin_posts_the_gazed_answer () {
 		ViewerFlow.lobby ();
 		Assert.Equal ("How did you hear about this tour?", Player.find ("question_text").GetComponent<Text> ().text);
 		Player.run ("look 0 9.5");
@@ -134,7 +134,7 @@ public class ViewerTests {
 	}
 
 	[Fact]
-	public void job32_folder_starts_its_first_media () {
+	public void folder_starts_its_first_media () {
 		ViewerFlow.lobby ();
 		var folder = new ElsatorFolder { _id = "folder_x" };
 		Player.media ("media_clip").folder = "folder_x";
@@ -144,7 +144,7 @@ public class ViewerTests {
 	}
 
 	[Fact]
-	public void job33_overlay_fades_and_loading_indicator_follows_the_media () {
+	public void overlay_fades_and_loading_indicator_follows_the_media () {
 		ViewerFlow.lobby ();
 		var core = Core.get_instance ();
 		core.overlay_text = "Hello";
