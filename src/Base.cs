@@ -466,7 +466,7 @@ public class ElsatorFile
 
         // A non-empty branding value replaces the default root, but the config file checked next
         // still wins over it.
-        string specified_root_path = ElsatorBranding.get_text(deficiency.BRANDING_EXTERNA_STORAGE_PATH);
+        string specified_root_path = ElsatorBranding.get_text(deficiency.BRANDING_EXTERNAL_STORAGE_PATH);
         if (specified_root_path != string.Empty)
         {
             final_media_root_path = specified_root_path;
@@ -983,7 +983,7 @@ public class ElsatorFolder : ElsatorBase
 
     public static ElsatorFolder active_folder = null;
 
-	ElsatorFolderUI ui_intance;
+	ElsatorFolderUI ui_instance;
 
 	/// <summary>
 	/// The UI instance is reused and re-synced on every call, so it always reflects the current
@@ -991,13 +991,13 @@ public class ElsatorFolder : ElsatorBase
 	/// </summary>
 	public ElsatorFolderUI get_ui_instance ()
 	{
-		if (this.ui_intance == null)
+		if (this.ui_instance == null)
 		{
-			this.ui_intance = new ElsatorFolderUI ();
+			this.ui_instance = new ElsatorFolderUI ();
 		}
 
-		this.ui_intance.sync (this, false);
-		return this.ui_intance;
+		this.ui_instance.sync (this, false);
+		return this.ui_instance;
 	}
 
     /// <summary>

@@ -36,7 +36,7 @@ public class Core {
 	// Shared display state read by the hotspot, overlay and subtitle behaviours.
 	public bool english = true;
 	public bool audio_commentary = true;
-	public float hotspot_visiblity = 0f;
+	public float hotspot_visibility = 0f;
 	public string hotspot_text = string.Empty;
 	public string hotspot_image = string.Empty;
 	public string hotspot_audio = string.Empty;
@@ -101,11 +101,11 @@ public class Core {
 	void init_events () {
 		EventManager.get_instance ().add_callback ("on_home", (d) => to_home (true));
 		EventManager.get_instance ().add_callback ("on_back", (d) => on_back ());
-		EventManager.get_instance ().add_callback ("on_cinema", (d) => Router.get_instance ().nagivate ("elsator_cinema"));
+		EventManager.get_instance ().add_callback ("on_cinema", (d) => Router.get_instance ().navigate ("elsator_cinema"));
 		EventManager.get_instance ().add_callback ("on_intent", (d) => {
 			active_movie_path = d as string;
 			active_shared_movie = true;
-			Router.get_instance ().nagivate ("elsator_advertisement");
+			Router.get_instance ().navigate ("elsator_advertisement");
 		});
 		EventManager.get_instance ().add_callback ("on_path_changed", (d) => active_movie_path = d as string);
 	}
@@ -188,7 +188,7 @@ public class Core {
 		ElsatorBranding.active_branding = home_branding;
 
 		if (transition) {
-			Router.get_instance ().nagivate (home.scene_name);
+			Router.get_instance ().navigate (home.scene_name);
 		} else {
 			Application.LoadLevel (home.scene_name);
 		}
@@ -198,7 +198,7 @@ public class Core {
 		ElsatorMedia first = ElsatorMedia.get_first ();
 		if (first == null) {
 			// Nothing to show: the viewer opens empty (the editor's QR prompt).
-			Router.get_instance ().nagivate ("elsator_cinema");
+			Router.get_instance ().navigate ("elsator_cinema");
 			return;
 		}
 		ElsatorMedia.active_media = first;
@@ -254,7 +254,7 @@ public class Core {
 
 	public void init_hotspot () {
 		// Below zero also stops hotspot audio.
-		hotspot_visiblity = -1f;
+		hotspot_visibility = -1f;
 		hotspot_text = string.Empty;
 		hotspot_image = string.Empty;
 		hotspot_audio = string.Empty;
@@ -310,7 +310,7 @@ public class Core {
 		return is_gearvr () || is_daydream () || is_vive () || is_googlevr ();
 	}
 
-	public bool vr_mode_enabled_platfrom () {
+	public bool vr_mode_enabled_platform () {
 		return is_vr ();
 	}
 

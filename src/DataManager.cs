@@ -328,7 +328,7 @@ public class DataManager
         }
         // When branding setting 76 is on (the default), each media gets a home link. The links are
         // appended after the loop above, so they are never re-resolved.
-        if (ElsatorBranding.get_bool(76, true))
+        if (ElsatorBranding.get_bool(ElsatorBranding.enable_home_button, true))
         {
             foreach (ElsatorMedia media in medias)
             {

@@ -75,18 +75,18 @@ public class ElsatorBase {
     }
 
     public virtual void track_google_analytics() {
-        string page = ElsatorBranding.get_text(83, false);
+        string tracking_id = ElsatorBranding.get_text(83, false);
 
         // Branding 83 holds the tracker id; an empty id or page turns off client tracking.
-        if (page != string.Empty && this.page != string.Empty) {
-            GoogleAnalytics.get_instance().LogScreen(this.page, page, string.Empty, string.Empty, string.Empty);
+        if (tracking_id != string.Empty && this.page != string.Empty) {
+            GoogleAnalytics.get_instance().LogScreen(this.page, tracking_id, string.Empty, string.Empty, string.Empty);
         }
 
         // Branding 197 acts only as an on/off switch for Adobe; its text is not otherwise used.
         // The call passes the Google tracker id read above.
         string enable_adobe_analytics = ElsatorBranding.get_text(197, false);
         if (enable_adobe_analytics != string.Empty && this.page != string.Empty) {
-            AdobeAnalytics.get_instance().LogScreen(this.page, page);
+            AdobeAnalytics.get_instance().LogScreen(this.page, tracking_id);
         }
 
         // Runs even when both branded trackers are off.

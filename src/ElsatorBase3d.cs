@@ -89,7 +89,7 @@ public class ElsatorBase3d : ElsatorBase {
         // With stereoscopic media in dual view on a non-VR platform, each canvas goes on its own
         // eye layer. In every other case the right-eye copies are hidden.
         if (ElsatorMedia.active_media.is_stereoscopic() && Core.get_instance ().dual_view) {
-            if (Core.get_instance ().vr_mode_enabled_platfrom ()) {
+            if (Core.get_instance ().vr_mode_enabled_platform ()) {
                 hotspot_holder.right_icon.gameObject.SetActive (false);
                 hotspot_holder.right_label.gameObject.SetActive (false);
                 hotspot_holder.right_label_shadow.gameObject.SetActive (false);

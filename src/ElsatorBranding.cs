@@ -49,7 +49,7 @@ public class ElsatorBranding : ElsatorBase {
             this.template_media.navigate();
         } else {            
             Debug.Log ("active_media + " + ElsatorMedia.active_media?.file.safe_name);
-            Router.get_instance().nagivate(template_level().scene_name);
+            Router.get_instance().navigate(template_level().scene_name);
         }
     }
 
@@ -106,8 +106,7 @@ public class ElsatorBranding : ElsatorBase {
     }
 
     public static ElsatorBranding get(int branding_level_id) {
-        ElsatorBranding branding = DataManager.get_instance().brandings.Where(b => ((b.branding_level_id == branding_level_id))).FirstOrDefault();
-        return branding;
+        return DataManager.get_instance().brandings.Where(b => ((b.branding_level_id == branding_level_id))).FirstOrDefault();
     }
 
     public ElsatorBrandingLevel get_level() {

@@ -50,21 +50,21 @@ public class ElsatorDialog {
 
 		this.text = opened.transform.Find("Text").gameObject.GetComponent<Text>();
 
-		FocusButtonBehaviour yes_control = opened.transform.Find("ButtonNo").gameObject.GetComponent<FocusButtonBehaviour>();
-		if (yes_control != null) {
-			yes_control.on_pressed_action = (go) => {
+		FocusButtonBehaviour no_control = opened.transform.Find("ButtonNo").gameObject.GetComponent<FocusButtonBehaviour>();
+		if (no_control != null) {
+			no_control.on_pressed_action = (go) => {
 				this.on_no();
 			};
-			Button button = yes_control.gameObject.GetComponentInChildren<Button>();
+			Button button = no_control.gameObject.GetComponentInChildren<Button>();
 			button.gameObject.SetInstance<ElsatorDialog>(this, false);
 		}
 
-		FocusButtonBehaviour no_control = opened.transform.Find("ButtonYes").gameObject.GetComponent<FocusButtonBehaviour> ();
-		if (no_control != null) {
-			no_control.on_pressed_action = (go) => {
+		FocusButtonBehaviour yes_control = opened.transform.Find("ButtonYes").gameObject.GetComponent<FocusButtonBehaviour> ();
+		if (yes_control != null) {
+			yes_control.on_pressed_action = (go) => {
 				this.on_yes();
 			};
-			Button button = no_control.gameObject.GetComponentInChildren<Button>();
+			Button button = yes_control.gameObject.GetComponentInChildren<Button>();
 			button.gameObject.SetInstance<ElsatorDialog>(this,false);
 		}
 		// The dialog is created hidden and is shown only by a subclass's open.

@@ -96,7 +96,7 @@ public class ElsatorHotspot : ElsatorBase3d {
         }
 
         Core core = Core.get_instance();
-        core.hotspot_visiblity = 1f;
+        core.hotspot_visibility = 1f;
         core.hotspot_text = use_text ? text : string.Empty;
         core.hotspot_image = image != null ? image.hash : string.Empty;
         core.hotspot_audio = audio != null ? audio.hash : string.Empty;
@@ -137,7 +137,7 @@ public class ElsatorHotspot : ElsatorBase3d {
         opened = null;
 
         Core core = Core.get_instance();
-        core.hotspot_visiblity = -1f;
+        core.hotspot_visibility = -1f;
         core.hotspot_text = string.Empty;
         core.hotspot_image = string.Empty;
         core.hotspot_audio = string.Empty;

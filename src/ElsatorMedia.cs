@@ -114,7 +114,7 @@ public class ElsatorMedia : ElsatorBase {
         if (Application.loadedLevelName == "elsator_cinema" && elsator_cinema.active != null) {
             elsator_cinema.active.apply();
         } else {
-            Router.get_instance().nagivate("elsator_cinema");
+            Router.get_instance().navigate("elsator_cinema");
         }
     }
 

@@ -43,12 +43,12 @@ public class HotspotBehaviour : MonoBehaviour
 	{
                 // Turn off this hotspot's material, by fading it out if necessary.
 		if (GetComponent<Renderer> () != null && GetComponent<Renderer> ().material != null) {
-			GetComponent<Renderer> ().material.color = new Color (GetComponent<Renderer> ().material.color.r, GetComponent<Renderer> ().material.color.g, GetComponent<Renderer> ().material.color.b, Core.get_instance ().hotspot_visiblity);
+			GetComponent<Renderer> ().material.color = new Color (GetComponent<Renderer> ().material.color.r, GetComponent<Renderer> ().material.color.g, GetComponent<Renderer> ().material.color.b, Core.get_instance ().hotspot_visibility);
 		}
 
                 // Turn off this hotspot's text, by fading it out if necessary.
 		if (text != null) {
-			text.color = new Color (text.color.r, text.color.g, text.color.b, Core.get_instance ().hotspot_visiblity);
+			text.color = new Color (text.color.r, text.color.g, text.color.b, Core.get_instance ().hotspot_visibility);
 			text.text = Core.get_instance ().hotspot_text;
 
 			// The English branch wraps left-aligned text at size 12; otherwise the text is
@@ -68,7 +68,7 @@ public class HotspotBehaviour : MonoBehaviour
 
                 // Turn off this hotspot's image, by fading it out if necessary.
 		if (image != null) {
-			image.color = new Color (image.color.r, image.color.g, image.color.b, Core.get_instance ().hotspot_visiblity);
+			image.color = new Color (image.color.r, image.color.g, image.color.b, Core.get_instance ().hotspot_visibility);
 			// Zero size keeps the Image present but never drawn, whatever its alpha.
 			image.rectTransform.sizeDelta = new Vector2 (0f, 0f);
 		}
@@ -76,7 +76,7 @@ public class HotspotBehaviour : MonoBehaviour
                 // Turn off this hotspot's raw image, by fading it out if necessary.
                 if (raw_image != null)
                 {
-                    raw_image.color = new Color(raw_image.color.r, raw_image.color.g, raw_image.color.b, Core.get_instance().hotspot_visiblity);
+                    raw_image.color = new Color(raw_image.color.r, raw_image.color.g, raw_image.color.b, Core.get_instance().hotspot_visibility);
                     
 
                     // Reloads only when the path changes, so the texture is not fetched again
@@ -107,7 +107,7 @@ public class HotspotBehaviour : MonoBehaviour
                 }
                 // Turn off this hotspot's audio, by stopping the audiosource if necessary.
 
-		if (audio_source && Core.get_instance ().hotspot_visiblity <= 0f) {
+		if (audio_source && Core.get_instance ().hotspot_visibility <= 0f) {
 			audio_path = string.Empty;
 			audio_source.Stop ();
 		}

@@ -28,7 +28,7 @@ public class HotspotRawimageBehaviour : HotspotDeferredBehaviour
 			raw_image.enabled = hotspot.layout == layout;
 		}
 
-		if (hotspot == null || (hotspot.stick == false && Core.get_instance ().hotspot_visiblity <= 0f)) {
+		if (hotspot == null || (hotspot.stick == false && Core.get_instance ().hotspot_visibility <= 0f)) {
 			raw_image.texture = null;
 			hotspot = null;
 			last_hotspot = null;
@@ -39,7 +39,7 @@ public class HotspotRawimageBehaviour : HotspotDeferredBehaviour
 			if (hotspot != null && hotspot.stick) {
 				raw_image.color = Color.white;
 			} else {
-				raw_image.color = new Color (1f, 1f, 1f, Core.get_instance ().hotspot_visiblity);
+				raw_image.color = new Color (1f, 1f, 1f, Core.get_instance ().hotspot_visibility);
 			}
 
 			if (last_hotspot != hotspot) {

@@ -28,7 +28,7 @@ public class HotspotTextBehaviour : MonoBehaviour
 			// Sticky hotspots keep their own colour alpha; others follow the shared visibility.
 			if (hotspot != null && hotspot.stick) {
 			} else {
-				text.color = new Color (text.color.r, text.color.g, text.color.b, Core.get_instance ().hotspot_visiblity);
+				text.color = new Color (text.color.r, text.color.g, text.color.b, Core.get_instance ().hotspot_visibility);
 			}
 
 			text.text = hotspot.text;

@@ -20,7 +20,7 @@ public class HotspotVideoBehaviour : HotspotDeferredBehaviour
 			GetComponent<Renderer> ().enabled = hotspot.layout == layout;
 		}
 
-		if (hotspot == null || (hotspot.stick == false && Core.get_instance ().hotspot_visiblity <= 0f)) {
+		if (hotspot == null || (hotspot.stick == false && Core.get_instance ().hotspot_visibility <= 0f)) {
 			clear ();
 		}
 

@@ -13,7 +13,7 @@ public class ParseUtils {
 		this.initialized = initialized;
 	}
 
-	public bool is_initailzed () {
+	public bool is_initialized () {
 		return initialized;
 	}
 

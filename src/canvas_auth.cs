@@ -104,8 +104,8 @@ public class canvas_auth : canvas_base {
             if(i == 10)
                 t = "<";
 
-            var _all_texts = image_go.GetComponentsInChildren<Text>();
-            foreach(var text in _all_texts)
+            var all_texts = image_go.GetComponentsInChildren<Text>();
+            foreach(var text in all_texts)
                 text.text = t;
 		}
 	} 

@@ -48,7 +48,7 @@ public class canvas_base : parse_base {
     }
 }
 
-public static class canvas_base_enstension
+public static class canvas_base_extension
 {
     /// <summary>
     /// Depth-first search that includes go itself. It returns the first match, or null.

@@ -33,7 +33,7 @@ public class canvas_download_or_streaming : canvas_base {
 
     public override void on_start () {
 
-        Core core = Core.get_instance();
+        Core.get_instance();
 
         base.on_start ();
 

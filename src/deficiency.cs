@@ -5,5 +5,5 @@ public static class deficiency {
 	/// <summary>
 	/// Its text replaces the root of the external media storage.
 	/// </summary>
-	public const int BRANDING_EXTERNA_STORAGE_PATH = 306;
+	public const int BRANDING_EXTERNAL_STORAGE_PATH = 306;
 }

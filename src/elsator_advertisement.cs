@@ -5,7 +5,7 @@ using System;
 using System.IO;
 
 public class elsator_advertisement : elsator_base {
-	private bool advertiesement_displayed;
+	private bool advertisement_displayed;
 	private VideoThumbnailRawImage video_thumbnail_manager;
 	private bool send_clicked;
 	private int send_clicked_time;
@@ -37,15 +37,15 @@ public class elsator_advertisement : elsator_base {
 	}
 	
 	private void init_text () {
-		GameObject movie_file_nameText = GameObject.Find("movie_file_name_text");
-		if (movie_file_nameText != null) {
-			movie_file_nameText.GetComponent<Text>().text = Path.GetFileName (Core.get_instance().active_movie_path);
+		GameObject movie_file_name_text = GameObject.Find("movie_file_name_text");
+		if (movie_file_name_text != null) {
+			movie_file_name_text.GetComponent<Text>().text = Path.GetFileName (Core.get_instance().active_movie_path);
 		}
 	}
 	
 	private void init_thumbnail () {
-		GameObject gameObject = new GameObject ("onPostExecute");
-		video_thumbnail_manager = gameObject.AddComponent<VideoThumbnailRawImage>();
+		GameObject thumbnail_loader = new GameObject ("onPostExecute");
+		video_thumbnail_manager = thumbnail_loader.AddComponent<VideoThumbnailRawImage>();
 		
 		GameObject thumbnail_raw_image = GameObject.Find ("thumbnail_raw_image");
 		// The play icon shows until the thumbnail callback replaces it; Find throws if

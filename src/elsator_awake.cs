@@ -93,12 +93,12 @@ public class elsator_awake : elsator_base {
 		Debug.Log ("screeen branding : " + branding);
 		if (branding != null && branding.file != null && branding.file.element == "video") {
 			if (Core.get_instance().is_editor_mode()) {
-				Router.get_instance().nagivate ("elsator_begin");
+				Router.get_instance().navigate ("elsator_begin");
 			} else {
-				Router.get_instance().nagivate ("elsator_splash_movie");
+				Router.get_instance().navigate ("elsator_splash_movie");
 			}
 		} else {
-			Router.get_instance().nagivate ("elsator_begin");
+			Router.get_instance().navigate ("elsator_begin");
 		}
 	}
 }

@@ -46,7 +46,7 @@ public class elsator_base : parse_base {
 	public override void on_start () {
 		base.on_start();
 		// Scenes start before Parse is marked initialised do no rig or background set-up.
-		if (!ParseUtils.get_instance().is_initailzed()) {
+		if (!ParseUtils.get_instance().is_initialized()) {
 			return;
 		}
 

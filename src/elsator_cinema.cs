@@ -250,10 +250,10 @@ public class elsator_cinema : elsator_base {
     /// <summary>
     /// Depth-first and pre-order: the parent is visited before its children.
     /// </summary>
-    void apply_recursively(GameObject this_object, System.Action<GameObject> applyer) {
-        applyer(this_object);
+    void apply_recursively(GameObject this_object, System.Action<GameObject> applier) {
+        applier(this_object);
         foreach (Transform child in this_object.transform) {
-            apply_recursively(child.gameObject, applyer);
+            apply_recursively(child.gameObject, applier);
         }
     }
 
@@ -353,7 +353,7 @@ public class elsator_cinema : elsator_base {
             GameObject left = VRUtils.load_screen_object(vr_type, VRUtils.VREye.Left);
             GameObject right = VRUtils.load_screen_object(vr_type, VRUtils.VREye.Right);
             
-            screen_left = Instantiate(left) as GameObject;
+            screen_left = Instantiate(left);
             
             // The UV shift is baked into the mesh instance, so it must happen before the screen is
             // shown.
@@ -365,7 +365,7 @@ public class elsator_cinema : elsator_base {
             // on; otherwise screen_right stays null.
             if (ElsatorMedia.active_media.is_stereoscopic() && !Core.get_instance().use_shader_dual()) {
                 if (Core.get_instance().dual_view) {
-                    screen_right = Instantiate(right) as GameObject;
+                    screen_right = Instantiate(right);
                     
                     Debug.Log("###ElsatorMedia.active_media.right_v_offset: " + ElsatorMedia.active_media.right_v_offset);
                     
@@ -624,7 +624,7 @@ public class elsator_cinema : elsator_base {
         bool dual = ElsatorMedia.active_media.is_stereoscopic() && Core.get_instance().dual_view;
         // "Geometric" stereo means two meshes on a platform without VR mode; world canvases must
         // then fall back to mono.
-        if (dual && !Core.get_instance().vr_mode_enabled_platfrom()) {
+        if (dual && !Core.get_instance().vr_mode_enabled_platform()) {
             return true;
         }
         
@@ -637,7 +637,7 @@ public class elsator_cinema : elsator_base {
         
         GameObject go = Resources.Load("Prefabs/canvas/" + canvas_name) as GameObject;
         
-        GameObject canvas = Instantiate(go) as GameObject;
+        GameObject canvas = Instantiate(go);
         
         if (worldspace)
         {
@@ -711,8 +711,8 @@ public class elsator_cinema : elsator_base {
     }
     
     public void clear_canvas() {
-        foreach (KeyValuePair<string, GameObject> go in canvas_instances) {
-            Destroy(go.Value);
+        foreach (KeyValuePair<string, GameObject> entry in canvas_instances) {
+            Destroy(entry.Value);
         }
         // A new dictionary is made rather than removing entries while they are being enumerated.
         canvas_instances = new Dictionary<string, GameObject>();

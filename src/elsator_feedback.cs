@@ -53,8 +53,6 @@ public class elsator_feedback : elsator_base
             loading_icon.SetActive(true);
             on_feedback_send_button.SetActive(false);
             
-            string message = Core.get_instance().active_feedback_text;
-            
             // Without a Parse installation nothing is saved, but the flow still moves to the
             // completed screen.
             if (ParseInstallation.CurrentInstallation != null) {
@@ -67,7 +65,7 @@ public class elsator_feedback : elsator_base
     }
     
     void next() {
-        Router.get_instance().nagivate("elsator_feedback_completed");
+        Router.get_instance().navigate("elsator_feedback_completed");
     }
     
     void save_to_parse(string message) {

@@ -27,20 +27,20 @@ public class Movie : ParseModelBase {
 	
 	public bool valid_url;
 	
-	private MovieUI ui_intance;
+	private MovieUI ui_instance;
 	
 	/// <summary>
 	/// Reuses one MovieUI per movie and resyncs it on every call, so callers always get current
 	/// text.
 	/// </summary>
 	public MovieUI get_ui_instance () {
-		if (ui_intance == null) {
-			ui_intance = new MovieUI();
+		if (ui_instance == null) {
+			ui_instance = new MovieUI();
 		}
 		
-		ui_intance.sync (this);
+		ui_instance.sync (this);
 		
-		return ui_intance;
+		return ui_instance;
 	}
 	
 	/// <summary>
@@ -67,8 +67,8 @@ public class Movie : ParseModelBase {
 			return false;
 		}
 		
-		string rmatch = path.Replace ("http://", string.Empty).Replace ("https://", string.Empty);
-		string host = rmatch.Split ('/').FirstOrDefault ();
+		string without_scheme = path.Replace ("http://", string.Empty).Replace ("https://", string.Empty);
+		string host = without_scheme.Split ('/').FirstOrDefault ();
 		if (host.Contains (":")) {
 			return false;
 		}
@@ -121,9 +121,9 @@ public class MovieUI : InstanceUI {
 		
 		// The cast binds before the division, so duration is truncated then treated as
 		// milliseconds: 125000 gives 125 s, shown as "02:05".
-		int ms = (int) instance.duration / 1000;
-		int minute = ms / 60;
-		int second = ms % 60;
+		int seconds = (int) instance.duration / 1000;
+		int minute = seconds / 60;
+		int second = seconds % 60;
 		
 		// Above 500 minutes the value is taken as unknown; this text bypasses the dirty check.
 		if (minute > 500) {

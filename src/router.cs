@@ -16,7 +16,7 @@ public class Router {
 	private Router () {
 	}
 	
-	public void nagivate (string level_name) {
+	public void navigate (string level_name) {
 		Debug.Log ("navigate :" + level_name);
 		// The target is pushed before loading, so the top of the stack is always the current
 		// level.
@@ -30,12 +30,12 @@ public class Router {
 	}
 	
 	/// <summary>
-	/// Pops the current level, then pops the previous one because nagivate pushes it again; with
+	/// Pops the current level, then pops the previous one because navigate pushes it again; with
 	/// fewer than two entries Stack.Pop throws.
 	/// </summary>
 	public void back () {
 		histories.Pop();
-		nagivate (histories.Pop());
+		navigate (histories.Pop());
 	}
 	
 	/// <summary>

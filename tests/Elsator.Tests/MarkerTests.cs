@@ -117,19 +117,19 @@ public class MarkerTests {
 		var hotspot = DataManager.get_instance ().hotspots.First ();
 		Player.run ("look 180 -9");
 		Assert.True (Player.until (() => hotspot.opened != null, 3));
-		Assert.Equal (1f, Core.get_instance ().hotspot_visiblity);
+		Assert.Equal (1f, Core.get_instance ().hotspot_visibility);
 		Assert.Equal ("9e0f2a4c6b09", Core.get_instance ().hotspot_image);
 		Player.run ("look 180 30", "wait 1", "look 180 -9");
 		Assert.True (Player.until (() => hotspot.opened == null, 3));
 		Player.step ();
-		Assert.Equal (-1f, Core.get_instance ().hotspot_visiblity);
+		Assert.Equal (-1f, Core.get_instance ().hotspot_visibility);
 		Assert.Equal ("", Player.find ("hotspot_text").GetComponent<Text> ().text);
 		// Faded to zero, its audio stops.
 		var audio = Player.find ("hotspot_audio").GetComponent<AudioSource> ();
 		audio.clip = AudioClip.from_wav ("a", null);
 		audio.loop = true;
 		audio.Play ();
-		Core.get_instance ().hotspot_visiblity = 0f;
+		Core.get_instance ().hotspot_visibility = 0f;
 		Player.step ();
 		Assert.False (audio.isPlaying);
 	}
@@ -178,7 +178,7 @@ public class MarkerTests {
 		Assert.True (full.enabled);
 		Assert.Equal (new Vector2 (320, 320), full.rectTransform.sizeDelta);
 		var text = second.opened.GetComponentInChildren<HotspotTextBehaviour> ().GetComponent<Text> ();
-		Core.get_instance ().hotspot_visiblity = -1f;
+		Core.get_instance ().hotspot_visibility = -1f;
 		Player.step ();
 		Assert.Equal ("Two", text.text);
 		Assert.Equal (1f, text.color.a);
