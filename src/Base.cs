@@ -46,8 +46,7 @@ public class ElsatorBundle
     public static string to_url()
     {
         // The current time is appended as a query string so each request bypasses HTTP caches.
-        string final_url = Core.get_instance().get_cdn_url() + "/bundles/" + bundle_hash + "?" + DateUtils.to_safe_string(System.DateTime.UtcNow);
-        return final_url;
+        return Core.get_instance().get_cdn_url() + "/bundles/" + bundle_hash + "?" + DateUtils.to_safe_string(System.DateTime.UtcNow);
     }
 
     static System.Func<System.Threading.Tasks.Task<string>, System.Threading.Tasks.Task<string>> os;
@@ -177,9 +176,7 @@ public class ElsatorBundle
             Debug.Log("DataManager.get_instance ().initialized ");
             updating = false;
             DataManager.get_instance().ensure_files();
-            // Both sides are cast to UnityEngine.Object so the comparison uses Unity's
-            // destroyed-object check.
-            if ((Object)elsator_cinema.active != (Object)null)
+            if (elsator_cinema.active != null)
             {
                 elsator_cinema.active.add_link_to_first_media();
             }
@@ -457,8 +454,8 @@ public class ElsatorFile
 
     public string get_external_storage_path ()
     {
-        string extenral_storage_path = file_io_unity.get_instance().get_external_storage_path();
-        string ext_root_path = Path.Combine(extenral_storage_path, Core.get_instance().app_id);
+        string external_storage_path = file_io_unity.get_instance().get_external_storage_path();
+        string ext_root_path = Path.Combine(external_storage_path, Core.get_instance().app_id);
         string ext_config_file_path = Path.Combine(ext_root_path, "config.txt");
 
         string final_media_root_path = ext_root_path;
@@ -480,7 +477,7 @@ public class ElsatorFile
         if (Directory.Exists(ext_root_path)
         && File.Exists(ext_config_file_path))
         {
-            //extenral hosted storage.
+            //external hosted storage.
             Debug.Log("ElsaTor config_file exists.");
             string config_media_root_path = File.ReadAllText(ext_config_file_path);
 
@@ -493,9 +490,7 @@ public class ElsatorFile
             }
         }
         Debug.Log("ElsaTor final_media_root_path:" + final_media_root_path);
-        string final_path = "file://" + Path.Combine(final_media_root_path, this.get_short_name());
-
-        return final_path;
+        return "file://" + Path.Combine(final_media_root_path, this.get_short_name());
     }
 
     public string get_apk_path ()
@@ -508,7 +503,7 @@ public class ElsatorFile
         return apk_path;
     }
 
-    public bool is_should_be_extract ()
+    public bool should_be_extracted ()
     {
         // Only files larger than this many bytes are copied out of the package into persistent
         // storage before playing.
@@ -566,7 +561,7 @@ public class ElsatorFile
             }
                 // Large files are played from the persistent copy. If that copy is missing, it is
                 // extracted first and played in the extraction callback.
-                if (is_should_be_extract())
+                if (should_be_extracted())
                 {
                     final_path = "file://" + get_copied_path();
                     if (!is_copied_path_available())
@@ -681,7 +676,7 @@ public class ElsatorFile
     GameObject spatial_audio_object;
     TBE.TBSpatDecoder decoder;
 
-    void add_spatial_audio_litener(elsator_cinema cinema)
+    void add_spatial_audio_listener(elsator_cinema cinema)
     {
         TBE.SpatialAudioListener listener = cinema.head_object.GetComponent<TBE.SpatialAudioListener>();
         if (listener == null)
@@ -901,8 +896,7 @@ public class ElsatorFile
         {
             if (download || force)
             {
-                var current_url_maps = get_urls(require_original);
-                request.url_maps = current_url_maps;
+                request.url_maps = get_urls(require_original);
 
                 // Required is true when the cache manager does not yet hold every URL in the map.
                 request.required = !Core.get_instance().cache_file_manager.is_ready(get_urls(require_original));

@@ -100,7 +100,7 @@ public class CacheFile {
 		return is_texture_assignment_start;
 	}
 
-	public void reset_texture_assginment() {
+	public void reset_texture_assignment() {
 		is_texture_assignment_start = false;
 	}
 

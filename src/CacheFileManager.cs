@@ -122,7 +122,7 @@ public class CacheFileManager {
 				if (count < pending.Count) {
 					large.cancel_all ();
 				}
-				large.despose ();
+				large.dispose ();
 			}
 			parse_base.run_on_main_thread (callback);
 		};
@@ -186,7 +186,7 @@ public class CacheFileManager {
 			if (on_progress != null) {
 				Task.Run (async () => {
 					while (!finished) {
-						progress (pending [Math.Min (count, pending.Count - 1)], Mathf.Clamp01 (HttpTask.active_pogress));
+						progress (pending [Math.Min (count, pending.Count - 1)], Mathf.Clamp01 (HttpTask.active_progress));
 						await Task.Delay (100);
 					}
 				});

@@ -25,17 +25,16 @@ public class CoreStorable
 
 			// Unreadable JSON falls through to defaults, which then overwrite the file.
 			try {
-				CoreStorable storable = JsonFill.create<CoreStorable> (json);
-				return storable;
+				return JsonFill.create<CoreStorable> (json);
 			} catch (Exception) {
 			}
 		}
 
-		CoreStorable storable2 = new CoreStorable ();
+		CoreStorable storable = new CoreStorable ();
 		// save reads from Core first, so the stored defaults are the current Core values, not the
 		// field initialisers.
-		storable2.save ();
-		return storable2;
+		storable.save ();
+		return storable;
 	}
 
 	/// <summary>

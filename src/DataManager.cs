@@ -81,7 +81,7 @@ public class DataManager
         // copy is what fill() uses to resolve references in post_initialize.
         ElsatorBundle bundle = simple_json.JsonFill.create<ElsatorBundle>(json_string);
 
-        ElsatorBundleReader bundle_r = simple_json.JsonFill.create<ElsatorBundleReader>(json_string);
+        ElsatorBundleReader bundle_reader = simple_json.JsonFill.create<ElsatorBundleReader>(json_string);
         Core.get_instance().user_grade = bundle.user_grade;
         Core.get_instance().app_id = bundle.app_id;
         Core.get_instance().user_id = bundle.user;
@@ -90,50 +90,50 @@ public class DataManager
         Core.get_instance().project_hash = bundle.project_hash;
         Core.get_instance().no_watermark = bundle.no_watermark;
         // Any mode other than the three listed falls back to the production address.
-        string api_mode = "https://console.vrplayer.example/";
+        string api_url = "https://console.vrplayer.example/";
         switch (bundle.mode)
         {
             case "Production":
-                api_mode = "https://console.vrplayer.example/";
+                api_url = "https://console.vrplayer.example/";
                 break;
             case "Development":
-                api_mode = "https://dev-console.vrplayer.example/";
+                api_url = "https://dev-console.vrplayer.example/";
                 break;
             case "Local":
-                api_mode = "http://localhost:1337/";
+                api_url = "http://localhost:1337/";
                 break;
         }
         // The API address is set before any list is assigned, so calls made by post_files can
         // already reach the chosen backend.
-        Core.get_instance().init_api(api_mode);
+        Core.get_instance().init_api(api_url);
         // Each Count call throws if that list is absent from the bundle, so every list key must be
         // present, even if empty.
         Debug.Log("medias:" + bundle.data.medias.Count);
-        _medias = bundle_r.data.medias;
+        _medias = bundle_reader.data.medias;
         medias = bundle.data.medias;
         Debug.Log("hotspots:" + bundle.data.hotspots.Count);
-        _hotspots = bundle_r.data.hotspots;
+        _hotspots = bundle_reader.data.hotspots;
         hotspots = bundle.data.hotspots;
         Debug.Log("links:" + bundle.data.links.Count);
-        _links = bundle_r.data.links;
+        _links = bundle_reader.data.links;
         links = bundle.data.links;
         Debug.Log("actions:" + bundle.data.actions.Count);
-        _actions = bundle_r.data.actions;
+        _actions = bundle_reader.data.actions;
         actions = bundle.data.actions;
         Debug.Log("inputs:" + bundle.data.inputs.Count);
-        _inputs = bundle_r.data.inputs;
+        _inputs = bundle_reader.data.inputs;
         inputs = bundle.data.inputs;
         Debug.Log("brandings:" + bundle.data.brandings.Count);
-        _brandings = bundle_r.data.brandings;
+        _brandings = bundle_reader.data.brandings;
         brandings = bundle.data.brandings;
         Debug.Log("folders:" + bundle.data.folders.Count);
-        _folders = bundle_r.data.folders;
+        _folders = bundle_reader.data.folders;
         folders = bundle.data.folders;
         Debug.Log("effects:" + bundle.data.effects.Count);
-        _effects = bundle_r.data.effects;
+        _effects = bundle_reader.data.effects;
         effects = bundle.data.effects;
         Debug.Log("questions:" + bundle.data.questions.Count);
-        _questions = bundle_r.data.questions;
+        _questions = bundle_reader.data.questions;
         questions = bundle.data.questions;
         Debug.Log("files:" + bundle.data.files.Count);
         files = bundle.data.files;
@@ -213,18 +213,18 @@ public class DataManager
         Debug.Log("media validate and re-order");
         // Media without a file are dropped, and the rest are sorted by order. Example: orders
         // 3,1,2 with no file on order 2 leaves orders 1,3.
-        List<ElsatorMedia> ress = new List<ElsatorMedia>();
+        List<ElsatorMedia> medias_with_file = new List<ElsatorMedia>();
         foreach (ElsatorMedia media in medias.OrderBy(m => m.order))
         {
             if (media.file != null)
             {
-                ress.Add(media);
+                medias_with_file.Add(media);
             }
         }
         // The list is refilled in place rather than replaced, so any other holder of this list
         // reference sees the filtered order.
         medias.Clear();
-        foreach (ElsatorMedia media in ress)
+        foreach (ElsatorMedia media in medias_with_file)
         {
             medias.Add(media);
         }
@@ -346,8 +346,7 @@ public class DataManager
     {
         ElsatorTemplateLevel template_level = branding.template_level();
         bool add_branding = true;
-        bool attach_home = Core.get_instance().skip_home_enabled();
-        if (attach_home)
+        if (Core.get_instance().skip_home_enabled())
         {
             if (template_level.app_3d)
             {
@@ -430,18 +429,18 @@ public class DataManager
     {
         if (ElsatorBranding.get(branding_level_id) == null)
         {
-            ElsatorBrandingLevel bl = ElsatorBrandingLevel.get(branding_level_id);
+            ElsatorBrandingLevel branding_level = ElsatorBrandingLevel.get(branding_level_id);
             // create file 
-            ElsatorFile cbl_f = new ElsatorFile();
-            cbl_f.hash = bl.tag;
-            cbl_f.streaming = false;
+            ElsatorFile file = new ElsatorFile();
+            file.hash = branding_level.tag;
+            file.streaming = false;
             // element
-            cbl_f.element = "image";
-            // create brnading
-            ElsatorBranding cbl_b = new ElsatorBranding();
-            cbl_b.branding_level_id = branding_level_id;
-            cbl_b.file = cbl_f;
-            DataManager.get_instance().brandings.Add(cbl_b);
+            file.element = "image";
+            // create branding
+            ElsatorBranding branding = new ElsatorBranding();
+            branding.branding_level_id = branding_level_id;
+            branding.file = file;
+            DataManager.get_instance().brandings.Add(branding);
         }
     }
 

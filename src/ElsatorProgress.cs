@@ -139,8 +139,8 @@ public class ElsatorProgress {
         // Prefab path and child names ("ButtonNo", "download_slider", "Text") must match the
         // StickDownload prefab. Find returning null throws at .gameObject before the null checks
         // are reached.
-        var StickDownload = Resources.Load ("Prefabs/StickDownload") as GameObject;
-        this.opened = GameObject.Instantiate (StickDownload, position, Quaternion.identity) as GameObject;
+        var prefab = Resources.Load ("Prefabs/StickDownload") as GameObject;
+        this.opened = GameObject.Instantiate (prefab, position, Quaternion.identity);
 
         if (parent != null) {
             opened.transform.SetParent (parent.transform);
@@ -155,8 +155,8 @@ public class ElsatorProgress {
             focus.on_pressed_action = delegate(GameObject go) {
                 on_download_cancel();
             };
-            Button button_pressed = focus.gameObject.GetComponentInChildren<Button> ();
-            button_pressed.gameObject.SetInstance (this);
+            Button button = focus.gameObject.GetComponentInChildren<Button> ();
+            button.gameObject.SetInstance (this);
         }
 
         GameObject download_slider_object = opened.transform.Find ("download_slider").gameObject;

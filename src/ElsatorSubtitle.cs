@@ -45,19 +45,19 @@ public class ElsatorSubtitle
            
             // Subtracts the index line, the time line and the blank line. A separator of 0 and
             // then 5 gives 5 - 0 - 3 = 2 text lines.
-            int interval = second - first - 3;
+            int text_line_count = second - first - 3;
             // Blocks with no text lines are skipped.
-            if(interval>0)
+            if(text_line_count>0)
             {
-                string _contents = string.Empty;
+                string block_text = string.Empty;
 
-                for(int j = 0 ; j<interval; j++)
+                for(int j = 0 ; j<text_line_count; j++)
                 {
-                    _contents += splits[first + 2 + j]; 
-                    _contents += "\n";
+                    block_text += splits[first + 2 + j]; 
+                    block_text += "\n";
                 }
 
-                lines.Add(new ElsatorSubtitleLine(splits[first + 1], _contents));
+                lines.Add(new ElsatorSubtitleLine(splits[first + 1], block_text));
             }
         }
         // Throws when no block was parsed, so the contents must hold at least one complete block.
@@ -155,9 +155,7 @@ public class  ElsatorSubtitleLine
         if (sec_split.Count() == 3)
         {
             // The millisecond digits are taken as a number, so ",5" gives 5 ms, not 500 ms.
-            int total_ms = ((int.Parse(sec_split[0]) * 60 * 60) + (int.Parse(sec_split[1]) * 60) + int.Parse(sec_split[2])) * 1000 + int.Parse(ms_split[1]);
-
-            return total_ms;
+            return ((int.Parse(sec_split[0]) * 60 * 60) + (int.Parse(sec_split[1]) * 60) + int.Parse(sec_split[2])) * 1000 + int.Parse(ms_split[1]);
         }
 
         return -1;

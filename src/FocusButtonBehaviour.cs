@@ -27,7 +27,7 @@ public class FocusButtonBehaviour : MonoBehaviour, IPointerEnterHandler, IPointe
 	public Action<GameObject,FocusData> on_defocus_action;
 
 	private Collider final_collider;
-	private SphereCollider collider;
+	private SphereCollider sphere_collider;
 	private BoxCollider box_collider;
 	private FocusState state;
 	private FocusData focus;
@@ -112,19 +112,19 @@ public class FocusButtonBehaviour : MonoBehaviour, IPointerEnterHandler, IPointe
 			}
 			final_collider = box_collider;
 		} else {
-			collider = this.gameObject.AddComponent<SphereCollider>();
+			sphere_collider = this.gameObject.AddComponent<SphereCollider>();
 			if (!adjust_collider) {
-				collider.radius = radius;      
+				sphere_collider.radius = radius;      
 			} else {
 				if(rt != null)
 				{
 					// Half the scaled width, e.g. width 200 at scale 0.5 gives radius 50.
 					radius = rt.sizeDelta.x * rt.localScale.x * 0.5f;
 				}
-				collider.radius = radius;      
+				sphere_collider.radius = radius;      
 			}
 
-			final_collider = collider;      
+			final_collider = sphere_collider;      
 		}
 	}
 
@@ -134,7 +134,7 @@ public class FocusButtonBehaviour : MonoBehaviour, IPointerEnterHandler, IPointe
 
 	public virtual void update_state()
 	{
-		// With the manager, it sets hitted and active each frame; without it, FocusData.update
+		// With the manager, it sets hit_by_ray and active each frame; without it, FocusData.update
 		// does the raycast here.
 		if (!use_focus_data_manager) {
 			focus.update ();

@@ -19,17 +19,17 @@ public class FocusButtonUtil
 		GameObject go = GameObject.Instantiate(obj, position, Quaternion.identity);
 		// The prefab is scaled in units of 100, so radius 100 keeps scale 1.
 		go.transform.localScale = new Vector3 (radius/100.0f, radius/100.0f, radius/100.0f);
-		FocusButtonBehaviour fbb = go.GetComponent<FocusButtonBehaviour> ();
-		fbb.speed = speed;
-		fbb.radius = radius;
-		fbb.on_pressed_action = on_pressed_action;
-		fbb.on_active_action = on_active_action;
-		fbb.on_inactive_action = on_inactive_action;
-		fbb.on_focus_action = on_focus_action;
-		fbb.on_defocus_action = on_defocus_action;
-		fbb.enable_debug = debug;
-		fbb.refocus = refocus;
-		fbb.continuous = continuous;
+		FocusButtonBehaviour focus_button = go.GetComponent<FocusButtonBehaviour> ();
+		focus_button.speed = speed;
+		focus_button.radius = radius;
+		focus_button.on_pressed_action = on_pressed_action;
+		focus_button.on_active_action = on_active_action;
+		focus_button.on_inactive_action = on_inactive_action;
+		focus_button.on_focus_action = on_focus_action;
+		focus_button.on_defocus_action = on_defocus_action;
+		focus_button.enable_debug = debug;
+		focus_button.refocus = refocus;
+		focus_button.continuous = continuous;
 
 		return go;
 	}
@@ -91,8 +91,8 @@ public class FocusButtonUtil
         // focus_behaviour.
         if (Core.get_instance().focus_behaviour != null)
         {
-			FocusButtonDependOnOtherBehaviour fbdob = button.GetComponent<FocusButtonDependOnOtherBehaviour>();
-			fbdob.focus_behaviour = Core.get_instance().focus_behaviour;
+			FocusButtonDependOnOtherBehaviour depend_behaviour = button.GetComponent<FocusButtonDependOnOtherBehaviour>();
+			depend_behaviour.focus_behaviour = Core.get_instance().focus_behaviour;
         }
 	}
 }

@@ -26,7 +26,7 @@ public class FocusData
 	public bool refocus; //If new hit just re-execute on_focus_action. 
 	public bool continuous;
 	public bool fillable = true;
-    public bool hitted;
+    public bool hit_by_ray;
 
 	private Action on_filled_action;
 	private Action<FocusData> on_filling_action;
@@ -50,7 +50,7 @@ public class FocusData
 	}
 
 	/// <summary>
-	/// Hits are found but the result is never stored, so this call leaves hitted and active
+	/// Hits are found but the result is never stored, so this call leaves hit_by_ray and active
 	/// unchanged.
 	/// </summary>
 	public void update() {
@@ -69,14 +69,14 @@ public class FocusData
 	}
 
 	/// <summary>
-	/// Changes active only on an edge of hitted, so the timers restart only when the ray enters or
+	/// Changes active only on an edge of hit_by_ray, so the timers restart only when the ray enters or
 	/// leaves.
 	/// </summary>
 	public void update_active() {
 		bool active = is_active();
-		if (hitted && !active) {
+		if (hit_by_ray && !active) {
 			set_active (true);
-		} else if (!hitted && active) {
+		} else if (!hit_by_ray && active) {
 			set_active (false);
 		}
 	}

@@ -71,11 +71,11 @@ public class FocusDataManager : MonoBehaviour {
 		}
 	}
 
-	//update hitted focuses & focus active.
+	//update hit focuses & focus active.
 	private void raycast () {
-		// hitted is cleared first, so a focus stays hit only if a ray reaches it this frame.
+		// hit_by_ray is cleared first, so a focus stays hit only if a ray reaches it this frame.
 		foreach (FocusData focus in focuses) {
-			focus.hitted = false;
+			focus.hit_by_ray = false;
 		}
 
 		// Gaze hits are fillable and controller hits are not; a collider hit by both ends up not
@@ -116,7 +116,7 @@ public class FocusDataManager : MonoBehaviour {
 	private void apply_hit(Collider collider, bool fillable = true) {
 		foreach (FocusData focus in focuses) {
 			if (focus.collider == collider) {
-				focus.hitted = true;
+				focus.hit_by_ray = true;
 				focus.fillable = fillable;
 			}
 		}
@@ -143,9 +143,7 @@ public class FocusDataManager : MonoBehaviour {
 	private Ray get_ray_in_camera_space(GameObject local_target) {
 		// Projects the controller target to the viewport, so the ray starts at the camera through
 		// that screen point.
-		Vector3 ot = Camera.main.WorldToViewportPoint (local_target.transform.position);
-		Ray r = Camera.main.ViewportPointToRay (ot);
-
-		return r;
+		Vector3 viewport_point = Camera.main.WorldToViewportPoint (local_target.transform.position);
+		return Camera.main.ViewportPointToRay (viewport_point);
 	}
 }

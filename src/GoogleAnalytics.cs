@@ -4,7 +4,7 @@ using simple_json;
 
 /// <summary>
 /// Lazily created singleton for screen views. In Local mode each hit is posted to the API
-/// address's stand-in; the measurement service itself cannot be had, so otherwise nothing is sent.
+/// address; otherwise nothing is sent.
 /// </summary>
 public class GoogleAnalytics {
 	protected static GoogleAnalytics instance = null;

@@ -16,7 +16,7 @@ public class HotspotLoadingBehaviour : MonoBehaviour
 	void Update ()
 	{
 		// Polled every frame, so progress keeps updating even while the image is hidden.
-		loading_progress (HttpTask.active_pogress);
+		loading_progress (HttpTask.active_progress);
 	}
 
 	public void loading_started ()

@@ -16,7 +16,7 @@ public static class HttpTask {
 	/// <summary>
 	/// Progress 0..1 of the current download.
 	/// </summary>
-	public static float active_pogress = 0f;
+	public static float active_progress = 0f;
 
 	static ConcurrentDictionary<string, CancellationTokenSource> cancellations = new ConcurrentDictionary<string, CancellationTokenSource> ();
 
@@ -67,7 +67,7 @@ public static class HttpTask {
 		string part_path = local_path + "." + Guid.NewGuid ().ToString ("N") + ".part";
 		try {
 			Directory.CreateDirectory (Path.GetDirectoryName (local_path));
-			active_pogress = 0f;
+			active_progress = 0f;
 			using (var response = await client.GetAsync (url, HttpCompletionOption.ResponseHeadersRead, cts.Token)) {
 				response.EnsureSuccessStatusCode ();
 				long total = response.Content.Headers.ContentLength ?? -1;
@@ -80,13 +80,13 @@ public static class HttpTask {
 						await output.WriteAsync (buffer, 0, read, cts.Token);
 						done += read;
 						if (total > 0) {
-							active_pogress = Math.Min (1f, (float)done / total);
+							active_progress = Math.Min (1f, (float)done / total);
 						}
 					}
 				}
 			}
 			File.Move (part_path, local_path, true);
-			active_pogress = 1f;
+			active_progress = 1f;
 			return local_path;
 		} catch {
 			if (File.Exists (part_path)) {

@@ -37,7 +37,7 @@ public class LargeFileDownloadManager
     /// Unsubscribes only what init subscribed, judged by which callbacks are still set. A second
     /// call does nothing.
     /// </summary>
-    public void despose() {
+    public void dispose() {
         
         if (on_complete != null) {
             LargeFileDownloader.FileDownloader.onComplete -= OnDownloadComplete;
@@ -70,7 +70,7 @@ public class LargeFileDownloadManager
     }
 
 	/// <summary>
-	/// After despose the callback is null, so late events are dropped.
+	/// After dispose the callback is null, so late events are dropped.
 	/// </summary>
 	private void OnDownloadComplete(LargeFileDownloader.DownloadEvent e) {
 		if (on_complete != null)

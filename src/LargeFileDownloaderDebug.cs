@@ -30,7 +30,7 @@ public class LargeFileDownloaderDebug : MonoBehaviour
     // The static download events hold the manager; they are let go with this component.
     private void OnDestroy () {
         if (controller != null)
-            controller.despose ();
+            controller.dispose ();
     }
 
     private void on_complete(LargeFileDownloader.DownloadEvent e) {

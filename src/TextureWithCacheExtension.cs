@@ -42,7 +42,7 @@ public class CacheFileLoader : MonoBehaviour {
 				}
 			}
 			else{
-				cache_file.reset_texture_assginment();
+				cache_file.reset_texture_assignment();
 				cache_files.Add(cache_file);
 			}
 		}

@@ -14,7 +14,7 @@ public class FocusTests {
 	static FocusState frames (FocusData f, FocusState s, bool hit, float seconds) {
 		for (float t = 0; t < seconds - 0.01f; t += 0.1f) {
 			Engine.step (0.1f);
-			f.hitted = hit;
+			f.hit_by_ray = hit;
 			f.update_active ();
 			s = s.execute (f);
 		}
