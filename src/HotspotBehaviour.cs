@@ -120,9 +120,7 @@ public class HotspotBehaviour : MonoBehaviour
 	public void play_audio ()
 	{
 		if (audio_source && Core.get_instance ().audio_commentary) {
-			string new_path = "files/nofilter/" + Core.get_instance ().hotspot_audio;
-
-			audio_path = new_path;
+			audio_path = "files/nofilter/" + Core.get_instance ().hotspot_audio;
 			AudioClip clip = Resources.Load (audio_path) as AudioClip;
 			if (clip != null) {
 				audio_source.clip = clip;

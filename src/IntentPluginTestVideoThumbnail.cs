@@ -9,14 +9,14 @@ using System.IO;
 /// </summary>
 public class IntentPluginTestVideoThumbnail : MonoBehaviour {
 
-	private file_finder f;
+	private file_finder finder;
 
 	void Start(){
-		f = new file_finder ("*.mp4");
+		finder = new file_finder ("*.mp4");
 	}
 
 	void OnGUI(){
-		foreach (string file in f.files) {
+		foreach (string file in finder.files) {
 			if (GUILayout.Button(Path.GetFileName(file), GUILayout.Height(50))) {
                 // Replace changes every ".mp4" in the name, so "a.mp4" becomes "a.png".
                 var save_path = Path.Combine (Application.persistentDataPath, Path.GetFileName (file).Replace(".mp4", ".png"));
@@ -29,9 +29,9 @@ public class IntentPluginTestVideoThumbnail : MonoBehaviour {
                 });
 			}
 		}
-		foreach (string d in f.directories) {
+		foreach (string d in finder.directories) {
 			if (GUILayout.Button(Path.GetFileName(d), GUILayout.Height(50))) {
-				f.find (d, false);
+				finder.find (d, false);
 			}
 		}
 	}

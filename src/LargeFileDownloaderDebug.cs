@@ -8,11 +8,11 @@ using System.Collections.Generic;
 /// </summary>
 public class LargeFileDownloaderDebug : MonoBehaviour
 {
-    private LargeFileDownloadManager controller;
+    private LargeFileDownloadManager manager;
 
     private void Start () {
-        controller = new LargeFileDownloadManager ();
-        controller.init (on_complete, on_progress);
+        manager = new LargeFileDownloadManager ();
+        manager.init (on_complete, on_progress);
 
         var files = new List<LargeFileDownloaderInput> ();
         string url1 = "http://www.sample-videos.com/video/mp4/720/big_buck_bunny_720p_30mb.mp4";
@@ -24,13 +24,13 @@ public class LargeFileDownloaderDebug : MonoBehaviour
         string dest_path2 = System.IO.Path.Combine (Application.persistentDataPath, System.IO.Path.GetFileName (url2));
         files.Add (new LargeFileDownloaderInput (url2, dest_path2));
 
-        controller.start (files);
+        manager.start (files);
     }
 
     // The static download events hold the manager; they are let go with this component.
     private void OnDestroy () {
-        if (controller != null)
-            controller.dispose ();
+        if (manager != null)
+            manager.dispose ();
     }
 
     private void on_complete(LargeFileDownloader.DownloadEvent e) {

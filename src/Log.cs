@@ -124,7 +124,7 @@ public class Log {
 	/// Black 256x128 map with one white pixel per sample; v is flipped so v=0 maps to the top row,
 	/// 127.
 	/// </summary>
-	public static Texture2D loggin_generate() {
+	public static Texture2D logging_generate() {
 		if (logging != null) {
 			if (logging.samples.Count > 0) {
 				var w = 256;

@@ -331,12 +331,12 @@ public class LoggingManager {
 					}
 
 					// Runs on a task continuation, not necessarily the Unity main thread.
-					var instuction_list = JsonFill.create<List<EnduserInstruction>>(t.Result);
-					if(instuction_list.Count > 0){
+					var instruction_list = JsonFill.create<List<EnduserInstruction>>(t.Result);
+					if(instruction_list.Count > 0){
 						// Only the first unseen instruction is applied per poll; later ones wait
 						// for following polls.
 						lock (used_instruction_ids) {
-							var instruction = instuction_list.FirstOrDefault( i => used_instruction_ids.Contains(i._id) == false);
+							var instruction = instruction_list.FirstOrDefault( i => used_instruction_ids.Contains(i._id) == false);
 							if(instruction == null){
 								return;
 							}

@@ -132,8 +132,8 @@ public class VRUtils
 
         // Integer halves. For width 1920, x is drawn from 0..959 and compared with its partner in
         // 960..1919.
-        int half_width = (int)image.width / 2;
-        int half_height = (int)image.height / 2;
+        int half_width = image.width / 2;
+        int half_height = image.height / 2;
 
         // check the image value
         float x_diff = 0.0f;
@@ -263,7 +263,7 @@ public class VRUtils
         case VRUtils.VRType.SphericalPyramid: return eye == VREye.Left ? Resources.Load (sphere_pyramid) as GameObject : Resources.Load (sphere_pyramid) as GameObject;
         case VRUtils.VRType.cubic_3d_sbs: {return eye == VREye.Left ? Resources.Load(cubic_3d_sbs_left_model) as GameObject : Resources.Load(cubic_3d_sbs_right_model) as GameObject;}
         case VRUtils.VRType.cubic_3d_stack: {return eye == VREye.Left ? Resources.Load(cubic_3d_stack_left_model) as GameObject : Resources.Load(cubic_3d_stack_right_model) as GameObject;}
-        case VRUtils.VRType.fisheye_dual: {var mat = eye == VREye.Left ? Resources.Load(fisheye_dual_model) as GameObject : Resources.Load(fisheye_dual_model) as GameObject; return mat;}
+        case VRUtils.VRType.fisheye_dual: {return eye == VREye.Left ? Resources.Load(fisheye_dual_model) as GameObject : Resources.Load(fisheye_dual_model) as GameObject;}
         default: break;
         }
         return null;

@@ -4,14 +4,14 @@ public class VRUtilsTest : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        doit();
+        classify_samples();
 	}
 
 	/// <summary>
 	/// Classifies three sample textures by pixels only. No path is passed, so the name rules never
 	/// apply, and only the titles are logged, not the results.
 	/// </summary>
-	private void doit() {
+	private void classify_samples() {
         Debug.Log("3D TV James Camerons Avatar 3d Trailer in Stereoscopic 3D 1080p TRU3D_11");
         Texture2D tex = Resources.Load("3D TV James Camerons Avatar 3d Trailer in Stereoscopic 3D 1080p TRU3D_11") as Texture2D;
         var type = VRUtils.classify(tex);

@@ -30,7 +30,7 @@ public class VideoThumbnailRawImage : MonoBehaviour {
                          false,
                         true,
                         target,
-                        (go, www) => apply(go, www));
+                        (go, texture) => apply(go, texture));
     }
 
     public void onPostExecute(string message) {

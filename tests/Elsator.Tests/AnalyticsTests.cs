@@ -30,7 +30,7 @@ public class AnalyticsTests {
 	public void head_samples_heatmap_then_file_uploaded_when_the_scene_ends () {
 		TestFlow.to_lobby (() => DataManager.get_instance ().brandings.Add (new ElsatorBranding { branding_level_id = branding.keys.enableHeatmapCollection, enable = true }));
 		Player.run ("look 30 10", "wait 1.6");
-		Texture2D map = Log.loggin_generate ();
+		Texture2D map = Log.logging_generate ();
 		Assert.Equal (256, map.width);
 		Assert.Contains (Enumerable.Range (0, 256 * 128), i => map.GetPixel (i % 256, i / 256).g == 1f);
 		TestFlow.gaze (TestFlow.marker ("To the garden"));
